@@ -1,0 +1,23 @@
+using System;
+
+namespace Base
+{
+	static public class DateTimePrecisely
+	{
+
+		/// <summary>
+		/// The wall clock is read only once. Later time is that start plus the elapsed TickCount,
+		/// so changes to the system clock after startup are ignored.
+		/// </summary>
+		static DateTime _start = DateTime.Now;
+		static int _startTick = Environment.TickCount;
+
+		static public DateTime Now
+		{
+			get
+			{
+				return _start.AddMilliseconds(Environment.TickCount - _startTick);
+			}
+		}
+	}
+}
