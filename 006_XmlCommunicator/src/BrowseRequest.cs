@@ -155,7 +155,7 @@ namespace XmlCommunicator
             // An ID-defined lookup needs a browse ID; the attributes written so far stay in the
             // writer when this throws.
             if (_look_up == BrowseLookUp.IdDefined && _BrowseID == null)
-                throw new UnsuccessfulXmlDataException("Není definován typ a číslo přehledu pro XML zprávu BROWSE.", "", null);
+                throw new XmlCommunicator.UnsuccessfulXmlDataException("Není definován typ a číslo přehledu pro XML zprávu BROWSE.", "", null);
 
             // Child elements are written in a fixed order: browse ID, bounds, filter, row filter,
             // sort order.

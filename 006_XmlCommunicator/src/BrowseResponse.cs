@@ -182,7 +182,7 @@ namespace XmlCommunicator
                                         _datatable.Columns.Add(c);
                                     }
                                     else
-                                        throw new UnsuccessfulXmlDataException("Chyba při zpracování výstupních parametrů XML zprávy.", "Definice columnu neobsahuje název nebo datový typ.", null);
+                                        throw new XmlCommunicator.UnsuccessfulXmlDataException("Chyba při zpracování výstupních parametrů XML zprávy.", "Definice columnu neobsahuje název nebo datový typ.", null);
                                 }
                             }
                         }

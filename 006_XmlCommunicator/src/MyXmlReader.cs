@@ -39,7 +39,7 @@ namespace XmlCommunicator
             {
                 // Any failure, from schema lookup to a bad column value, surfaces as one exception
                 // type carrying the inner message.
-                throw new UnsuccessfulXmlDataException("Chyba při parsování výstupního XML.", ex.Message, ex);
+                throw new XmlCommunicator.UnsuccessfulXmlDataException("Chyba při parsování výstupního XML.", ex.Message, ex);
             }
         }
 
