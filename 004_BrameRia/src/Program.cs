@@ -29,11 +29,11 @@ namespace BrameRia
             // Sets TurnOffAutoDeploy to 1 for the current user and creates the key if it is
             // missing. Main calls this only when AutoKeyboard is off.
             RegistryKey CU = Registry.CurrentUser;
-            RegistryKey SIP = CU.OpenSubKey("\\ControlPanel\\SIP", true);
+            RegistryKey SIP = CU.OpenSubKey("ControlPanel\\SIP", true);
             //---Pokud registroví klíč neexistuje, vytvoříme ho
             if (SIP == null)
             {
-                SIP = CU.CreateSubKey("\\ControlPanel\\SIP");
+                SIP = CU.CreateSubKey("ControlPanel\\SIP");
             }
             SIP.SetValue("TurnOffAutoDeploy", 1);            
             
@@ -45,7 +45,7 @@ namespace BrameRia
         private static string PrectiRegSIP()
         {
             RegistryKey CU = Registry.CurrentUser;
-            RegistryKey SIP = CU.OpenSubKey("\\ControlPanel\\SIP", true);
+            RegistryKey SIP = CU.OpenSubKey("ControlPanel\\SIP", true);
             //---Pokud registroví klíč neexistuje, nic nevracíme
             if (SIP == null)
             {

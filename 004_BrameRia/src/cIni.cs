@@ -174,6 +174,9 @@ namespace BrameRia
                     case "User":
                         _User = value;
                         break;
+                    case "Heslo":
+                        _Heslo = value;
+                        break;
                     case "Logovani":
                         _Logovani = Base.Others.ConvertToInt(value, 0);
                         break;
