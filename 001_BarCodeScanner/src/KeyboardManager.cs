@@ -4,7 +4,6 @@ using Symbol.Keyboard;
 
 namespace BarCodeScanner
 {
-    public delegate void OnKeyStateChangedHandler(KeyboardManager sender, string currentState);
     public abstract class KeyboardManager : System.IDisposable
     {
         public event OnKeyStateChangedHandler OnKeyStateChanged;

@@ -199,6 +199,8 @@ namespace BarCodeScanner
             return true;
         }
 
+        public override int SignalStrength { get { return _SignalStrenght(); } }
+
         /// <summary>
         /// Reads the first adapter's signal strength in statistics mode; returns -100 on any error
         /// so SignalLevel maps it to 0.
