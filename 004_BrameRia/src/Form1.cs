@@ -98,6 +98,7 @@ namespace BrameRia
             this.cross.Visible = true;
             this.cross.Location = new Point(this.Width - cross.Width, 0);
             this.Controls.Add(cross);
+            this.cross.Click += new EventHandler(cross_Click);
 
             this.btnCloseClient = new Base.FastButton();
             this.Controls.Add(btnCloseClient);
@@ -617,7 +618,7 @@ namespace BrameRia
             if (!String.IsNullOrEmpty(cIni.HesloUkonceni))
             {
                 this.TopMost = false;
-                using (InputWindow form = new InputWindow("Zadejte heslo pro ukončení", String.Empty, this, false))
+                using (InputForm form = new InputForm("Zadejte heslo pro ukončení", String.Empty))
                 {
                     form.MaskedText = true;
                     form.TopMost = true;

@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Drawing;
 using Base;
+using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
 
 // OrangeGrid je konkretni grid pouzity pro browsery.
 

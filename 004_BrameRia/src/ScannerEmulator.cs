@@ -152,9 +152,19 @@ namespace BrameRia
         }
 
 
+        /// <summary>
+        /// Sends the code to the visible panel as Form1.OnRetrieveMessage sends a scan. The types
+        /// follow the order of cmbEANtyp.
+        /// </summary>
         private void btnOdesli_Click(object sender, EventArgs e)
         {
-            
+            BarCodeScanner.BarCodeTypes[] typy = { BarCodeScanner.BarCodeTypes.Codabar, BarCodeScanner.BarCodeTypes.EAN13,
+                BarCodeScanner.BarCodeTypes.Code128, BarCodeScanner.BarCodeTypes.Code128auto, BarCodeScanner.BarCodeTypes.Code39 };
+            foreach (OrangePanel p in panels)
+                if (p.Visible)
+                    p.SendDataForm(-2, typy[cmbEANtyp.SelectedIndex], txtEAN.Text, 0, "");
+            if (cbxVymazet.Checked)
+                txtEAN.Text = String.Empty;
         }
         #endregion
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Base;
+using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
 
 namespace BrameRia
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using Base;
-using Base.Others;
+using static Base.Others;
 
 namespace BrameRia
 {
