@@ -1,0 +1,2 @@
+// The tests derive a reader from BarCodeReader, whose constructor is internal.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
