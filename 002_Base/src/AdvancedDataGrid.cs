@@ -29,7 +29,7 @@ namespace Base
             {
                 this.NullValue = "-";
             }
-            public bool AllowSort
+            public override bool AllowSort
             {
                 get { return _AllowSort; }
                 set { _AllowSort = value; }
