@@ -10,25 +10,14 @@ namespace Base
     /// </summary>
     public static class ExternalFunctions
     {
-        private const uint SPI_GETPLATFORMTYPE = 257;
         private const uint SPI_GETOEMINFO = 258;
-
-        private static bool? _IsWinMobile = null;
 
         /// <summary>
         /// Windows Mobile (Pocket PC, Smartphone); na jiné platformě než Windows CE vždy false
         /// </summary>
         public static bool IsWinMobile
         {
-            get
-            {
-                if (_IsWinMobile == null)
-                {
-                    string typ = Environment.OSVersion.Platform == PlatformID.WinCE ? _SystemParametersInfo(SPI_GETPLATFORMTYPE) : string.Empty;
-                    _IsWinMobile = typ == "PocketPC" || typ == "SmartPhone";
-                }
-                return _IsWinMobile.Value;
-            }
+            get { return BarCodeScanner.MobileDevice.IsWinMobile; }
         }
 
         /// <summary>
@@ -37,13 +26,8 @@ namespace Base
         public static string GetMachineName()
         {
             if (Environment.OSVersion.Platform != PlatformID.WinCE) return Environment.MachineName;
-            return _SystemParametersInfo(SPI_GETOEMINFO);
-        }
-
-        private static string _SystemParametersInfo(uint action)
-        {
             StringBuilder sb = new StringBuilder(128);
-            if (!Coredll.SystemParametersInfo(action, (uint)sb.Capacity, sb, 0)) return string.Empty;
+            if (!Coredll.SystemParametersInfo(SPI_GETOEMINFO, (uint)sb.Capacity, sb, 0)) return string.Empty;
             return sb.ToString();
         }
 

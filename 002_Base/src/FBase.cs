@@ -216,6 +216,8 @@ namespace Base
                     {
                         _WiFiIndikator = new Others.TransparentPictureBox();
                         _WiFiIndikator.Click += new EventHandler(_WiFiIndikator_Click);
+                        MobileDevice.WLAN.OnWLANIndikatorChange -= _WLAN_OnWLANIndikatorChange;
+                        MobileDevice.WLAN.OnWLANIndikatorChange += _WLAN_OnWLANIndikatorChange;
                         int l = (int) MobileDevice.WLAN.SignalQuality;
                         Bitmap bitmap = _WifiLevelBitmap(l);
                         // Icons are scaled to height H keeping aspect ratio; a 32x24 bitmap with H
@@ -350,6 +352,7 @@ namespace Base
                 }
             }
         }
+        void _WLAN_OnWLANIndikatorChange(object sender, WLANIndikatorEventArgs e) { WLANIndikatorChange(e); }
         public void WLANIndikatorChange(WLANIndikatorEventArgs e)
         {
             WLANSignalQuality quality = e.Quality;
@@ -572,6 +575,7 @@ namespace Base
                 // This object is contained by a Control and will be disposed when the containing object is disposed.To prevent this object from being disposed more than once, do not call the Component.Dispose method on this object.
             }
             base.Dispose(disposing);
+            MobileDevice.WLAN.OnWLANIndikatorChange -= _WLAN_OnWLANIndikatorChange;
 
             // After the window goes away, the current WLAN state is sent out again so any
             // remaining indicator updates.
