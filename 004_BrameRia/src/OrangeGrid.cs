@@ -87,6 +87,14 @@ namespace BrameRia
             }
         }
 
+        // Mono's DataGrid takes Enter in ProcessDialogKey, so it would never reach OnKeyDown.
+        protected override bool ProcessDialogKey(Keys keyData) {
+            if (keyData != Keys.Return)
+                return base.ProcessDialogKey(keyData);
+            this.OnKeyDown(new KeyEventArgs(keyData));
+            return true;
+        }
+
         protected override void OnClick(EventArgs e) {
             // Header clicks sort only on columns that allow sorting; sorting is turned off for
             // columns marked X.

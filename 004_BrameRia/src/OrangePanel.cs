@@ -140,8 +140,8 @@ namespace BrameRia
             else
             {
                 ctl = new PictureBox() { BackColor = Color.White, BorderStyle = BorderStyle.FixedSingle };
-                ctl.MouseDown += new MouseEventHandler(_Kresba_Mouse);
-                ctl.MouseMove += new MouseEventHandler(_Kresba_Mouse);
+                ctl.MouseDown += new MouseEventHandler(_Kresba_MouseDown);
+                ctl.MouseMove += new MouseEventHandler(_Kresba_MouseMove);
                 ctl.Paint += new PaintEventHandler(_Kresba_Paint);
             }
             c.setSharedAttributes(ctl);
@@ -165,13 +165,17 @@ namespace BrameRia
         }
 
         // Tah zacina stiskem a pokracuje tazenim se stisknutym tlacitkem
-        private void _Kresba_Mouse(object sender, MouseEventArgs e)
+        private void _Kresba_MouseDown(object sender, MouseEventArgs e)
+        {
+            ((TDrawBox)((Control)sender).Tag).Tahy.Add(new List<Point>());
+            _Kresba_MouseMove(sender, e);
+        }
+
+        private void _Kresba_MouseMove(object sender, MouseEventArgs e)
         {
             TDrawBox box = (TDrawBox)((Control)sender).Tag;
-            if (e.Button != MouseButtons.Left)
+            if (e.Button != MouseButtons.Left || box.Tahy.Count == 0)
                 return;
-            if (e.Clicks > 0 || box.Tahy.Count == 0)
-                box.Tahy.Add(new List<Point>());
             box.Tahy[box.Tahy.Count - 1].Add(e.Location);
             ((Control)sender).Invalidate();
         }
