@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
-using System.Reflection;
 using System.Windows.Forms;
 using Base;
 
@@ -162,38 +160,23 @@ namespace Code
             return value.ToString();
         }
 
-        PropertyInfo _BoundProperty
-        {
-            get { return HostedControl.GetType().GetProperty(GetBoundPropertyName()); }
-        }
-
         /// <summary>
-        /// Sloupec jen pro čtení editor neukazuje; jinak se nad buňku položí hostovaný prvek
+        /// Sloupec jen pro čtení editor neukazuje; jinak se nad buňku položí hostovaný prvek s hodnotou buňky.
+        /// Data zpět nezapisuje: DView nastaví sloupce tabulky jen pro čtení a editaci si dělá volající sám.
         /// </summary>
         protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string displayText, bool cellIsVisible)
         {
             if (readOnly || ReadOnly || DataGridTableStyle == null || DataGridTableStyle.DataGrid == null) return;
             DataGrid grid = DataGridTableStyle.DataGrid;
             if (HostedControl.Parent != grid) grid.Controls.Add(HostedControl);
-            _BoundProperty.SetValue(HostedControl, displayText ?? FormatText(GetColumnValueAtRow(source, rowNum)), null);
+            HostedControl.GetType().GetProperty(GetBoundPropertyName()).SetValue(HostedControl, displayText ?? FormatText(GetColumnValueAtRow(source, rowNum)), null);
             HostedControl.Bounds = bounds;
             HostedControl.Visible = cellIsVisible;
-            if (cellIsVisible) HostedControl.Focus();
         }
 
         protected override bool Commit(CurrencyManager dataSource, int rowNum)
         {
-            if (_HostedControl == null || !_HostedControl.Visible) return true;
-            string text = Convert.ToString(_BoundProperty.GetValue(_HostedControl, null));
-            try
-            {
-                object value = string.IsNullOrEmpty(text) || text == NullValue ? (object)DBNull.Value
-                    : Convert.ChangeType(text, ColumnType, FormatInfo ?? CultureInfo.CurrentCulture);
-                SetColumnValueAtRow(dataSource, rowNum, value);
-            }
-            catch (FormatException) { return false; }
-            catch (InvalidCastException) { return false; }
-            _HostedControl.Visible = false;
+            if (_HostedControl != null) _HostedControl.Visible = false;
             return true;
         }
 
