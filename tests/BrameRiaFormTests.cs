@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Base;
+using BrameRia;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// BrameRia's server forms: a real Form1 connected to the terminal server stand-in on a free
+    /// port draws forms as it does for the server, and the answers are read from what the
+    /// stand-in received.
+    /// </summary>
+    public class BrameRiaFormTests : IDisposable
+    {
+        const BindingFlags Vse = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        readonly TerminalServer.Server _Server = new TerminalServer.Server();
+        readonly Form1 _Form;
+
+        public BrameRiaFormTests()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            typeof(cIni).GetField("_Port", Vse).SetValue(null, port);
+            if (Program.Trace == null)
+                Program.Trace = new Base.Trace.Trace("BrameRiaTests", false);
+            _Form = new Form1();
+            _Form.Show();
+            Application.DoEvents();
+            // Started after Show, so the only form the server sends is the one for the connect.
+            _Server.Start(port);
+            Cekej(() => Formular != null && Formular.ID == TermForm.FormID_LoginForm && Formular[0].Prvek != null);
+        }
+
+        public void Dispose()
+        {
+            _Form.Close();
+            _Form.Dispose();
+            _Server.Stop();
+        }
+
+        OrangePanel Obrazovka { get { return (OrangePanel)typeof(Form1).GetField("_ActiveScreen", Vse).GetValue(_Form); } }
+        TermForm Formular { get { return (TermForm)typeof(Form1).GetField("_TermForm", Vse).GetValue(_Form); } }
+
+        static object Volej(object o, string metoda, params object[] args)
+        {
+            return o.GetType().GetMethod(metoda, Vse).Invoke(o, args);
+        }
+
+        static void Cekej(Func<bool> podminka)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!podminka())
+            {
+                Assert.True(sw.ElapsedMilliseconds < 10000, "timeout");
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Draws a form (a file of the stand-in or INI text) as Form1 draws the server's forms.
+        /// </summary>
+        TermForm Kresli(string formular)
+        {
+            string soubor = Path.Combine(Path.GetDirectoryName(typeof(TerminalServer.Server).Assembly.Location), "forms", formular);
+            TermForm f = new TermForm();
+            f.CreateNonVisualForm(new IniString(File.Exists(soubor) ? File.ReadAllText(soubor) : formular));
+            Volej(_Form, "GenerujFormular", f);
+            Application.DoEvents();
+            return f;
+        }
+
+        /// <summary>
+        /// Runs the action and gives the filled form that the stand-in then receives.
+        /// </summary>
+        IniString Odeslano(Action akce)
+        {
+            int n;
+            lock (_Server.Received)
+                n = _Server.Received.Count;
+            akce();
+            string odeslany = null;
+            Cekej(() =>
+            {
+                lock (_Server.Received)
+                    odeslany = _Server.Received.Skip(n).FirstOrDefault(m => m.Contains("ExitObjID=") && !m.Contains("ExitObjID=0\r"));
+                return odeslany != null;
+            });
+            return new IniString(odeslany);
+        }
+
+        [Fact]
+        public void KazdyTypPrvkuSeNakresli()
+        {
+            string[] typy = Enum.GetNames(typeof(TypFormControl));
+            TermForm f = Kresli("[DefForm]\nID=5\n" + String.Concat(typy.Select((t, i) => "[Objekt" + (i + 1) + "]\nTyp=" + t + "\nID=" + (i + 1) + "\n")));
+            Assert.Equal(typy.Length, f.Count);
+            Assert.Equal(typy.Length, Obrazovka.Controls.Count);
+            Assert.All(f, c => Assert.Same(c, c.Prvek.Tag));
+            Assert.Contains(Obrazovka.Controls.Cast<Control>(), c => c is DataGrid);
+        }
+
+        [Fact]
+        public void NeznamyTypPrvkuSePreskoci()
+        {
+            TermForm f = Kresli("[DefForm]\nID=5\n[Objekt1]\nTyp=Tabulka\nID=1\n[Objekt2]\nTyp=Label\nID=2\nText=Dalsi\n");
+            Assert.Equal(2, Assert.Single(f).ID);
+            Assert.Equal("Dalsi", Assert.Single(Obrazovka.Controls.Cast<Control>()).Text);
+        }
+
+        [Theory]
+        [InlineData(Keys.Return, "6")]
+        [InlineData(Keys.Escape, "7")]
+        public void EnterPosleVychoziEscStornoTlacitko(Keys klavesa, string tlacitko)
+        {
+            TermForm f = Kresli("01_prihlaseni.ini");
+            f.getControlByID(5).Prvek.Text = "tajne";
+            IniString ini = Odeslano(() => Volej(_Form, "OnKeyDown", new KeyEventArgs(klavesa)));
+            Assert.Equal(tlacitko, ini["DefForm"]["ExitObjID"]);
+            Assert.Equal("1000010", ini["DefForm"]["ID"]);
+            Assert.Equal("tajne", ini["Objekt5"]["Data"]);
+        }
+
+        [Fact]
+        public void BehemCekaniNaServerSePsaniPolkne()
+        {
+            Kresli("01_prihlaseni.ini");
+            Volej(_Form, "OnKeyDown", new KeyEventArgs(Keys.Return));
+            Assert.True(Obrazovka.IsSentToServer);
+            KeyPressEventArgs e = new KeyPressEventArgs('a');
+            Volej(_Form, "OnKeyPress", e);
+            Assert.True(e.Handled);
+        }
+
+        [Fact]
+        public void VybranyRadekBrowseruSeOdesle()
+        {
+            Kresli("02_browser.ini");
+            OrangeGrid grid = Obrazovka.Controls.OfType<OrangeGrid>().Single();
+            grid.CurrentRowIndex = 3;
+            IniString ini = Odeslano(() => Volej(grid, "ProcessDialogKey", Keys.Return));
+            Assert.Equal("2", ini["DefForm"]["ExitObjID"]);
+            Assert.Equal("1004", ini["Objekt2"]["Data"]);
+            Assert.Equal("kod\tnazev\tmnozstvi\tbarva", ini["Objekt2"]["SloupcePoradi"]);
+        }
+
+        [Fact]
+        public void PolozkaKontextovehoMenuSeOdesle()
+        {
+            Kresli("02_browser.ini");
+            OrangeGrid grid = Obrazovka.Controls.OfType<OrangeGrid>().Single();
+            IniString ini = Odeslano(() => grid.ContextMenu.MenuItems[1].PerformClick());
+            Assert.Equal("12", ini["DefForm"]["ExitCode"]);
+        }
+
+        [Fact]
+        public void KlikNaHlavickuPosleTrideni()
+        {
+            Kresli("02_browser.ini");
+            OrangeGrid grid = Obrazovka.Controls.OfType<OrangeGrid>().Single();
+            System.Drawing.Rectangle bunka = grid.GetCellBounds(0, 1);
+            IniString ini = Odeslano(() =>
+            {
+                Volej(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, bunka.Left + 5, bunka.Top - 5, 0));
+                Volej(grid, "OnClick", EventArgs.Empty);
+            });
+            Assert.Equal("1001", ini["DefForm"]["ExitCode"]);
+            Assert.Equal("nazev", ini["DefForm"]["ExitParam"]);
+        }
+
+        [Fact]
+        public void SkenZEmulatoruDojdeNaServer()
+        {
+            ScannerEmulator em = new ScannerEmulator(_Form.Controls.OfType<OrangePanel>().ToList());
+            TextBox kod = (TextBox)typeof(ScannerEmulator).GetField("txtEAN", Vse).GetValue(em);
+            ((ComboBox)typeof(ScannerEmulator).GetField("cmbEANtyp", Vse).GetValue(em)).SelectedIndex = 1;
+            kod.Text = "8594000000001";
+            IniString ini = Odeslano(() => Volej(em, "btnOdesli_Click", em, EventArgs.Empty));
+            Assert.Equal("-2", ini["DefForm"]["ExitObjID"]);
+            Assert.Equal("8594000000001", ini["DefForm"]["ScannerData"]);
+            Assert.Equal("EAN 13", ini["DefForm"]["ScannerDataType"]);
+            Assert.Equal("", kod.Text);
+        }
+    }
+}
