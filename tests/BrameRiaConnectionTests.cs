@@ -1,10 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Base;
 using BrameRia;
@@ -16,49 +11,9 @@ namespace Tests
     /// BrameRia's connection: a real Form1 with the settings of client.txt, connected through
     /// TCPPort to the terminal server stand-in on a free port.
     /// </summary>
-    public class BrameRiaConnectionTests : IDisposable
+    public class BrameRiaConnectionTests : BrameRiaKlient
     {
-        const BindingFlags Vse = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-        readonly TerminalServer.Server _Server = new TerminalServer.Server();
-        readonly Form1 _Form;
-        readonly int _Port;
-
-        public BrameRiaConnectionTests()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            _Port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            cIni.LoadConfigFile();
-            typeof(cIni).GetField("_Port", Vse).SetValue(null, _Port);
-            if (Program.Trace == null)
-                Program.Trace = new Base.Trace.Trace("BrameRiaTests", false);
-            _Form = new Form1();
-            _Form.Show();
-            _Server.Start(_Port);
-            Cekej(() => Formular != null && Formular.ID == TermForm.FormID_LoginForm);
-        }
-
-        public void Dispose()
-        {
-            if (!_Form.IsDisposed)
-                _Form.Close();
-            _Server.Stop();
-        }
-
-        TermForm Formular { get { return (TermForm)typeof(Form1).GetField("_TermForm", Vse).GetValue(_Form); } }
         PictureBox Krizek { get { return _Form.Controls.OfType<PictureBox>().Single(); } }
-
-        static void Cekej(Func<bool> podminka)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!podminka())
-            {
-                Assert.True(sw.ElapsedMilliseconds < 10000, "timeout");
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
 
         [Fact]
         public void PripojeniPosleInitAKresliPrvniFormular()

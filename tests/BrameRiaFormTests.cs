@@ -1,12 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Base;
 using BrameRia;
@@ -19,53 +14,13 @@ namespace Tests
     /// port draws forms as it does for the server, and the answers are read from what the
     /// stand-in received.
     /// </summary>
-    public class BrameRiaFormTests : IDisposable
+    public class BrameRiaFormTests : BrameRiaKlient
     {
-        const BindingFlags Vse = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-        readonly TerminalServer.Server _Server = new TerminalServer.Server();
-        readonly Form1 _Form;
-
-        public BrameRiaFormTests()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            typeof(cIni).GetField("_Port", Vse).SetValue(null, port);
-            if (Program.Trace == null)
-                Program.Trace = new Base.Trace.Trace("BrameRiaTests", false);
-            _Form = new Form1();
-            _Form.Show();
-            Application.DoEvents();
-            // Started after Show, so the only form the server sends is the one for the connect.
-            _Server.Start(port);
-            Cekej(() => Formular != null && Formular.ID == TermForm.FormID_LoginForm && Formular[0].Prvek != null);
-        }
-
-        public void Dispose()
-        {
-            _Form.Close();
-            _Form.Dispose();
-            _Server.Stop();
-        }
-
         OrangePanel Obrazovka { get { return (OrangePanel)typeof(Form1).GetField("_ActiveScreen", Vse).GetValue(_Form); } }
-        TermForm Formular { get { return (TermForm)typeof(Form1).GetField("_TermForm", Vse).GetValue(_Form); } }
 
         static object Volej(object o, string metoda, params object[] args)
         {
             return o.GetType().GetMethod(metoda, Vse).Invoke(o, args);
-        }
-
-        static void Cekej(Func<bool> podminka)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!podminka())
-            {
-                Assert.True(sw.ElapsedMilliseconds < 10000, "timeout");
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
         }
 
         /// <summary>
