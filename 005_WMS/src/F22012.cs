@@ -4,6 +4,8 @@ using System.Data;
 using System.Windows.Forms;
 
 using Base;
+using Message = Base.Message;
+using Trace = Base.Trace;
 using XmlCommunicator;
 
 using BarCodeScanner;

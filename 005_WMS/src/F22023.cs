@@ -3,7 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 
 using Base;
-using Globals;
+using static WMS.Globals;
 using XmlCommunicator;
 
 using BarCodeScanner;

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Base;
+using Message = Base.Message;
 
 #endregion
 

@@ -7,7 +7,9 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Base;
-using Globals;
+using Message = Base.Message;
+using Trace = Base.Trace;
+using static WMS.Globals;
 using XmlCommunicator;
 
 using BarCodeScanner;

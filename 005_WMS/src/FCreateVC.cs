@@ -8,8 +8,8 @@ namespace WMS
     using System.Windows.Forms;
 
     using Base;
-    using FFunction;
-    using Cache;
+    using static FFunction;
+    using static Cache;
     using BarCodeScanner;
     using System.Text.RegularExpressions;
 

@@ -659,28 +659,8 @@ namespace WMS
                 {
                     #region funkce
 
-                    case WMSFunkce.PrijemZbozi:
-                        fwu = new F22001(fi, param);
-                        break;
-
                     case WMSFunkce.VydejZbozi:
                         fwu = new F22002(fi, param);
-                        break;
-
-                    case WMSFunkce.InfoZbozi:
-                        fwu = new F22003(fi, param);
-                        break;
-
-                    case WMSFunkce.InfoPozice:
-                        fwu = new F22004(fi, param);
-                        break;
-
-                    case WMSFunkce.PresunRucni:
-                        fwu = new F22005(fi, param);
-                        break;
-
-                    case WMSFunkce.PresunVozik:
-                        fwu = new F22006(fi, param);
                         break;
 
                     case WMSFunkce.PodkladProPresun:
@@ -691,37 +671,9 @@ namespace WMS
                         fwu = new F22008(fi, param);
                         break;
 
-                    case WMSFunkce.StornoDokladu:
-                        fwu = new F22009(fi, param);
-                        break;
-
-                    case WMSFunkce.PresunPodlePlanu:
-                        fwu = new F22010(fi, param);
-                        break;
-
-                    case WMSFunkce.VytvoreniPlanu:
-                        fwu = new F22011(fi, param);
-                        break;
-
                     case WMSFunkce.ZahajeniVychystani:
                     case WMSFunkce.ZahajeniKooperace:
                         fwu = new F22012(fi, param);
-                        break;
-
-                    case WMSFunkce.StavVychystani:
-                        fwu = new F22014(fi, param);
-                        break;
-
-                    case WMSFunkce.KontrolaZboziNaPozici:
-                        fwu = new F22015(fi, param);
-                        break;
-
-                    case WMSFunkce.InventuraPozice:
-                        fwu = new F22017(fi, param);
-                        break;
-
-                    case WMSFunkce.InventuraZboziPozice:
-                        fwu = new F22018(fi, param);
                         break;
 
                     case WMSFunkce.Zapujcka:
@@ -732,34 +684,14 @@ namespace WMS
                         fwu = new F22021(fi, param);
                         break;
 
-					case WMSFunkce.PlanZaskladneni:
-						fwu = new F22022(fi, param);
-						break;
-
 					case WMSFunkce.MeziskladovyPrevod:
 						fwu = new F22023(fi, param);
-						break;
-
-					case WMSFunkce.InfoSubjekt:
-						fwu = new F22025(fi, param);
-						break;
-
-					case WMSFunkce.ObecnaFunkce:
-						fwu = new F22026(fi, param);
 						break;
 
 					case WMSFunkce.VytvoreníPoptavky:
 						fwu = new F22027(fi, param);
 						break;
 					
-					case WMSFunkce.BaleniVydejky:
-						fwu = new F22028(fi, param);
-						break;
-
-					case WMSFunkce.BaleniVyssiUrovne:
-						fwu = new F22029(fi, param);
-						break;
-
 					case WMSFunkce.VraceniZapujcky:
 						fwu = new F22030(fi, param);
 						break;
@@ -772,66 +704,10 @@ namespace WMS
 						fwu = new F22032(fi, param);
 						break;
 
-					case WMSFunkce.InfoWmsDoklad:
-						fwu = new F22033(fi, param);
-						break;
-
-					case WMSFunkce.NastaveniImplicitnihoUmisteni:
-						fwu = new F22034(fi, param);
-						break;
-
 					case WMSFunkce.PredaniZasilek:
 						fwu = new F22035(fi, param);
 						break;
 
-					case WMSFunkce.VydejRezervace:
-						fwu = new F22036(fi, param);
-						break;
-
-					case WMSFunkce.UzavreniZasilky:
-						fwu = new F22037(fi, param);
-						break;
-
-                    case WMSFunkce.IntelekZahajeniVychystani:
-                        fwu = new F22101(fi, param);
-                        break;
-
-                    case WMSFunkce.IntelekBaleni:
-                        fwu = new F22102(fi, param);
-                        break;
-
-                    case WMSFunkce.IntelekUzavreniZasilky:
-                        fwu = new F22103(fi, param);
-                        break;
-
-                    case WMSFunkce.IntelekBaleniRMA:
-                        fwu = new F22104(fi, param);
-                        break;
-
-                    case WMSFunkce.IndetPrevodVybusnin:
-                        fwu = new F22105(fi, param);
-                        break;
-
-					case WMSFunkce.MtTvorbaPrijemky:
-						fwu = new F22106(fi, param);
-						break;
-
-					case WMSFunkce.MtKontrolaPrijemky:
-						fwu = new F22107(fi, param);
-						break;
-
-					case WMSFunkce.MtZaskladneni:
-						fwu = new F22108(fi, param);
-						break;
-
-					case WMSFunkce.MtBaleniVydej:
-						fwu = new F22109(fi, param);
-						break;
-
-					case WMSFunkce.MtKontrolaVykresu:
-						fwu = new F22110(fi, param);
-						break;
-                    
 					default:
                         fwu = new FFunction(fi, param);
                         Message.Info("Funkce {0},  číslo {1}, není zatím zcela implementována.", fi.Nazev, fi.Funkce);

@@ -5,6 +5,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Base;
+using Message = Base.Message;
+using Trace = Base.Trace;
 using XmlCommunicator;
 
 namespace WMS

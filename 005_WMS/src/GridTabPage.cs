@@ -7,6 +7,8 @@ using System.Data;
 using System.Windows.Forms;
 using System.Drawing;
 using Base;
+using Message = Base.Message;
+using Trace = Base.Trace;
 using XmlCommunicator;
 
 #endregion
@@ -174,7 +176,7 @@ namespace WMS
             _Grid.Focus();
         }
 
-        public void AddButtons(WmsButton[] tlacitka)
+        public void AddButtons(params WmsButton[] tlacitka)
         {
             // Every call adds a new button panel to the page.
             ControlPanel ovl1 = new ControlPanel();

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Collections;
 
 using Base;
+using Message = Base.Message;
 
 namespace WMS
 {
