@@ -1,0 +1,291 @@
+// Part of the ERP server stand-in (WmsServer): the WMS document store. A WMS document is a record
+// of class 22265 (table trida_22265, kept by INSERTUPDATE/RETRIEVE of Zpravy.cs); its column stav
+// holds its state: R in progress (set when it is stored without one), H realized, S cancelled.
+// Computed from the stored documents and the data tables: the named queries rozpracovano_view
+// (the in-progress documents), klik_rozpracovano (a document's function from create_menu),
+// wms_ukoly (tasks not yet taken over), vydejove_pozice (issue positions of vydejove_pozice, with
+// kontrola=A only those that no in-progress document targets), vyber_skladu2 (warehouses but the
+// current one), podklad (source documents of podklad: trida -1 any class, vzor = only those of the
+// template's customer and transport type); RUN PrevzetiUkolu makes a task a WMS document of its
+// function. A stored document or shipment (class 22351) gets its reference, state and the
+// references of the subjects it names.
+using System;
+using System.Collections.Generic;
+
+namespace WmsServer
+{
+    public partial class Server
+    {
+        public const string TridaDokladWms = "22265";
+        public const string TridaZasilka = "22351";
+
+        /// <summary>
+        /// For each id column of a WMS document: its reference column and the tables that name the
+        /// subject (id in column 0, a column reference).
+        /// </summary>
+        private static readonly string[][] _ReferenceDokladu = {
+            new[] { "sklad", "sklad_refer", "select_skladu" },
+            new[] { "sklad2", "sklad2_refer", "select_skladu" },
+            new[] { "umisteni1", "umisteni1_refer", "pozice" },
+            new[] { "umisteni2", "umisteni2_refer", "pozice" },
+            new[] { "podklad", "podklad_refer", "podklad" },
+            new[] { "zdroj", "zdroj_refer", "zbozi" },
+            new[] { "druh_prepravy", "druh_prepravy_refer", "druh_prepravy" },
+            new[] { "expedice", "expedice_podklad", "wms_expedice" },
+            new[] { "utvar", "utvar_refer", "utvar" },
+            new[] { "nakladovy_okruh", "nakladovy_okruh_refer", "nakladovy_okruh" },
+            new[] { "zakazka", "zakazka_refer", "zakazka" },
+        };
+
+        private void RegistrujDokladyWms()
+        {
+            Dotazy["rozpracovano_view"] = Rozpracovano;
+            Dotazy["klik_rozpracovano"] = KlikRozpracovano;
+            Dotazy["wms_ukoly"] = Ukoly;
+            Dotazy["vydejove_pozice"] = VydejovePozice;
+            Dotazy["vyber_skladu2"] = Sklady2;
+            Dotazy["podklad"] = Podklady;
+            Funkce["PrevzetiUkolu"] = PrevzetiUkolu;
+        }
+
+        /// <summary>
+        /// Sets the state of a stored WMS document (R, H or S).
+        /// </summary>
+        public void NastavStavDokladuWms(string doklad, string stav)
+        {
+            Tabulka d = Trida(TridaDokladWms, false);
+            string[] r = d.Radek(doklad);
+            if (r == null)
+                throw new ChybaServeru("Doklad WMS " + doklad + " na serveru není.");
+            Zapis(d, r, "stav", stav);
+        }
+
+        /// <summary>
+        /// After a WMS document is stored: state R and a reference when it has none, and the
+        /// references of the subjects it names as the data tables give them.
+        /// </summary>
+        private void ZapsanDoklad(Tabulka d, string[] r)
+        {
+            if (d.Bunka(r, "stav") == null)
+                Zapis(d, r, "stav", "R");
+            if (d.Bunka(r, "REFERENCE") == null)
+                Zapis(d, r, "REFERENCE", "WD-" + r[0]);
+            foreach (string[] x in _ReferenceDokladu)
+            {
+                string reference = ReferenceV(x[2], d.Bunka(r, x[0]));
+                if (reference != null)
+                    Zapis(d, r, x[1], reference);
+            }
+        }
+
+        /// <summary>
+        /// After a shipment is stored: an open state (10) and a reference when it has none.
+        /// </summary>
+        private void ZapsanaZasilka(Tabulka z, string[] r)
+        {
+            if (z.Bunka(r, "stav_zasilky") == null)
+                Zapis(z, r, "stav_zasilky", "10");
+            if (z.Bunka(r, "REFERENCE") == null)
+                Zapis(z, r, "REFERENCE", "Z-" + r[0]);
+        }
+
+        /// <summary>
+        /// The reference of a related subject: of a record of its class, else of a source document.
+        /// </summary>
+        private string ReferenceSubjektu(string trida, string id)
+        {
+            Tabulka t;
+            if (!string.IsNullOrEmpty(trida) && Tabulky.TryGetValue("trida_" + trida, out t) && t.Radek(id) != null)
+                return t.Bunka(t.Radek(id), "REFERENCE");
+            return ReferenceV("podklad", id);
+        }
+
+        /// <summary>
+        /// The reference of row id in the table, or null when either is missing.
+        /// </summary>
+        private string ReferenceV(string tabulka, string id)
+        {
+            Tabulka t;
+            if (id == null || !Tabulky.TryGetValue(tabulka, out t))
+                return null;
+            string[] r = t.Radek(id);
+            return r == null ? null : t.Bunka(r, "reference");
+        }
+
+        private static void Zapis(Tabulka t, string[] r, string sloupec, string hodnota)
+        {
+            if (t.Index(sloupec) < 0)
+            {
+                t.PridejSloupec(sloupec, "string");
+                r = t.Radek(r[0]);
+            }
+            r[t.Index(sloupec)] = hodnota;
+        }
+
+        /// <summary>
+        /// The rows of a computed table in which each parameter naming a column equals it (as the
+        /// named query of a table file).
+        /// </summary>
+        private static Tabulka Filtr(Tabulka t, Beh beh)
+        {
+            Dictionary<string, string> p = new Dictionary<string, string>(beh.Parametry, StringComparer.OrdinalIgnoreCase);
+            p.Remove("code");
+            return t.Vyber(t.Nazev, p, false);
+        }
+
+        private List<string[]> Rozpracovane()
+        {
+            Tabulka d;
+            if (!Tabulky.TryGetValue("trida_" + TridaDokladWms, out d))
+                return new List<string[]>();
+            return d.Radky.FindAll(r => d.Bunka(r, "stav") == "R");
+        }
+
+        /// <summary>
+        /// The row of create_menu for a function number, or null.
+        /// </summary>
+        private string[] FunkceMenu(string funkce)
+        {
+            Tabulka m = Najdi("create_menu");
+            return funkce == null ? null : m.Radky.Find(r => m.Bunka(r, "funkce") == funkce);
+        }
+
+        private Tabulka Rozpracovano(Beh beh)
+        {
+            Tabulka v = new Tabulka("rozpracovano_view");
+            foreach (string s in new[] { "wms_doklad:int", "reference", "funkce_nazev", "podklad_refer", "funkce:int",
+                "standardni_funkce:int", "sklad:int", "userid:int", "umisteni1:int", "podklad:int" })
+                v.PridejSloupec(s.Split(':')[0], s.Contains(":") ? s.Split(':')[1] : "string");
+            Tabulka d = Najdi("trida_" + TridaDokladWms);
+            Tabulka m = Najdi("create_menu");
+            foreach (string[] r in Rozpracovane())
+            {
+                string[] f = FunkceMenu(d.Bunka(r, "funkce"));
+                v.Radky.Add(new[] { r[0], d.Bunka(r, "REFERENCE"), f == null ? null : m.Bunka(f, "funkce_nazev"),
+                    d.Bunka(r, "podklad_refer"), d.Bunka(r, "funkce"), f == null ? null : m.Bunka(f, "standardni_funkce"),
+                    d.Bunka(r, "sklad"), d.Bunka(r, "uzivatel"), d.Bunka(r, "umisteni1"), d.Bunka(r, "podklad") });
+            }
+            return Filtr(v, beh);
+        }
+
+        private Tabulka KlikRozpracovano(Beh beh)
+        {
+            Tabulka m = Najdi("create_menu");
+            Tabulka v = m.Prazdna("klik_rozpracovano");
+            Tabulka d = Trida(TridaDokladWms, false);
+            string[] r = d.Radek(beh["wms_doklad"]);
+            if (r == null)
+                throw new ChybaServeru("Doklad WMS " + beh["wms_doklad"] + " na serveru není.");
+            string[] f = FunkceMenu(d.Bunka(r, "funkce"));
+            if (f != null)
+                v.Radky.Add(f);
+            return v;
+        }
+
+        /// <summary>
+        /// The tasks of wms_ukoly that no WMS document was made from.
+        /// </summary>
+        private Tabulka Ukoly(Beh beh)
+        {
+            Tabulka u = Najdi("wms_ukoly");
+            Tabulka v = u.Prazdna("wms_ukoly");
+            Tabulka d;
+            Tabulky.TryGetValue("trida_" + TridaDokladWms, out d);
+            foreach (string[] r in u.Radky)
+                if (d == null || !d.Radky.Exists(x => d.Bunka(x, "ukol") == r[0]))
+                    v.Radky.Add(r);
+            return Filtr(v, beh);
+        }
+
+        /// <summary>
+        /// RUN PrevzetiUkolu, RECORD = the task, operator, sklad: a new in-progress WMS document of
+        /// the task's function, source document and warehouse for the operator.
+        /// </summary>
+        private Tabulka PrevzetiUkolu(Beh beh)
+        {
+            if (beh.Zaznamy.Count == 0)
+                throw new ChybaServeru("Převzetí úkolu bez úkolu.");
+            string ukol = beh.Zaznamy[0].Value;
+            Tabulka u = Najdi("wms_ukoly");
+            string[] r = u.Radek(ukol);
+            if (r == null)
+                throw new ChybaServeru("Úkol " + ukol + " na serveru není.");
+            if (Ukoly(new Beh(this, beh.Pozadavek.OwnerDocument.CreateElement("RUN"))).Radek(ukol) == null)
+                throw new ChybaServeru("Úkol " + u.Bunka(r, "reference") + " už byl převzat.");
+            if (string.IsNullOrEmpty(beh["operator"]))
+                throw new ChybaServeru("Chybí parametr operator.");
+            Tabulka d = Trida(TridaDokladWms, true);
+            Dictionary<string, string> h = new Dictionary<string, string> {
+                { "funkce", u.Bunka(r, "funkce") }, { "sklad", u.Bunka(r, "sklad") ?? beh["sklad"] },
+                { "podklad", u.Bunka(r, "podklad") }, { "uzivatel", beh["operator"] }, { "ukol", ukol } };
+            foreach (string sloupec in h.Keys)
+                if (d.Index(sloupec) < 0)
+                    d.PridejSloupec(sloupec, "string");
+            string[] doklad = d.PridejRadek(h);
+            ZapsanDoklad(d, doklad);
+            beh.Vysledne.Add(doklad[0]);
+            return null;
+        }
+
+        /// <summary>
+        /// Issue positions of the warehouse; with kontrola=A without those that an in-progress
+        /// document already targets (umisteni2).
+        /// </summary>
+        private Tabulka VydejovePozice(Beh beh)
+        {
+            Tabulka p = Najdi("vydejove_pozice");
+            Tabulka v = p.Prazdna("vydejove_pozice");
+            List<string> obsazene = new List<string>();
+            if (beh["kontrola"] == "A")
+            {
+                Tabulka d = Najdi("trida_" + TridaDokladWms);
+                foreach (string[] r in Rozpracovane())
+                    obsazene.Add(d.Bunka(r, "umisteni2"));
+            }
+            foreach (string[] r in p.Radky)
+                if (!obsazene.Contains(r[0]))
+                    v.Radky.Add(r);
+            return Filtr(v, beh);
+        }
+
+        /// <summary>
+        /// The warehouses of select_skladu, each once, but the current one (sklad).
+        /// </summary>
+        private Tabulka Sklady2(Beh beh)
+        {
+            Tabulka s = Najdi("select_skladu");
+            Tabulka v = new Tabulka("vyber_skladu2");
+            v.PridejSloupec("id", "int");
+            v.PridejSloupec("reference", "string");
+            v.PridejSloupec("nazev", "string");
+            foreach (string[] r in s.Radky)
+                if (r[0] != beh["sklad"] && v.Radek(r[0]) == null)
+                    v.Radky.Add(new[] { r[0], s.Bunka(r, "reference"), s.Bunka(r, "nazev") });
+            return v;
+        }
+
+        /// <summary>
+        /// Source documents of podklad: of class trida (-1 or none: any), and with vzor (a template
+        /// document, 0: none) only those of the template's customer and transport type.
+        /// </summary>
+        private Tabulka Podklady(Beh beh)
+        {
+            Tabulka p = Najdi("podklad");
+            Dictionary<string, string> podminky = new Dictionary<string, string>(beh.Parametry, StringComparer.OrdinalIgnoreCase);
+            podminky.Remove("code");
+            if (podminky.ContainsKey("trida") && podminky["trida"] == "-1")
+                podminky.Remove("trida");
+            string vzor;
+            if (podminky.TryGetValue("vzor", out vzor) && vzor != "0")
+            {
+                string[] r = p.Radek(vzor);
+                if (r == null)
+                    throw new ChybaServeru("Vzorový doklad " + vzor + " na serveru není.");
+                podminky["odberatel"] = p.Bunka(r, "odberatel");
+                podminky["druh_prepravy"] = p.Bunka(r, "druh_prepravy");
+            }
+            podminky.Remove("vzor");
+            return p.Vyber("podklad", podminky, false);
+        }
+    }
+}
