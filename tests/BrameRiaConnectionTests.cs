@@ -39,6 +39,7 @@ namespace Tests
         {
             _Server.Stop();
             Cekej(() => Krizek.Visible);
+            Assert.Equal(_Form.ClientSize.Width, Krizek.Right);
             _Server.Start(_Port);
             Cekej(() => !Krizek.Visible);
         }

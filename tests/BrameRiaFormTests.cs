@@ -88,6 +88,16 @@ namespace Tests
         }
 
         [Fact]
+        public void PoOdeslaniNeplatnehoCislaKonecZavreKlienta()
+        {
+            TermForm f = Kresli("03_formular.ini");
+            f.getControlByID(3).Prvek.Text = "12a";
+            Odeslano(() => Volej(_Form, "OnKeyDown", new KeyEventArgs(Keys.Return)));
+            _Server.Konec();
+            Cekej(() => _Form.IsDisposed);
+        }
+
+        [Fact]
         public void BehemCekaniNaServerSePsaniPolkne()
         {
             Kresli("01_prihlaseni.ini");
@@ -111,6 +121,22 @@ namespace Tests
         }
 
         [Fact]
+        public void EscNaBrowseruPosleStorno()
+        {
+            Kresli("02_browser.ini");
+            OrangeGrid grid = Obrazovka.Controls.OfType<OrangeGrid>().Single();
+            Assert.True(grid.Focused);
+            // WM_KEYDOWN as the message loop hands it on: dialog keys of the focused control, then its window.
+            System.Windows.Forms.Message m = System.Windows.Forms.Message.Create(grid.Handle, 0x100, (IntPtr)Keys.Escape, IntPtr.Zero);
+            IniString ini = Odeslano(() =>
+            {
+                if (grid.PreProcessControlMessage(ref m) != PreProcessControlState.MessageProcessed)
+                    grid.WindowTarget.OnMessage(ref m);
+            });
+            Assert.Equal("4", ini["DefForm"]["ExitObjID"]);
+        }
+
+        [Fact]
         public void PolozkaKontextovehoMenuSeOdesle()
         {
             Kresli("02_browser.ini");
@@ -125,6 +151,7 @@ namespace Tests
             Kresli("02_browser.ini");
             OrangeGrid grid = Obrazovka.Controls.OfType<OrangeGrid>().Single();
             System.Drawing.Rectangle bunka = grid.GetCellBounds(0, 1);
+            Assert.Equal(0, grid.GetCellBounds(0, 0).X);
             IniString ini = Odeslano(() =>
             {
                 Volej(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, bunka.Left + 5, bunka.Top - 5, 0));

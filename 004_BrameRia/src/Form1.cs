@@ -369,7 +369,8 @@ namespace BrameRia
 
         /// <summary>
         /// base.OnResize is not called. While the form is visible, a resize re-sends the init
-        /// message and the current form data, then moves the cross to the new right edge.
+        /// message and the current form data. Every resize, also the sizing before the form is
+        /// shown, moves the cross to the right edge of the client area.
         /// </summary>
         protected override void OnResize(EventArgs e)
         {
@@ -381,8 +382,8 @@ namespace BrameRia
                 {
                     _ActiveScreen.SendDataForm(0);
                 }
-                this.cross.Location = new Point(this.Width - cross.Width, 0);
             }
+            this.cross.Location = new Point(this.ClientSize.Width - cross.Width, 0);
         }
         #endregion
 
@@ -658,7 +659,8 @@ namespace BrameRia
         /// <summary>
         /// The port handlers are unhooked and the timers stopped in finally, so they run even if
         /// Disconnect throws. All errors are swallowed so that closing always reaches
-        /// base.OnClosing.
+        /// base.OnClosing. The close goes on even when a field fails the validation that the
+        /// desktop framework runs before it, as on the device, which runs none.
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
@@ -687,6 +689,7 @@ namespace BrameRia
                 }
             }
             catch { }
+            e.Cancel = false;
             base.OnClosing(e);
         }
         #endregion

@@ -87,8 +87,11 @@ namespace BrameRia
             }
         }
 
-        // Mono's DataGrid takes Enter in ProcessDialogKey, so it would never reach OnKeyDown.
+        // Mono's DataGrid takes Enter and Esc in ProcessDialogKey, so Enter would never reach
+        // OnKeyDown and Esc never the form's key preview, which sends the cancel button.
         protected override bool ProcessDialogKey(Keys keyData) {
+            if (keyData == Keys.Escape)
+                return false;
             if (keyData != Keys.Return)
                 return base.ProcessDialogKey(keyData);
             this.OnKeyDown(new KeyEventArgs(keyData));
@@ -170,8 +173,8 @@ namespace BrameRia
 						}
 					}
 
-				DView = ZDataTable.DefaultView;
                 this.RowHeadersVisible = false;
+				DView = ZDataTable.DefaultView;
 
 				browser.setSharedAttributes(this);
 		}
@@ -185,6 +188,7 @@ namespace BrameRia
 					this.DGColumns = new AdvancedTextBoxColumn[this.DView.Table.Columns.Count];
 					System.Windows.Forms.DataGridTableStyle dataGridTableStyle = new System.Windows.Forms.DataGridTableStyle();
 					dataGridTableStyle.MappingName = DView.Table.TableName;
+					dataGridTableStyle.RowHeadersVisible = this.RowHeadersVisible;
 					for (int i = 0; i < this.DView.Table.Columns.Count; i++)
 					{
 						// Grid columns exist only for visible columns, so the lookup by name finds

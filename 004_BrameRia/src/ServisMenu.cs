@@ -66,6 +66,8 @@ namespace BrameRia
             em = null;
             base.TopMost = true;
             base.BringToFront();
+            // BringToFront only raises the menu; Focus gives it the keys back, so Esc closes it.
+            base.Focus();
         }
 
         private void BtnKeyBoardtext()
