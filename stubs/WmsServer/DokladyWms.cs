@@ -20,14 +20,14 @@ namespace WmsServer
         public const string TridaZasilka = "22351";
 
         /// <summary>
-        /// For each id column of a WMS document: its reference column and the tables that name the
-        /// subject (id in column 0, a column reference).
+        /// For each id column of a WMS document: its reference column and the tables that may name
+        /// the subject (id in column 0, a column reference).
         /// </summary>
         private static readonly string[][] _ReferenceDokladu = {
             new[] { "sklad", "sklad_refer", "select_skladu" },
             new[] { "sklad2", "sklad2_refer", "select_skladu" },
-            new[] { "umisteni1", "umisteni1_refer", "pozice" },
-            new[] { "umisteni2", "umisteni2_refer", "pozice" },
+            new[] { "umisteni1", "umisteni1_refer", "pozice", "vydejove_pozice" },
+            new[] { "umisteni2", "umisteni2_refer", "pozice", "vydejove_pozice" },
             new[] { "podklad", "podklad_refer", "podklad" },
             new[] { "zdroj", "zdroj_refer", "zbozi" },
             new[] { "druh_prepravy", "druh_prepravy_refer", "druh_prepravy" },
@@ -54,39 +54,55 @@ namespace WmsServer
         public void NastavStavDokladuWms(string doklad, string stav)
         {
             Tabulka d = Trida(TridaDokladWms, false);
-            string[] r = d.Radek(doklad);
-            if (r == null)
+            if (d.Radek(doklad) == null)
                 throw new ChybaServeru("Doklad WMS " + doklad + " na serveru není.");
-            Zapis(d, r, "stav", stav);
+            Zapis(d, doklad, "stav", stav);
+        }
+
+        /// <summary>
+        /// After INSERTUPDATE stores record id of class trida (Zpravy.cs).
+        /// </summary>
+        private void PoZapisu(string trida, string id)
+        {
+            if (trida == TridaDokladWms)
+                ZapsanDoklad(Trida(trida, false), id);
+            else if (trida == TridaZasilka)
+                ZapsanaZasilka(Trida(trida, false), id);
         }
 
         /// <summary>
         /// After a WMS document is stored: state R and a reference when it has none, and the
         /// references of the subjects it names as the data tables give them.
         /// </summary>
-        private void ZapsanDoklad(Tabulka d, string[] r)
+        private void ZapsanDoklad(Tabulka d, string id)
         {
-            if (d.Bunka(r, "stav") == null)
-                Zapis(d, r, "stav", "R");
-            if (d.Bunka(r, "REFERENCE") == null)
-                Zapis(d, r, "REFERENCE", "WD-" + r[0]);
+            if (d.Bunka(d.Radek(id), "stav") == null)
+                Zapis(d, id, "stav", "R");
+            if (d.Bunka(d.Radek(id), "REFERENCE") == null)
+                Zapis(d, id, "REFERENCE", "WD-" + id);
             foreach (string[] x in _ReferenceDokladu)
             {
-                string reference = ReferenceV(x[2], d.Bunka(r, x[0]));
-                if (reference != null)
-                    Zapis(d, r, x[1], reference);
+                for (int i = 2; i < x.Length; i++)
+                {
+                    string reference = ReferenceV(x[i], d.Bunka(d.Radek(id), x[0]));
+                    if (reference != null)
+                    {
+                        Zapis(d, id, x[1], reference);
+                        break;
+                    }
+                }
             }
         }
 
         /// <summary>
         /// After a shipment is stored: an open state (10) and a reference when it has none.
         /// </summary>
-        private void ZapsanaZasilka(Tabulka z, string[] r)
+        private void ZapsanaZasilka(Tabulka z, string id)
         {
-            if (z.Bunka(r, "stav_zasilky") == null)
-                Zapis(z, r, "stav_zasilky", "10");
-            if (z.Bunka(r, "REFERENCE") == null)
-                Zapis(z, r, "REFERENCE", "Z-" + r[0]);
+            if (z.Bunka(z.Radek(id), "stav_zasilky") == null)
+                Zapis(z, id, "stav_zasilky", "10");
+            if (z.Bunka(z.Radek(id), "REFERENCE") == null)
+                Zapis(z, id, "REFERENCE", "Z-" + id);
         }
 
         /// <summary>
@@ -112,14 +128,14 @@ namespace WmsServer
             return r == null ? null : t.Bunka(r, "reference");
         }
 
-        private static void Zapis(Tabulka t, string[] r, string sloupec, string hodnota)
+        /// <summary>
+        /// Sets a cell of row id, adding the column when the table has none.
+        /// </summary>
+        private static void Zapis(Tabulka t, string id, string sloupec, string hodnota)
         {
             if (t.Index(sloupec) < 0)
-            {
                 t.PridejSloupec(sloupec, "string");
-                r = t.Radek(r[0]);
-            }
-            r[t.Index(sloupec)] = hodnota;
+            t.Radek(id)[t.Index(sloupec)] = hodnota;
         }
 
         /// <summary>
@@ -131,6 +147,17 @@ namespace WmsServer
             Dictionary<string, string> p = new Dictionary<string, string>(beh.Parametry, StringComparer.OrdinalIgnoreCase);
             p.Remove("code");
             return t.Vyber(t.Nazev, p, false);
+        }
+
+        /// <summary>
+        /// An empty table of the columns "name" or "name:type".
+        /// </summary>
+        private static Tabulka NovaTabulka(string nazev, params string[] sloupce)
+        {
+            Tabulka t = new Tabulka(nazev);
+            foreach (string s in sloupce)
+                t.PridejSloupec(s.Split(':')[0], s.Contains(":") ? s.Split(':')[1] : "string");
+            return t;
         }
 
         private List<string[]> Rozpracovane()
@@ -152,10 +179,8 @@ namespace WmsServer
 
         private Tabulka Rozpracovano(Beh beh)
         {
-            Tabulka v = new Tabulka("rozpracovano_view");
-            foreach (string s in new[] { "wms_doklad:int", "reference", "funkce_nazev", "podklad_refer", "funkce:int",
-                "standardni_funkce:int", "sklad:int", "userid:int", "umisteni1:int", "podklad:int" })
-                v.PridejSloupec(s.Split(':')[0], s.Contains(":") ? s.Split(':')[1] : "string");
+            Tabulka v = NovaTabulka("rozpracovano_view", "wms_doklad:int", "reference", "funkce_nazev", "podklad_refer", "funkce:int",
+                "standardni_funkce:int", "sklad:int", "userid:int", "umisteni1:int", "podklad:int");
             Tabulka d = Najdi("trida_" + TridaDokladWms);
             Tabulka m = Najdi("create_menu");
             foreach (string[] r in Rozpracovane())
@@ -168,24 +193,28 @@ namespace WmsServer
             return Filtr(v, beh);
         }
 
+        /// <summary>
+        /// The function of a stored WMS document: funkce, standardni_funkce, funkce_nazev (none if
+        /// create_menu does not name it).
+        /// </summary>
         private Tabulka KlikRozpracovano(Beh beh)
         {
             Tabulka m = Najdi("create_menu");
-            Tabulka v = m.Prazdna("klik_rozpracovano");
+            Tabulka v = NovaTabulka("klik_rozpracovano", "wms_doklad:int", "funkce:int", "standardni_funkce:int", "funkce_nazev");
             Tabulka d = Trida(TridaDokladWms, false);
             string[] r = d.Radek(beh["wms_doklad"]);
             if (r == null)
                 throw new ChybaServeru("Doklad WMS " + beh["wms_doklad"] + " na serveru není.");
             string[] f = FunkceMenu(d.Bunka(r, "funkce"));
             if (f != null)
-                v.Radky.Add(f);
+                v.Radky.Add(new[] { r[0], m.Bunka(f, "funkce"), m.Bunka(f, "standardni_funkce"), m.Bunka(f, "funkce_nazev") });
             return v;
         }
 
         /// <summary>
         /// The tasks of wms_ukoly that no WMS document was made from.
         /// </summary>
-        private Tabulka Ukoly(Beh beh)
+        private Tabulka NeprevzateUkoly()
         {
             Tabulka u = Najdi("wms_ukoly");
             Tabulka v = u.Prazdna("wms_ukoly");
@@ -194,7 +223,12 @@ namespace WmsServer
             foreach (string[] r in u.Radky)
                 if (d == null || !d.Radky.Exists(x => d.Bunka(x, "ukol") == r[0]))
                     v.Radky.Add(r);
-            return Filtr(v, beh);
+            return v;
+        }
+
+        private Tabulka Ukoly(Beh beh)
+        {
+            return Filtr(NeprevzateUkoly(), beh);
         }
 
         /// <summary>
@@ -210,7 +244,7 @@ namespace WmsServer
             string[] r = u.Radek(ukol);
             if (r == null)
                 throw new ChybaServeru("Úkol " + ukol + " na serveru není.");
-            if (Ukoly(new Beh(this, beh.Pozadavek.OwnerDocument.CreateElement("RUN"))).Radek(ukol) == null)
+            if (NeprevzateUkoly().Radek(ukol) == null)
                 throw new ChybaServeru("Úkol " + u.Bunka(r, "reference") + " už byl převzat.");
             if (string.IsNullOrEmpty(beh["operator"]))
                 throw new ChybaServeru("Chybí parametr operator.");
@@ -221,9 +255,9 @@ namespace WmsServer
             foreach (string sloupec in h.Keys)
                 if (d.Index(sloupec) < 0)
                     d.PridejSloupec(sloupec, "string");
-            string[] doklad = d.PridejRadek(h);
+            string doklad = d.PridejRadek(h)[0];
             ZapsanDoklad(d, doklad);
-            beh.Vysledne.Add(doklad[0]);
+            beh.Vysledne.Add(doklad);
             return null;
         }
 
@@ -254,10 +288,7 @@ namespace WmsServer
         private Tabulka Sklady2(Beh beh)
         {
             Tabulka s = Najdi("select_skladu");
-            Tabulka v = new Tabulka("vyber_skladu2");
-            v.PridejSloupec("id", "int");
-            v.PridejSloupec("reference", "string");
-            v.PridejSloupec("nazev", "string");
+            Tabulka v = NovaTabulka("vyber_skladu2", "id:int", "reference", "nazev");
             foreach (string[] r in s.Radky)
                 if (r[0] != beh["sklad"] && v.Radek(r[0]) == null)
                     v.Radky.Add(new[] { r[0], s.Bunka(r, "reference"), s.Bunka(r, "nazev") });

@@ -64,6 +64,9 @@ namespace WmsServer
             Funkce["22680"] = PojmenovanyDotaz;
             // auditlog by e-mail (FModul, Info tab): kept in odeslane_emaily, not sent
             Funkce["23094"] = Zapis("odeslane_emaily");
+            RegistrujFunkceWms();
+            RegistrujSber();
+            RegistrujDokladyWms();
         }
 
         /// <summary>

@@ -239,8 +239,9 @@ namespace WmsServer
                     if (orientace != null) rel.SetAttribute("ORIENTATION", orientace);
                 }
                 XmlElement c = Pridej(rel, "RECORD");
-                c.SetAttribute("CLASSID", vztahy.Bunka(v, "trida2"));
-                c.SetAttribute("SUBJECTID", vztahy.Bunka(v, "subjekt2"));
+                foreach (string[] a in new[] { new[] { "CLASSID", vztahy.Bunka(v, "trida2") }, new[] { "SUBJECTID", vztahy.Bunka(v, "subjekt2") },
+                    new[] { "REFERENCE", ReferenceSubjektu(vztahy.Bunka(v, "trida2"), vztahy.Bunka(v, "subjekt2")) } })
+                    if (a[1] != null) c.SetAttribute(a[0], a[1]);
             }
         }
 
@@ -289,6 +290,7 @@ namespace WmsServer
                     r[t.Index(h.Key)] = h.Value == "" ? null : h.Value;
                 foreach (XmlElement relace in Deti(zaznam, "RELATION"))
                     UlozRelaci(trida, r[0], relace);
+                PoZapisu(trida, r[0]);
                 XmlElement v = Pridej(vysledne, "RECORD");
                 v.SetAttribute("CLASSID", trida);
                 v.SetAttribute("SUBJECTID", r[0]);
