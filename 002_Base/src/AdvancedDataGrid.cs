@@ -305,6 +305,18 @@ namespace Base
             }
         }
 
+        // Mono's DataGrid takes Enter and Shift+arrows in ProcessDialogKey, so they would never
+        // reach OnKeyDown and the form's KeyPreview (WMS: Enter opens a row, Shift+arrow switches tabs).
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == (Keys.Shift | Keys.Left) || keyData == (Keys.Shift | Keys.Right))
+                return false;
+            if (keyData != Keys.Return)
+                return base.ProcessDialogKey(keyData);
+            this.OnKeyDown(new KeyEventArgs(keyData));
+            return true;
+        }
+
         private void InitializeComponent()
         {
             this.SuspendLayout();

@@ -310,8 +310,9 @@ namespace WMS
                 string url = XML.GetActiveServer(Cache.Config_UrlWs);
                 // A pending update can close the main window from here. Every tab switch, and
                 // every return from a function, runs this check.
+                // The answer is kept in FLogin.Instalovat: Program installs after the window closes.
                 if (FLogin.UpdateCheck(url))
-                    if (QuestionForm.Show(Message.AnoNe, 0, Message.GetMessage("Nová verze aplikace je připravena k instalaci. Odhlásit a instalovat?")) == 0)
+                    if (FLogin.Instalovat = QuestionForm.Show(Message.AnoNe, 0, Message.GetMessage("Nová verze aplikace je připravena k instalaci. Odhlásit a instalovat?")) == 0)
                         this.Close();
 
 				// Indices are looked up each time because the Tasks and Messages tabs are optional
@@ -469,13 +470,15 @@ namespace WMS
 			// next tab
 			if (e.Shift && e.KeyCode == Keys.Right)
 			{
-				// Wraps from the last tab to the first.
+				// Wraps from the last tab to the first. Handled, so a focused tab strip does not move on too.
+				e.Handled = true;
 				int idx = (_TabControl.SelectedIndex + 1) % _TabControl.TabPages.Count;
 				_TabControl.SelectedIndex = idx;
 			}
 				// prev tab
 			else if (e.Shift && e.KeyCode == Keys.Left)
 			{
+				e.Handled = true;
 				int idx = _TabControl.SelectedIndex - 1;
 				// Wraps from the first tab to the last.
 				idx = (idx < 0) ? _TabControl.TabPages.Count - 1 : idx;

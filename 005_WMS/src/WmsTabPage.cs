@@ -6,6 +6,7 @@ namespace WMS
 {
 	/// <summary>
 	/// Záložka formulářů WMS: pořadí, podle kterého ji funkce obnovuje, a dotaz, který ji plní.
+	/// Obnovení, vyčištění a zaměření dělají odvozené záložky, základ nedělá nic.
 	/// </summary>
 	[System.ComponentModel.DesignerCategory("Code")]
 	public class WmsTabPage : TabPage
@@ -13,8 +14,8 @@ namespace WMS
 		public int TabSelectIndex;
 		public XMLRunArgs SelectArgs;
 
-		public virtual void RefreshView() { throw new NotImplementedException(); }
-		public virtual void ClearView() { throw new NotImplementedException(); }
-		public virtual void FocusToFirst() { throw new NotImplementedException(); }
+		public virtual void RefreshView() { }
+		public virtual void ClearView() { }
+		public virtual void FocusToFirst() { }
 	}
 }
