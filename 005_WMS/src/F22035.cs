@@ -240,7 +240,7 @@ namespace WMS
 				subject = f.GetIntValue;
 
 				// musí se vracet i cislo zasilky, aby se poznalo, jestli už není naskladněna
-				cisloZasilky = f.SelectedRow[1].ToString();
+				cisloZasilky = f.SelectedRow == null ? string.Empty : f.SelectedRow[1].ToString();
 			}
 
 			return subject;

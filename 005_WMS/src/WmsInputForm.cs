@@ -5,11 +5,18 @@ using Base;
 namespace WMS
 {
 	/// <summary>
-	/// Zadání jedné hodnoty.
+	/// Zadání jedné hodnoty: formulář InputForm knihovny Base bez výchozí hodnoty.
 	/// </summary>
-	public class WmsInputForm : FBase
+	public class WmsInputForm : InputForm
 	{
-		public WmsInputForm(string label, bool a, bool b) { throw new NotImplementedException(); }
-		public string Value { get { throw new NotImplementedException(); } }
+		/// <param name="label">popis zadávané hodnoty</param>
+		/// <param name="maskedText">skrýt zadávaný text (heslo)</param>
+		/// <param name="multiline">víceřádkové pole (Enter pak hodnotu nepotvrzuje)</param>
+		public WmsInputForm(string label, bool maskedText, bool multiline)
+			: base(label, string.Empty)
+		{
+			MaskedText = maskedText;
+			Multiline = multiline;
+		}
 	}
 }
