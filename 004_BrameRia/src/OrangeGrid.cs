@@ -87,15 +87,12 @@ namespace BrameRia
             }
         }
 
-        // Mono's DataGrid takes Enter and Esc in ProcessDialogKey, so Enter would never reach
-        // OnKeyDown and Esc never the form's key preview, which sends the cancel button.
+        // Mono's DataGrid takes Esc in ProcessDialogKey, so Esc would never reach the form's key
+        // preview, which sends the cancel button (Enter goes to OnKeyDown in AdvancedDataGrid).
         protected override bool ProcessDialogKey(Keys keyData) {
             if (keyData == Keys.Escape)
                 return false;
-            if (keyData != Keys.Return)
-                return base.ProcessDialogKey(keyData);
-            this.OnKeyDown(new KeyEventArgs(keyData));
-            return true;
+            return base.ProcessDialogKey(keyData);
         }
 
         protected override void OnClick(EventArgs e) {
