@@ -434,7 +434,7 @@ namespace Base
             get
             {
                 int ivalue = 0;
-                if (DView != null && CurrentRowIndex >= 0)
+                if (DView != null && CurrentRowIndex >= 0 && CurrentRowIndex < DView.Count)
                 {
                     ivalue = Others.ConvertToInt(DView[CurrentRowIndex][0], 0);
                 }
@@ -446,7 +446,7 @@ namespace Base
             get
             {
                 object ivalue = null;
-                if (DView != null && CurrentRowIndex >= 0)
+                if (DView != null && CurrentRowIndex >= 0 && CurrentRowIndex < DView.Count)
                 {
                     ivalue = DView[CurrentRowIndex][0];
                 }

@@ -70,7 +70,8 @@ namespace Base
                             System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName) +
                             "\\" + _AUDITLOG_FILE;
 
-            // A missing file throws here, and only a successful AddToAuditlog creates it.
+            // Before the first AddToAuditlog there is no file: the log is empty.
+            if (!File.Exists(auditlogFile)) return "";
             TextReader logfile = File.OpenText(auditlogFile);
             var resultLog = logfile.ReadToEnd();
             logfile.Close();
