@@ -303,17 +303,6 @@ namespace WMS
             }
         }
 
-        protected override bool RealizeCheck()
-        {
-            // Asks only when items are still unissued. The first answer (index 0) confirms
-            // finishing; any other answer cancels.
-            if (!JeVseVydano())
-                if (QuestionForm.Show(Base.Message.AnoNe, 0, Base.Message.GetMessage("Nalezen rozdíl mezi načtenými položkami a položkami dokladu!") + " " +
-                        Base.Message.GetMessage("Opravdu ukončit {0}?", Finfo.Nazev)) != 0)
-                    return false;
-            return true;
-        }
-
         protected override int CreateNewWmsDocument(Globals.DokladWMSArgs dokladArgs)
         {
             // The warehouse is changed up front only when no source class is set and all

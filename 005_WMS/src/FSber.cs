@@ -109,6 +109,17 @@ namespace WMS
 			return dt.Rows.Count > 0 && Others.ConvertToInt(dt.Rows[0][0], 0) != 0;
 		}
 
+		protected override bool RealizeCheck()
+		{
+			// Asks only when items are still unissued. The first answer (index 0) confirms
+			// finishing; any other answer cancels.
+			if (!JeVseVydano())
+				if (QuestionForm.Show(Base.Message.AnoNe, 0, Base.Message.GetMessage("Nalezen rozdíl mezi načtenými položkami a položkami dokladu!") + " " +
+						Base.Message.GetMessage("Opravdu ukončit {0}?", Finfo.Nazev)) != 0)
+					return false;
+			return true;
+		}
+
 		/// <summary>
 		/// Výběr skladu dokladu (při braní ze všech skladů): změní aktuální sklad.
 		/// </summary>
