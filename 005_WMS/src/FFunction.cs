@@ -73,10 +73,15 @@ namespace WMS
 
 		private FunctionParams _Params;
 		private WmsButton _BtnRealizace;
-		/// <summary>Doklad byl realizován nebo stornován, zavření se už na nic neptá.</summary>
+		/// <summary>
+		/// Doklad byl realizován nebo stornován nebo uživatel storno odmítl: zavření se už na nic
+		/// neptá (Mono hlásí zavření modálního okna dvakrát, při DialogResult a na konci smyčky).
+		/// </summary>
 		private bool _Ukonceno;
 		/// <summary>Formulář je načtený: doklad založený později znovu vytvoří pole záložek pro zadávání.</summary>
 		private bool _Nacteno;
+		/// <summary>Uživatel výběr rozpracovaných dokladů zrušil: při tomto spuštění se už nenabízí.</summary>
+		private bool _VyberRozpracovanychZrusen;
 
 		/// <summary>
 		/// Konstruktor jen sestaví formulář; parametry a doklad se načítají až při zobrazení, takže
@@ -388,6 +393,9 @@ namespace WMS
 						}
 						e.Cancel = !_Ukonceno;
 						break;
+					case 1:
+						_Ukonceno = true;
+						break;
 					case -1:
 						e.Cancel = true;
 						break;
@@ -432,6 +440,7 @@ namespace WMS
 		/// </summary>
 		private int _VyberRozpracovany()
 		{
+			if (_VyberRozpracovanychZrusen) return 0;
 			UserDataParams udp = new UserDataParams("parametry");
 			udp.AddParameter("userid", Cache.UserId);
 			udp.AddParameter("sklad", Cache.Sklad);
@@ -446,7 +455,11 @@ namespace WMS
 			if (dt.Rows.Count == 1) return Others.ConvertToInt(dt.Rows[0][0], 0);
 			FSelect.Config cfg = new FSelect.Config("rozpracovano_view", FSelect.ButtonsEnum.OkStorno, udp, true, true, Message.GetMessage("Rozpracované doklady"));
 			using (FSelect sel = new FSelect(cfg))
-				return sel.GetIntValue;
+			{
+				int doklad = sel.GetIntValue;
+				_VyberRozpracovanychZrusen = doklad <= 0;
+				return doklad;
+			}
 		}
 
 		/// <summary>
