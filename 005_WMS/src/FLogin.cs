@@ -244,8 +244,8 @@ namespace WMS
 		}
 
 		/// <summary>
-		/// Stáhne novou verzi: každý soubor zapíše pod jeho jménem, soubory bez přímé aktualizace
-		/// jako .Shadow vedle původního.
+		/// Stáhne novou verzi: každý soubor zapíše pod jeho jménem, soubory bez přímé aktualizace,
+		/// které už jsou, jako .Shadow vedle původního.
 		/// </summary>
 		public static void Instaluj()
 		{
@@ -270,7 +270,7 @@ namespace WMS
 			if (!string.IsNullOrEmpty(e.LCFD.ErrorMessage))
 				throw new Downloader.DownloaderException(e.LCFD.ErrorMessage);
 
-			string soubor = e.FD.DirectUpdate ? e.FD.FullFileName : e.FD.FullShadowFileName;
+			string soubor = e.FD.DirectUpdate || !File.Exists(e.FD.FullFileName) ? e.FD.FullFileName : e.FD.FullShadowFileName;
 			Directory.CreateDirectory(Path.GetDirectoryName(soubor));
 			File.WriteAllBytes(soubor, e.LCFD.Data);
 		}
