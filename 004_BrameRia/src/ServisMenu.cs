@@ -128,6 +128,8 @@ namespace BrameRia
                     base.TopMost = false;
                     if (_OwnerTopMost)
                         _Sender.TopMost = true;
+                    // The owner gets the keys back; without a window manager nothing else gives them.
+                    _Sender.Activate();
                 }
                 catch (Exception ex)
                 {
