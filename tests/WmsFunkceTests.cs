@@ -274,6 +274,14 @@ namespace Tests
 		[Fact]
 		public void ZavreniRozpracovanehoDokladuNabidneStorno()
 		{
+			// Esc and NE: asked once, the document stays in progress
+			using (Dialogy d = new Dialogy().Odpovez<FFunction>(f => Stiskni(f, Keys.Escape)).Ne())
+			{
+				FModul.MenuAction(Funkce(5), null);
+				Assert.Null(d.Chyba);
+				Assert.Empty(d.Neocekavane);
+			}
+			Assert.Equal("R", Bunka("trida_22265", "5002", "stav"));
 			using (Dialogy d = new Dialogy().Odpovez<FFunction>(f => f.Close()).Ano())
 			{
 				FModul.MenuAction(Funkce(5), null);

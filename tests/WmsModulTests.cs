@@ -194,8 +194,16 @@ namespace Tests
         [Fact]
         public void AuditlogIsShownAndSent()
         {
-            Auditlog.AddToAuditlog("zkouška auditlogu WMS");
+            // no file yet: an empty log is shown
+            File.Delete(Path.GetDirectoryName(typeof(Auditlog).Assembly.Location) + "\\auditlog.txt");
             Zalozky.SelectedIndex = 5;
+            using (Dialogy d = new Dialogy().Ok())
+            {
+                Tlacitko("Zobraz auditlog").PerformClick();
+                Assert.Empty(d.Neocekavane);
+                Assert.Single(d.Texty);
+            }
+            Auditlog.AddToAuditlog("zkouška auditlogu WMS");
             using (Dialogy d = new Dialogy().Ok().Ok())
             {
                 Tlacitko("Zobraz auditlog").PerformClick();
@@ -219,7 +227,7 @@ namespace Tests
         public void TabChangeOffersUpdateWhichIsInstalledAfterLogoff()
         {
             string slozka = Downloader.AppPath;
-            string[] soubory = { "wms_verze.txt", "wms_napoveda.txt.Shadow", Downloader._CurrentManifestFileName };
+            string[] soubory = { "wms_verze.txt", "wms_napoveda.txt", Downloader._CurrentManifestFileName };
             File.WriteAllText(Path.Combine(Data, "aktualizace", "WMS_35", "UpdateManifest.xml"),
                 "<UpdateManifest xmlns=\"" + Downloader._ManifestXsdSchemaUrl + "\"><Files>" +
                 "<DirectUpdate><File name=\"wms_verze.txt\" crc=\"3.5.2\"/></DirectUpdate>" +
@@ -243,7 +251,9 @@ namespace Tests
 
                 FLogin.Instaluj();
                 Assert.Equal("WMS 3.5.2", File.ReadAllText(Path.Combine(slozka, "wms_verze.txt")).Trim());
-                Assert.Equal("F1 nápověda, Esc zpět.", File.ReadAllText(Path.Combine(slozka, "wms_napoveda.txt.Shadow")).Trim());
+                // a shadow file only beside a file the program has: this one is new
+                Assert.Equal("F1 nápověda, Esc zpět.", File.ReadAllText(Path.Combine(slozka, "wms_napoveda.txt")).Trim());
+                Assert.False(FLogin.UpdateCheck(Cache.Config_UrlWs));
             }
             finally
             {

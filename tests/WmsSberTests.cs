@@ -117,11 +117,16 @@ namespace Tests
 				Assert.Equal("ZB-002", Pole(f, FFunction.WMSTextBoxesEnum.zbozi).TextValue);
 				Napis(f, Mnozstvi(f), "10");
 				Tlacitko(f, "OK").PerformClick();
-				// 6 of ZB-001 remain: realizing asks first
-				using (Dialogy d2 = Uvnitr(f).Ano())
+				// the last open line (6 of ZB-001) comes in; saved, Sběr stays ready for goods
+				Assert.Equal("ZB-001", Pole(f, FFunction.WMSTextBoxesEnum.zbozi).TextValue);
+				Assert.Equal("6", Mnozstvi(f).Text);
+				Tlacitko(f, "OK").PerformClick();
+				Assert.Equal("", Pole(f, FFunction.WMSTextBoxesEnum.zbozi).TextValue);
+				// nothing remains: realized without a question
+				using (Dialogy d2 = Uvnitr(f))
 				{
 					Tlacitko(f, "Realizovat").PerformClick();
-					Assert.Contains("Nalezen rozdíl", d2.Texty.Single());
+					Assert.Empty(d2.Texty);
 				}
 			}))
 			{
@@ -130,8 +135,24 @@ namespace Tests
 				Assert.Empty(d.Neocekavane);
 			}
 			Assert.Equal(2, radkuRozdilu);
-			Assert.Equal(new[] { "301:4", "302:10" }, Polozky("5001"));
+			Assert.Equal(new[] { "301:4", "302:10", "301:6" }, Polozky("5001"));
 			Assert.Equal("H", Stav("5001"));
+		}
+
+		[Fact]
+		public void ZrusenyVyberRozpracovanychSeNeopakuje()
+		{
+			// two in-progress issues: their list is offered once; cancelled, a new document is begun
+			Globals.DokladWMSArgs druhy = new Globals.DokladWMSArgs();
+			druhy.FunkceWMS = 1;
+			Globals.InsertUpdateDokladWMS(druhy);
+			using (Dialogy d = new Dialogy().Stiskni("Storno").Stiskni("Storno").Ok())
+			{
+				FModul.MenuAction(Funkce(1, WMSFunkce.VydejZbozi, "Výdej zboží"), null);
+				Assert.Null(d.Chyba);
+				Assert.Empty(d.Neocekavane);
+				Assert.Equal(new[] { "Rozpracované doklady", "Výběr dokladu", "Chyba" }, d.Texty.Select(t => t.Split('|')[0].Trim()));
+			}
 		}
 
 		/// <summary>the new in-progress document of the function on the server</summary>
@@ -271,7 +292,8 @@ namespace Tests
 		[Fact]
 		public void VraceniZapujckyNejvyseCoZbyva()
 		{
-			// loan WD-5005 lent ZB-002 3: returning 5 is refused, 3 saved; closing keeps the document
+			// loan WD-5005 lent ZB-002 3: returning 5 is refused, 2 saved; realizing with 1 still out
+			// asks (no keeps the function open); closing keeps the document
 			List<string> chyby = null;
 			using (Dialogy d = new Dialogy().Vyber(0).Odpovez<FFunction>(f =>
 			{
@@ -285,8 +307,14 @@ namespace Tests
 					Tlacitko(f, "OK").PerformClick();
 					chyby = d2.Neocekavane;
 				}
-				Napis(f, Mnozstvi(f), "3");
+				Napis(f, Mnozstvi(f), "2");
 				Tlacitko(f, "OK").PerformClick();
+				using (Dialogy d2 = Uvnitr(f).Ne())
+				{
+					Tlacitko(f, "Realizovat").PerformClick();
+					Assert.Contains("Nalezen rozdíl", d2.Texty.Single());
+				}
+				Assert.True(f.Visible);
 				}
 				finally
 				{
@@ -303,7 +331,7 @@ namespace Tests
 			Assert.Contains("Množství 5 je větší než zbývající množství 3.", chyby.Single());
 			string doklad = NovyDoklad("15");
 			Assert.Equal("5005", Bunka("trida_22265", doklad, "podklad"));
-			Assert.Equal(new[] { "302:3" }, Polozky(doklad));
+			Assert.Equal(new[] { "302:2" }, Polozky(doklad));
 			Assert.Equal("R", Stav(doklad));
 			WmsServer.Tabulka p = Server.Tabulky["trida_22266"];
 			Assert.Equal("R", p.Bunka(p.Radky.Last(), "typ"));
