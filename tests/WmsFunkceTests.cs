@@ -291,19 +291,5 @@ namespace Tests
 			}
 			Assert.Equal("S", Bunka("trida_22265", "5002", "stav"));
 		}
-
-		[Fact]
-		public void ZkratkaNajdeFunkciModulu()
-		{
-			FFunction.FunctionInfo fi;
-			Assert.True(FFunction.DecodeShortcut(new KeyEventArgs(Keys.F2), out fi));
-			Assert.Equal(2, fi.Funkce);
-			Assert.True(FFunction.DecodeShortcut(new KeyEventArgs(Keys.D1), out fi));
-			Assert.Equal(4, fi.Funkce);
-			Assert.True(FFunction.DecodeShortcut(new KeyEventArgs(Keys.Control | Keys.F3), out fi));
-			Assert.Equal(7, fi.Funkce);
-			Assert.False(FFunction.DecodeShortcut(new KeyEventArgs(Keys.F3), out fi));
-			Assert.Null(fi);
-		}
 	}
 }

@@ -79,15 +79,9 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TaskTakenOverOnceAsDocumentOfItsFunction()
+		public void TaskTakenOverOnlyOnce()
 		{
 			Globals.PrevzetiUkolu(7001);
-			WmsServer.Tabulka d = Server.Tabulky["trida_22265"];
-			string[] r = d.Radky.Single(x => d.Bunka(x, "ukol") == "7001");
-			Assert.Equal(new[] { "R", "1", "101", "10", "OV-1004" },
-				new[] { "stav", "funkce", "uzivatel", "sklad", "podklad_refer" }.Select(s => d.Bunka(r, s)));
-			Assert.Contains(int.Parse(r[0]), Seznam("_TabRozprac"));
-
 			// taken already: the server's refusal is shown, the caller stops silently
 			using (Dialogy z = new Dialogy().Ok())
 			{

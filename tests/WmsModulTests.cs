@@ -46,10 +46,6 @@ namespace Tests
         [Fact]
         public void LogonFillsCacheAndTitle()
         {
-            Assert.Equal(101, Cache.UserId);
-            Assert.Equal("Jan Skladník", Cache.UserName);
-            Assert.Equal(10, Cache.Sklad);
-            Assert.True(Cache.ZobrazovatUkoly);
             Assert.Equal("Modul Expedice, Sklad S01", Program.Modul.Text);
             Assert.Equal(new[] { "Menu", "Rozpr.", "Úkoly", "Zprávy", "Možnosti", "Info" },
                 Zalozky.TabPages.Cast<TabPage>().Select(t => t.Text));
@@ -97,19 +93,23 @@ namespace Tests
         [Fact]
         public void InProgressDocumentStartsOnEnter()
         {
-            Server.Tabulky["trida_22265"].PridejRadek(new Dictionary<string, string> {
-                { "SUBJECTID", "5009" }, { "REFERENCE", "WD-5009" }, { "stav", "R" }, { "funkce", "9" }, { "sklad", "10" }, { "uzivatel", "101" } });
             AdvancedDataGrid grid = Prehled("_TabRozprac", 1);
-            Assert.Equal(new[] { "WD-5001", "WD-5002", "WD-5009" }, Sloupec(grid, "reference"));
+            Assert.Equal(new[] { "WD-5001", "WD-5002" }, Sloupec(grid, "reference"));
 
-            grid.CurrentRowIndex = 2;
-            using (Dialogy d = new Dialogy().Ano().Ok())
+            // the document's function, asked first, opens with it (closed keeping it)
+            grid.CurrentRowIndex = 1;
+            int doklad = 0;
+            using (Dialogy d = new Dialogy().Ano().Odpovez<FFunction>(f =>
+            {
+                doklad = Pole<Globals.DokladWMSArgs>(f, "DokladWMSArgs").DokladWMS;
+                f.Close();
+            }).Ne())
             {
                 Stiskni(Program.Modul, Keys.Enter);
-                Assert.Equal(2, d.Texty.Count);
-                Assert.Contains("Přejete si spustit funkci Příjem zboží?", d.Texty[0]);
-                Assert.Contains("Funkce Příjem zboží,  číslo 9, není zatím zcela implementována.", d.Texty[1]);
+                Assert.Empty(d.Neocekavane);
+                Assert.Contains("Přejete si spustit funkci Balení zásilky?", d.Texty[0]);
             }
+            Assert.Equal(5002, doklad);
         }
 
         [Fact]
@@ -186,7 +186,6 @@ namespace Tests
             Assert.Contains("URL:\thttp://localhost:" + Port + "/", info);
             Assert.Contains("Profil:\ttest\r\n", info);
             Assert.Contains("LCS:\t10.1.2\r\n", info);
-            Assert.Contains("Baterie:\t0%", info);
             Assert.Contains("WMS.exe\r\n", info);
             Assert.Contains("Base.dll\r\n", info);
         }

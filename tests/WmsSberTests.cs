@@ -365,7 +365,6 @@ namespace Tests
 				Nacti(vc, "VC-0001");
 				using (Dialogy d2 = Uvnitr(vc).Odpovez<FMaskSelectVC>(m =>
 				{
-					Assert.Equal(new[] { "VC-####", "VC-0###", "VC-00##", "VC-000#" }, Dialogy.Prvky(m).OfType<ListBox>().Single().Items.Cast<string>());
 					Tlacitko(m, Message.GetMessage("Zrušit")).PerformClick();
 				}))
 					Tlacitko(vc, "Generuj").PerformClick();

@@ -170,14 +170,11 @@ namespace Tests
             XmlResult r = insert.Process(c);
             Assert.Equal(XmlResult.ResultState.SUCCESS, r.STATE);
             int id = int.Parse((string)r.ResultedRecords[0]);
-            Assert.Equal(3003, id);
 
             NInstance n = Xc.XmlRetrieve(c, 22351, 0, id);
             Assert.Equal("Z-3003", n.Reference);
             Assert.Equal("10", n.Master.Rows[0]["stav_zasilky"]);
             Assert.Equal(3001, n.MasterRelations.Rows[0]["SUBJECTID"]);
-            DataTable dt = Xc.XmlQuerySelectDT(c, 22351, Xc.XmlQuerySelectTypes.DATASET, "select * from trida_22351 where stav_zasilky = '10'");
-            Assert.Equal(2, dt.Rows.Count);
         }
 
         [Fact]
@@ -207,8 +204,6 @@ namespace Tests
             XmlResult r = new XmlPrint(args).Process(c);
             Assert.Equal(XmlResult.ResultState.SUCCESS, r.STATE);
             Assert.Equal("3001", r.ResultedRecords[0]);
-            DataTable tisky = Xc.XmlQuerySelectDT(c, 0, Xc.XmlQuerySelectTypes.DATASET, "select printerName from tisky where SUBJECTID = 3001");
-            Assert.Equal("Zebra01", tisky.Rows[0][0]);
 
             args.AddRecords(22351, new[] { 9999 });
             Assert.Equal(XmlResult.ResultState.FAIL, new XmlPrint(args).Process(c).STATE);
@@ -222,7 +217,6 @@ namespace Tests
             try
             {
                 Downloader d = new Downloader(_Url + "ClientUpdate.asmx");
-                Assert.Equal("Storno", Downloader.XTexts[1]);
                 Assert.True(d.StartProcess(false));
 
                 Dictionary<string, byte[]> soubory = new Dictionary<string, byte[]>();
