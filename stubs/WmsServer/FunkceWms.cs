@@ -15,6 +15,12 @@ namespace WmsServer
     {
         public const string TridaPolozkaWms = "22266";
 
+        /// <summary>
+        /// What the shipment tabs (22032_2, 22035_1) show, the same whatever fields the shipments gained.
+        /// </summary>
+        private static readonly string[] _SloupceZasilek = { "SUBJECTID:int", "REFERENCE", "NAME", "stav_zasilky", "sklad:int",
+            "hmotnost:decimal", "expedice:int", "druh_prepravy:int" };
+
         private void RegistrujFunkceWms()
         {
             Funkce["RealizaceDokladuWMS"] = beh => UkonciDoklad(beh, "H");
@@ -56,9 +62,9 @@ namespace WmsServer
                         t.Radky.Add(p.Radek(id));
                 return t;
             };
-            Dotazy["22032_2"] = beh => Vazby(beh["wms_doklad"], "podrizena_baleni", "trida_" + TridaZasilka);
+            Dotazy["22032_2"] = beh => Vazby(beh["wms_doklad"], "podrizena_baleni", "trida_" + TridaZasilka, _SloupceZasilek);
             Dotazy["22035_0"] = InfoDokladu;
-            Dotazy["22035_1"] = beh => Vazby(beh["wms_doklad"], "podrizena_baleni", "trida_" + TridaZasilka);
+            Dotazy["22035_1"] = beh => Vazby(beh["wms_doklad"], "podrizena_baleni", "trida_" + TridaZasilka, _SloupceZasilek);
             Dotazy["wms_zasilka_info"] = ZasilkaInfo;
             Dotazy["wms_expedice_druh_prepravy"] = beh => Sloupce(Najdi("wms_expedice"), beh["cislo_subjektu"], "druh_prepravy");
             Dotazy["zasilka_druh_prepravy"] = beh => Sloupce(Trida(TridaZasilka, false), beh["cislo_subjektu"], "druh_prepravy");
@@ -117,7 +123,7 @@ namespace WmsServer
             if (stav == "H" && d.Bunka(r, "expedice") != null)
             {
                 Tabulka z = Trida(TridaZasilka, true);
-                foreach (string[] zasilka in Vazby(r[0], "podrizena_baleni", "trida_" + TridaZasilka).Radky)
+                foreach (string[] zasilka in Vazby(r[0], "podrizena_baleni", "trida_" + TridaZasilka, _SloupceZasilek).Radky)
                     Zapis(z, zasilka[0], "stav_zasilky", "30");
             }
             beh.Vysledne.Add(r[0]);
@@ -291,18 +297,19 @@ namespace WmsServer
         }
 
         /// <summary>
-        /// The rows of the table that a WMS document names by the relation relname.
+        /// The rows of the table that a WMS document names by the relation relname, in the columns
+        /// "name" or "name:type".
         /// </summary>
-        private Tabulka Vazby(string doklad, string relname, string tabulka)
+        private Tabulka Vazby(string doklad, string relname, string tabulka, params string[] sloupce)
         {
             DokladWms(doklad);
             Tabulka v = Najdi("vztahy");
             Tabulka t = Najdi(tabulka);
-            Tabulka vysledek = t.Prazdna(relname);
+            Tabulka vysledek = NovaTabulka(relname, sloupce);
             foreach (string[] r in v.Radky)
                 if (v.Bunka(r, "trida") == TridaDokladWms && v.Bunka(r, "subjekt") == doklad && v.Bunka(r, "relname") == relname
                     && t.Radek(v.Bunka(r, "subjekt2")) != null)
-                    vysledek.Radky.Add(t.Radek(v.Bunka(r, "subjekt2")));
+                    vysledek.Radky.Add(vysledek.Sloupce.ConvertAll(s => t.Bunka(t.Radek(v.Bunka(r, "subjekt2")), s)).ToArray());
             return vysledek;
         }
 

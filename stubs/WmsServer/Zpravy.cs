@@ -263,8 +263,8 @@ namespace WmsServer
 
         /// <summary>
         /// INSERTUPDATE: each RECORD, its fields as attributes (NInstance) or ATTRIBUTE children
-        /// (Record); without SUBJECTID (or 0) it gets the next id of its class. A RELATION
-        /// replaces the record's relations of that kind.
+        /// (Record; FOLDERID names its folder, not a field); without SUBJECTID (or 0) it gets the
+        /// next id of its class. A RELATION replaces the record's relations of that kind.
         /// </summary>
         private void InsertUpdate(XmlElement p, XmlElement koren)
         {
@@ -278,6 +278,7 @@ namespace WmsServer
                 Dictionary<string, string> pole = Atributy(zaznam);
                 pole.Remove("CLASSID");
                 pole.Remove("SUBJECTID");
+                pole.Remove("FOLDERID");
                 foreach (XmlElement a in Deti(zaznam, "ATTRIBUTE"))
                     pole[a.GetAttribute("name")] = a.InnerText;
                 foreach (string nazev in pole.Keys)
