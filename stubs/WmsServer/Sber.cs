@@ -5,9 +5,10 @@
 // source document that is a WMS document (a loan being returned) has its items as lines.
 // Named queries: wms_rozdil and <standard function>_2 (Rozdíl tab): the open lines of the
 // document's source documents (podklad and the relations podkladove_doklady) with vydano / zbyva
-// after the items of the document (but bez_polozky), zbozi / polozka filter; <standard function>_1
-// (Nasnímané tab): the items of the document (FunkceWms.cs); polozka_wms: one item; je_vydano and
-// je_vydano_vracenka: 1 when nothing remains, else 0; zapujcky: realized loans (function 22020).
+// after the items of every WMS document on them that is not cancelled (S), but bez_polozky;
+// zbozi / polozka filter; <standard function>_1 (Nasnímané tab): the items of the document
+// (FunkceWms.cs); polozka_wms: one item; je_vydano and je_vydano_vracenka: 1 when nothing remains,
+// else 0; zapujcky: realized loans (function 22020).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -78,7 +79,8 @@ namespace WmsServer
 
         /// <summary>
         /// The open lines of the document's source documents: each line's quantity less what the
-        /// document's items of its goods cover, lines taken in order.
+        /// items of its goods cover, lines taken in order; the items of every WMS document not
+        /// cancelled (S) that has one of these source documents count.
         /// </summary>
         private Tabulka Rozdil(Beh beh)
         {
@@ -91,9 +93,14 @@ namespace WmsServer
                 return v;
 
             Tabulka p = Polozky();
+            Tabulka d = Trida(TridaDokladWms, false);
+            List<string> podklady = PodkladyDokladu(doklad), doklady = new List<string>();
+            foreach (string[] r in d.Radky)
+                if (d.Bunka(r, "stav") != "S" && PodkladyDokladu(r[0]).Exists(podklady.Contains))
+                    doklady.Add(r[0]);
             Dictionary<string, decimal> vydano = new Dictionary<string, decimal>();
             foreach (string[] r in p.Radky)
-                if (p.Bunka(r, "wms_doklad") == doklad && r[0] != beh["bez_polozky"] && p.Bunka(r, "zbozi") != null)
+                if (doklady.Contains(p.Bunka(r, "wms_doklad")) && r[0] != beh["bez_polozky"] && p.Bunka(r, "zbozi") != null)
                 {
                     decimal m;
                     vydano.TryGetValue(p.Bunka(r, "zbozi"), out m);
@@ -102,11 +109,11 @@ namespace WmsServer
 
             Tabulka radky = Najdi("polozky_podkladu");
             Tabulka zbozi = Najdi("zbozi");
-            foreach (string podklad in PodkladyDokladu(doklad))
+            foreach (string podklad in podklady)
             {
                 List<string[]> linky = radky.Radky.FindAll(r => radky.Bunka(r, "podklad") == podklad);
                 Tabulka zdroj = radky;
-                if (linky.Count == 0 && Trida(TridaDokladWms, false).Radek(podklad) != null)
+                if (linky.Count == 0 && d.Radek(podklad) != null)
                 {
                     zdroj = p;
                     linky = p.Radky.FindAll(r => p.Bunka(r, "wms_doklad") == podklad);
