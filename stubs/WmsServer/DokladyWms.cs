@@ -28,7 +28,7 @@ namespace WmsServer
             new[] { "sklad2", "sklad2_refer", "select_skladu" },
             new[] { "umisteni1", "umisteni1_refer", "pozice", "vydejove_pozice" },
             new[] { "umisteni2", "umisteni2_refer", "pozice", "vydejove_pozice" },
-            new[] { "podklad", "podklad_refer", "podklad" },
+            new[] { "podklad", "podklad_refer", "podklad", "trida_" + TridaDokladWms },
             new[] { "zdroj", "zdroj_refer", "zbozi" },
             new[] { "druh_prepravy", "druh_prepravy_refer", "druh_prepravy" },
             new[] { "expedice", "expedice_podklad", "wms_expedice" },
