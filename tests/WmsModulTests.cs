@@ -272,7 +272,7 @@ namespace Tests
         {
             List<string> zpravy = new List<string>();
             Assert.NotEqual(DialogResult.OK, Prihlas("skladnik", "spatne", zpravy));
-            Assert.Contains("ERROR: Neplatný profil", zpravy.Single());
+            Assert.Contains("ERROR: Chybné heslo", zpravy.Single());
 
             zpravy.Clear();
             Cache.Config_UrlWs = "http://localhost:1/";

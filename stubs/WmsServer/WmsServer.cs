@@ -195,16 +195,20 @@ namespace WmsServer
 
         /// <summary>
         /// A token for a user of uzivatele.tsv whose login (any case), password and profile match
-        /// and whose profile is in profily.tsv; else the "ERROR:" text that XmlConnector refuses.
+        /// and whose profile is in profily.tsv; else the "ERROR:" text that XmlConnector refuses,
+        /// saying which one failed (without a comma: XmlConnector keeps the part before the first).
         /// </summary>
         private string LogOn(string profil, string login, string heslo)
         {
             Tabulka u = Najdi("uzivatele");
-            bool ok = Najdi("profily").Radky.Exists(r => string.Equals(r[0], profil, StringComparison.OrdinalIgnoreCase))
-                && u.Radky.Exists(r => string.Equals(u.Bunka(r, "login"), login, StringComparison.OrdinalIgnoreCase)
-                    && u.Bunka(r, "heslo") == heslo && string.Equals(u.Bunka(r, "profil"), profil, StringComparison.OrdinalIgnoreCase));
-            if (!ok)
-                return "ERROR: Neplatný profil, uživatel nebo heslo.";
+            if (!Najdi("profily").Radky.Exists(r => string.Equals(r[0], profil, StringComparison.OrdinalIgnoreCase)))
+                return "ERROR: Neznámý profil.";
+            string[] uzivatel = u.Radky.Find(r => string.Equals(u.Bunka(r, "login"), login, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(u.Bunka(r, "profil"), profil, StringComparison.OrdinalIgnoreCase));
+            if (uzivatel == null)
+                return "ERROR: Neznámý uživatel.";
+            if (u.Bunka(uzivatel, "heslo") != heslo)
+                return "ERROR: Chybné heslo.";
             string token = Guid.NewGuid().ToString("N");
             _Relace[token] = login;
             return token;
