@@ -60,7 +60,7 @@ namespace Tests
         {
             // hidden (Převzetí úkolu, Předání zásilek) and without a function (Obecná funkce): no button
             Assert.Equal(new[] { "Výdej zboží (F1)", "Zahájení vychystávání (F2)", "Info doklad", "Kontrola pozice (1)",
-                "Balení zásilky (CTRL+F1)", "Zahájení kooperace", "Příjem zboží (2)" }, Menu.Select(b => b.Text));
+                "Balení zásilky (CTRL+F4)", "Zahájení kooperace", "Příjem zboží (2)" }, Menu.Select(b => b.Text));
         }
 
         [Fact]
