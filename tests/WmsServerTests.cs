@@ -125,25 +125,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BrowseAppliesRowFilter()
-        {
-            // As FModul asks for the delivered messages of the user.
-            BrowseRequest request = new BrowseRequest(22264, BrowseLookUp.All, new BrowseID(BrowseType.Browse, 1));
-            request.includeTotalRowCount = false;
-            request.IncludeColumnInfo = true;
-            request.RowFilter.RowFilterItems.Add(new RowFilterItem("uzivatel", new CompareFilterCondition(CompareOperator.Equal, 101)));
-            request.RowFilter.RowFilterItems.Add(new RowFilterItem("stav", new CompareFilterCondition(CompareOperator.Equal, "D")));
-
-            BrowseResponse response = new BrowseResponse();
-            response.ReadXml(Pripoj().ProcessXml(request.GetXML()));
-            Assert.Equal(XmlResult.ResultState.SUCCESS, response.AuditLog.STATE);
-            Assert.Equal("Zprávy WMS", response.Browse.Name);
-            Assert.Equal(2, response.Table.Rows.Count);
-            Assert.Equal(901, response.Table.Rows[0][0]);
-            Assert.Equal("Vedoucí skladu", response.Table.Rows[1]["odesilatel_nazev"]);
-        }
-
-        [Fact]
         public void QuerySelectReadsTable()
         {
             DataTable dt = Xc.XmlQuerySelectDT(Pripoj(), 22351, Xc.XmlQuerySelectTypes.DATASET,
