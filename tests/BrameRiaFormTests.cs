@@ -162,6 +162,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ServisniMenuVratiKlavesyFormulari()
+        {
+            Kresli("02_browser.ini");
+            ServisMenu menu = new ServisMenu(_Form);
+            Application.DoEvents();
+            Assert.False(_Form.ContainsFocus);
+            menu.Close();
+            Application.DoEvents();
+            Assert.True(_Form.ContainsFocus);
+        }
+
+        [Fact]
         public void SkenZEmulatoruDojdeNaServer()
         {
             ScannerEmulator em = new ScannerEmulator(_Form.Controls.OfType<OrangePanel>().ToList());

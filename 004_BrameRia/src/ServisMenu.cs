@@ -128,8 +128,10 @@ namespace BrameRia
                     base.TopMost = false;
                     if (_OwnerTopMost)
                         _Sender.TopMost = true;
-                    // The owner gets the keys back; without a window manager nothing else gives them.
+                    // The owner gets the keys back: Activate asks the window manager, Focus gives
+                    // them where there is none.
                     _Sender.Activate();
+                    _Sender.Focus();
                 }
                 catch (Exception ex)
                 {
