@@ -176,6 +176,38 @@ namespace Tests
         }
 
         [Fact]
+        public void EscOnTheGridOfAListCancelsIt()
+        {
+            Zalozky.SelectedIndex = 4;
+            DialogResult vysledek = DialogResult.None;
+            using (new Dialogy().Odpovez<FSelect>(f =>
+            {
+                Assert.True(Pole<AdvancedDataGrid>(f, "_Grid").Focused);
+                Stiskni(f, Keys.Escape);
+                vysledek = f.DialogResult;
+            }))
+                Tlacitko("Změna skladu").PerformClick();
+            Assert.Equal(DialogResult.Cancel, vysledek);
+            Assert.Equal("Modul Expedice, Sklad S01", Program.Modul.Text);
+        }
+
+        [Fact]
+        public void DownOnTheGridOfAListHighlightsTheNewRow()
+        {
+            Zalozky.SelectedIndex = 4;
+            bool vybrany = false;
+            using (new Dialogy().Odpovez<FSelect>(f =>
+            {
+                AdvancedDataGrid grid = Pole<AdvancedDataGrid>(f, "_Grid");
+                Stiskni(f, Keys.Down);
+                vybrany = grid.CurrentRowIndex == 1 && grid.IsSelected(1) && !grid.IsSelected(0);
+                f.Close();
+            }))
+                Tlacitko("Změna skladu").PerformClick();
+            Assert.True(vybrany);
+        }
+
+        [Fact]
         public void InfoShowsProgramUserServerAndVersions()
         {
             Zalozky.SelectedIndex = 5;

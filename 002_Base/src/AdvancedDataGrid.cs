@@ -305,14 +305,22 @@ namespace Base
             }
         }
 
-        // Mono's DataGrid takes Enter and Shift+arrows in ProcessDialogKey, so they would never
-        // reach OnKeyDown and the form's KeyPreview (WMS: Enter opens a row, Shift+arrow switches tabs).
+        // Mono's DataGrid takes Enter, Esc and Shift+arrows in ProcessDialogKey, so they would never
+        // reach OnKeyDown and the form's KeyPreview (WMS: Enter opens a row, Shift+arrow switches tabs;
+        // Esc closes the form or sends its cancel button). After a key moves the current cell, Mono
+        // resets the selection that OnCurrentCellChanged made, so a single-select grid selects the
+        // current row again.
         protected override bool ProcessDialogKey(Keys keyData)
         {
-            if (keyData == (Keys.Shift | Keys.Left) || keyData == (Keys.Shift | Keys.Right))
+            if (keyData == Keys.Escape || keyData == (Keys.Shift | Keys.Left) || keyData == (Keys.Shift | Keys.Right))
                 return false;
             if (keyData != Keys.Return)
-                return base.ProcessDialogKey(keyData);
+            {
+                bool processed = base.ProcessDialogKey(keyData);
+                if (processed && !_MulitSelect)
+                    _SelectRow();
+                return processed;
+            }
             this.OnKeyDown(new KeyEventArgs(keyData));
             return true;
         }

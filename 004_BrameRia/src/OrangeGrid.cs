@@ -87,14 +87,6 @@ namespace BrameRia
             }
         }
 
-        // Mono's DataGrid takes Esc in ProcessDialogKey, so Esc would never reach the form's key
-        // preview, which sends the cancel button (Enter goes to OnKeyDown in AdvancedDataGrid).
-        protected override bool ProcessDialogKey(Keys keyData) {
-            if (keyData == Keys.Escape)
-                return false;
-            return base.ProcessDialogKey(keyData);
-        }
-
         protected override void OnClick(EventArgs e) {
             // Header clicks sort only on columns that allow sorting; sorting is turned off for
             // columns marked X.
