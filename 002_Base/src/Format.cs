@@ -32,7 +32,7 @@ namespace Base
 				return _NULL;
 
 			// Dispatch is on the exact runtime type. Subclasses, and types not listed such as
-			// bool, float, short or byte, fall through to ToString().
+			// bool, float, short or byte, fall through to a quoted string literal.
 			Type t = source.GetType();
 
 			#region If is
@@ -60,8 +60,11 @@ namespace Base
 				return ToSql((char)source);
 			#endregion
 
-			// Fallback text goes into the query with no quoting or escaping.
-			return source.ToString();
+			// Fallback text is quoted and escaped as a string literal, with invariant numbers; a
+			// Null Sql* value stays the keyword.
+			if (source is INullable && ((INullable)source).IsNull)
+				return _NULL;
+			return ToSql(Convert.ToString(source, System.Globalization.CultureInfo.InvariantCulture));
 
 		}
 
@@ -73,9 +76,9 @@ namespace Base
 
 		public static string ToSql(double source)
 		{
-			// Uses the current culture's ToString, so the decimal separator follows the thread
-			// culture. The surrounding spaces keep the number apart from neighbouring SQL tokens.
-			return ' ' + source.ToString() + ' ';
+			// Uses the invariant culture, so the decimal separator is always a dot. The surrounding
+			// spaces keep the number apart from neighbouring SQL tokens.
+			return ' ' + source.ToString(System.Globalization.CultureInfo.InvariantCulture) + ' ';
 		}
 
 		#endregion
@@ -128,7 +131,7 @@ namespace Base
                 + source.Minute
                 + ':'
                 + source.Second
-                + (withMiliseconds ? "." + source.Millisecond : "")
+                + (withMiliseconds ? "." + source.Millisecond.ToString("000") : "")
                 + "'";
         }
 
@@ -169,7 +172,7 @@ namespace Base
 						+ ':'
 						+ source.Second
 						+ '.'
-						+ source.Millisecond
+						+ source.Millisecond.ToString("000")
 						+ "'";
 					break;
 				case DateTimeParams.WITHOUTMILLISECONDS:
@@ -257,10 +260,10 @@ namespace Base
                 + ':'
                 + source.Second;
 
-            // Milliseconds are not padded, so 5 ms gives ".5", not ".005".
+            // Milliseconds are padded to three digits, so 5 ms gives ".005".
             if(withMilliseconds)
             {
-                tm += "." + source.Millisecond ;
+                tm += "." + source.Millisecond.ToString("000") ;
             }
 
             tm += "'";
