@@ -7,7 +7,8 @@ namespace Base
 
 		/// <summary>
 		/// The wall clock is read only once. Later time is that start plus the elapsed TickCount,
-		/// so changes to the system clock after startup are ignored.
+		/// so changes to the system clock after startup are ignored. The elapsed ticks are taken
+		/// unsigned, so the time stays right for the whole 49.7-day period of TickCount.
 		/// </summary>
 		static DateTime _start = DateTime.Now;
 		static int _startTick = Environment.TickCount;
@@ -16,7 +17,7 @@ namespace Base
 		{
 			get
 			{
-				return _start.AddMilliseconds(Environment.TickCount - _startTick);
+				return _start.AddMilliseconds((uint)(Environment.TickCount - _startTick));
 			}
 		}
 	}
