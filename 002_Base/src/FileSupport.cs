@@ -17,11 +17,17 @@ namespace Base
       		public static void WriteAllBytes(string path, byte[] bytes)
 		{
 
-			AppendAllText(path, System.Text.Encoding.ASCII.GetString(bytes,0 , bytes.Length));
+			FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write);
+			stream.Write(bytes, 0, bytes.Length);
+
+			stream.Close();
 		}
 		public static void WriteAllText(string path, string contents, System.Text.Encoding encoding)
 		{
-			AppendAllText(path, contents);
+			StreamWriter stream = new StreamWriter(path, false, encoding);
+			stream.Write(contents);
+
+			stream.Close();
 		}
 	}
 }
