@@ -45,7 +45,7 @@ namespace Base.MessagingCE
           ReadWriteResult r = _MessageQueue.Receive(m);
           using (Base.Trace.TraceScope scope = Others.Trace.CreateScope(0, "_MessageQueue.Receive", this,
             "ReadWriteResult: {0}", r.ToString()))
-            scope.SetEndInfo("MessageString: {0}", m.MessageString);
+            scope.SetEndInfo("MessageString: {0}", m.MessageBytes != null ? m.MessageString : null);
           
           if (r == ReadWriteResult.InvalidHandle)
           {
