@@ -57,13 +57,12 @@ namespace Base.Trace
                 if (files.Length > 5)
                 {
                     List<FileInfo> list = new List<FileInfo>(files);
-                    // Sorting newest first puts the oldest CSV at the end, so only that single
-                    // file is deleted per construction. With more than six files left over,
-                    // several constructions are needed before the count drops to five.
+                    // Sorting newest first puts the oldest CSVs at the end; every file past the
+                    // five newest is deleted.
                     list.Sort(_CreationDateComparer);
 
                     //V seznamu zůstanou jen nejmladší soubory
-                    File.Delete(list[list.Count - 1].FullName);
+                    for (int i = 5; i < list.Count; i++) File.Delete(list[i].FullName);
                 }
             }
 
@@ -112,6 +111,7 @@ namespace Base.Trace
                 // Thread id 0 is never tracked in the depth table, so its scopes stay at depth -1
                 // unless tracing is on. Even then they get no entry.
                 if (threadId != 0)
+                lock (_CurrentDepth)
                 {
                     // The first scope on a thread gets depth 0 and each nested scope adds one. For
                     // example, three nested scopes on thread 5 give depths 0, 1 and 2.
@@ -145,10 +145,11 @@ namespace Base.Trace
         internal void DecreseDepth(int threadId, int scopeDepth)
         {
             if (threadId != 0)
+            lock (_CurrentDepth)
             {
                 int currentDepth;
-                // The dictionary is read and written without a lock, so concurrent scopes on
-                // different threads share an unsynchronised Dictionary.
+                // The dictionary is shared by the scopes of every thread, so it is read and
+                // written under its lock.
                 if (_CurrentDepth.TryGetValue(threadId, out currentDepth))
                 {
                     // Closing the depth-0 scope removes the thread entry, so the next scope on
@@ -248,10 +249,10 @@ namespace Base.Trace
 
                 // Depth -1 gives "[-1]" followed by no plus signs. Depth 2 gives "[2]+++".
                 string strDepth = string.Format("[{1}]{0}", new string('+', ts.Depth + 1), ts.Depth);
-                // Null args leave the format text as written, so braces in it are never
+                // Null or empty args leave the format text as written, so braces in it are never
                 // interpreted. Otherwise string.Format applies and throws if the placeholders do
                 // not match args.
-                format = string.IsNullOrEmpty(format) ? string.Empty : ((args == null) ? format : string.Format(format, args));
+                format = string.IsNullOrEmpty(format) ? string.Empty : ((args == null || args.Length == 0) ? format : string.Format(format, args));
                 DateTime now = DateTimePrecisely.Now;
                 if (rowKind == TraceRowKind.Start)
                 {
@@ -364,7 +365,7 @@ namespace Base.Trace
                 string exceptionText = string.Empty;
                 if (!string.IsNullOrEmpty(format))
                 {
-                    exceptionText = args != null ? string.Format(format, args) : format;
+                    exceptionText = args != null && args.Length > 0 ? string.Format(format, args) : format;
                 }
 
                 // The row text joins the caller's message, the exception type name and its
