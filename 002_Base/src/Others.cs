@@ -70,12 +70,14 @@ namespace Base
                     // Draw our image without the transparent color.
                     Rectangle rectDest = new Rectangle(0, 0, this.Width, this.Height);
                     Rectangle rectSource = new Rectangle(0, 0, this.Image.Width, this.Image.Height);
-                    System.Drawing.Imaging.ImageAttributes imageAttr = new System.Drawing.Imaging.ImageAttributes();
-                    // The top-left pixel is taken as the transparent key, not TransparentColor. A
-                    // non-Bitmap Image makes this cast throw.
-                    Color trans = ((Bitmap)this.Image).GetPixel(0, 0);
-                    imageAttr.SetColorKey(trans, trans);
-                    e.Graphics.DrawImage(this.Image, rectDest, rectSource.X, rectSource.Y, rectSource.Width, rectSource.Height, GraphicsUnit.Pixel, imageAttr);
+                    using (System.Drawing.Imaging.ImageAttributes imageAttr = new System.Drawing.Imaging.ImageAttributes())
+                    {
+                        // The top-left pixel is taken as the transparent key, not TransparentColor. A
+                        // non-Bitmap Image makes this cast throw.
+                        Color trans = ((Bitmap)this.Image).GetPixel(0, 0);
+                        imageAttr.SetColorKey(trans, trans);
+                        e.Graphics.DrawImage(this.Image, rectDest, rectSource.X, rectSource.Y, rectSource.Width, rectSource.Height, GraphicsUnit.Pixel, imageAttr);
+                    }
                 }
             }
 
@@ -87,8 +89,8 @@ namespace Base
             {
                 // The background is filled with the parent's colour so that keyed-out pixels show
                 // the parent through. A control without a parent throws here.
-                SolidBrush backBrush = new SolidBrush(this.Parent.BackColor);
-                e.Graphics.FillRectangle(backBrush, this.ClientRectangle);
+                using (SolidBrush backBrush = new SolidBrush(this.Parent.BackColor))
+                    e.Graphics.FillRectangle(backBrush, this.ClientRectangle);
             }
             #endregion
         }
@@ -327,9 +329,10 @@ namespace Base
 
                         if (!string.IsNullOrEmpty(suffix))
                         {
-                            // Only "pm" moves the hour, by adding 12 when it is below 12. "12:30
-                            // am" therefore stays at hour 12.
+                            // "pm" adds 12 to an hour below 12, and "am" turns hour 12 into 0, so
+                            // "12:30 am" is half past midnight.
                             if (suffix.ToLower() == "pm" && hour < 12) hour += 12;
+                            if (suffix.ToLower() == "am" && hour == 12) hour = 0;
                         }
                     }
                     else
@@ -404,6 +407,7 @@ namespace Base
         ///<returns> Výsledek určuje správnou funkci metody </returns>
         public static bool CreateGrafikaFromForm(Control c)
         {
+            if (_Grafika != null) _Grafika.Dispose();
             return CreateGraphicsFromForm(c, ref _Grafika);
         }
         ///<summary> To samé, co CreateGrafikaFromForm, ale ukládá do zadaného pole </summary>
@@ -437,11 +441,10 @@ namespace Base
         {
             Rectangle sourceRectangle = new Rectangle(0,0,original.Width, original.Height);
             Rectangle retangleDestination = new Rectangle(0, 0, newX, newY);
-            // Neither the Graphics nor the source bitmap is disposed here, and the caller owns the
-            // returned bitmap.
+            // The source bitmap is not disposed here, and the caller owns the returned bitmap.
             Bitmap newBitmap = new Bitmap(newX, newY);
-            Graphics grTarget = Graphics.FromImage(newBitmap);
-            grTarget.DrawImage(original, retangleDestination, sourceRectangle, GraphicsUnit.Pixel);
+            using (Graphics grTarget = Graphics.FromImage(newBitmap))
+                grTarget.DrawImage(original, retangleDestination, sourceRectangle, GraphicsUnit.Pixel);
             return newBitmap;
         }
 
@@ -487,9 +490,9 @@ namespace Base
                 if (destination.IndexOf(' ') > -1) wantspace = true;
                 if (string.IsNullOrEmpty(parameters)) parameters = string.Empty; //Co když je null
                 string _TextLink = destination;     //Pro uložení výsledného řetězce
-                // The length counts one separator besides the destination and parameters, but not
-                // the quotes added below, so a quoted path makes it two short of the written text.
-                int lenghtTextLink = destination.Length + parameters.Length + 1;  //Délka celého řetezce s parametry
+                // The length counts the quotes added below and the separator only when there are
+                // parameters, so it matches the written text.
+                int lenghtTextLink = destination.Length + (wantspace ? 2 : 0) + (parameters.Length > 0 ? parameters.Length + 1 : 0);  //Délka celého řetezce s parametry
 
                 //Zabezlečení přenosu paramentrů v případě, že je mezera v názvu
                 if (wantspace) _TextLink = "\"" + _TextLink + "\"";
@@ -498,15 +501,16 @@ namespace Base
                 if (parameters != null && parameters.Length > 0) _TextLink = _TextLink + " " + parameters;
 
                 //Zpracování uložení a souborem délky, který bude předán parametrem
-                System.IO.FileStream fsPolozka = new System.IO.FileStream(shortCut, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
-                System.IO.StreamWriter tsPolozka = new System.IO.StreamWriter(fsPolozka);
+                using (System.IO.FileStream fsPolozka = new System.IO.FileStream(shortCut, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite))
+                using (System.IO.StreamWriter tsPolozka = new System.IO.StreamWriter(fsPolozka))
+                {
+                    // The file is written as "<length>#<command line>". For example, "\Prog.exe" with
+                    // "-a" gives "12#\Prog.exe -a".
+                    tsPolozka.Write(lenghtTextLink.ToString() + "#" + _TextLink);
 
-                // The file is written as "<length>#<command line>". For example, "\Prog.exe" with
-                // "-a" gives "12#\Prog.exe -a".
-                tsPolozka.Write(lenghtTextLink.ToString() + "#" + _TextLink);
-
-                tsPolozka.Close();
-                fsPolozka.Close();
+                    tsPolozka.Close();
+                    fsPolozka.Close();
+                }
             }
             catch
             {
