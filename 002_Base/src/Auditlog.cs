@@ -47,9 +47,11 @@ namespace Base
                     // 50-character entry lose their last 40 characters.
                     if (NewData.Length > _MAX_FILE_SIZE) NewData = NewData.Remove(_MAX_FILE_SIZE, NewData.Length - _MAX_FILE_SIZE);
 
-                    System.IO.StreamWriter swAuditlogWrite = new System.IO.StreamWriter(auditlogFile, false, System.Text.Encoding.UTF8);
-                    swAuditlogWrite.WriteLine(NewData);
-                    swAuditlogWrite.Close();
+                    using (System.IO.StreamWriter swAuditlogWrite = new System.IO.StreamWriter(auditlogFile, false, System.Text.Encoding.UTF8))
+                    {
+                        swAuditlogWrite.WriteLine(NewData);
+                        swAuditlogWrite.Close();
+                    }
                     success = true;
                 }
                 catch (System.Exception ex)

@@ -24,7 +24,7 @@ namespace Base
             char[] separators = new char[] { '[', ']' };
 
             char[] valueSeparator = new char[] { '=' };
-            // This stays null until the first header, so key lines must come after a header.
+            // This stays null until the first header; key lines before it are ignored.
             IniSection section = null;
             // Runs of CR and LF split as one, so blank lines never reach the loop.
             string[] lines = System.Text.RegularExpressions.Regex.Split(message, @"[\r\n]+");
@@ -55,7 +55,7 @@ namespace Base
                         // Empty values are dropped, so such a key later reads as missing and the
                         // getters return their default. A repeated key in one section makes Add
                         // throw.
-                        if (string.IsNullOrEmpty(value))
+                        if (string.IsNullOrEmpty(value) || section == null)
                             continue;
                         else
                             section.Add(lineValue.Substring(0, index), value);

@@ -54,12 +54,12 @@ namespace Base
             Auditlog.AddToAuditlog(message);
 
             int timeLeft = _Timeout - elapsed;
-            // Past the timeout no sleep happens; the attempt is logged but the method returns
-            // false.
-            if (timeLeft < 0) return false;
+            // At or past the timeout no sleep happens; the attempt is logged but the method
+            // returns false.
+            if (timeLeft <= 0) return false;
 
             // The last wait is cut to the remaining time: timeout 10, elapsed 8, delay 5 sleeps 2
-            // s; with exactly 0 left it returns true without sleeping.
+            // s.
             if (timeLeft < delay) Thread.Sleep(timeLeft * 1000);
             else Thread.Sleep(delay * 1000);
             return true;
