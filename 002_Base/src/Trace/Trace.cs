@@ -138,8 +138,8 @@ namespace Base.Trace
 
         }
 
-        //Jedním souborem lze souběžně pracovat, ale pokud různá vlákna budou ukonjčovat trasování
-        //s jinou úrovní zanoření, někdy  dojde k zamčení vlákna. Mělo by být vytvořeno více typů.
+        //Jedním souborem lze souběžně pracovat; úrovně zanoření různých vláken se mění pod zámkem
+        //tabulky, takže ukončení trasování s jinou úrovní zanoření vlákno nezamkne.
 
         #region Metody pro jednotlivé typy vnitřních kódů
         internal void DecreseDepth(int threadId, int scopeDepth)
