@@ -559,10 +559,10 @@ namespace Base
                                 {
                                     String format = dr[k].ToString();   //posun sloupce => první sloupec s číslem záznamu v DB
                                     // The formatting is read from the style that is still
-                                    // installed, by the same position j, so Format and FormatInfo
-                                    // carry over from the previous layout until the new style
-                                    // replaces it below.
-                                    if (this.TableStyles.Count > 0)
+                                    // installed, by the same position j when it has one, so Format
+                                    // and FormatInfo carry over from the previous layout until the
+                                    // new style replaces it below.
+                                    if (this.TableStyles.Count > 0 && j < this.TableStyles[0].GridColumnStyles.Count)
                                     {
                                         matchedColumn = this.TableStyles[0].GridColumnStyles[j] as AdvancedTextBoxColumn;
                                         if (matchedColumn != null)
@@ -582,7 +582,9 @@ namespace Base
 
                             // The header is measured in bold with the same "0" padding, and the
                             // column takes the wider of header and widest value.
-                            int hw = (int)Math.Ceiling(g.MeasureString(DGColumns[j].HeaderText + '0', new Font(this.Font.Name, this.Font.Size, this.Font.Style | FontStyle.Bold)).Width);
+                            int hw;
+                            using (Font bold = new Font(this.Font.Name, this.Font.Size, this.Font.Style | FontStyle.Bold))
+                                hw = (int)Math.Ceiling(g.MeasureString(DGColumns[j].HeaderText + '0', bold).Width);
                             if (i < hw)
                                 i = hw;
                             DGColumns[j].Width = i;
@@ -1219,11 +1221,13 @@ namespace Base
 
             /// <summary>
             /// A scanned barcode fills the last focused box, is stored as a key press would store
-            /// it, and moves focus on; with no box focused yet, ActiveFilterBox is null.
+            /// it, and moves focus on; with no box focused yet, it fills the first box.
             /// </summary>
             public override void OnRetrieveMessage(string message)
             {
                 BarCodeScanner.BarCodeReaderEventArgs scanEvent = BarCodeScanner.BarCodeReaderEventArgs.DecodeScannerMessage(message);
+                if (ActiveFilterBox == null)
+                    ActiveFilterBox = (ColumnFilterBox)panel.Controls[0];
                 ActiveFilterBox.FilterValue = scanEvent.BarCode.Trim();
                 fb_KeyDown(ActiveFilterBox, new KeyEventArgs(Keys.None));
                 ActiveFilterBox.Parent.SelectNextControl(ActiveFilterBox, true, true, false, false);
