@@ -36,8 +36,10 @@ namespace Base
             // After any removal, new buttons go to the last row and not to the row that was
             // removed.
             actualIndex = _Panels.Count - 1;
-            // The container height is recomputed from the remaining rows, while LocationForNext
-            // still points below the removed one.
+            // The remaining rows are stacked again from the top, LocationForNext points below the
+            // last one, and the container height is recomputed from them.
+            LocationForNext = new Point();
+            foreach (ControlPanel p in _Panels) { p.Location = LocationForNext; LocationForNext = new Point(0, p.Bottom); }
             OnResize(new EventArgs());
         }
 
