@@ -28,7 +28,7 @@ namespace Base
         private bool focused = false;
         /// <summary>
         /// Everything is drawn here first and copied to the screen in one DrawImage, which avoids
-        /// flicker. It is created at the client size of the first paint.
+        /// flicker. It is created at the client size and made again when that size changes.
         /// </summary>
         private Bitmap m_bmpOffscreen;
         #endregion
@@ -120,8 +120,9 @@ namespace Base
             Brush backgroundBrush = new SolidBrush(this.BackColor);
 
             // Make sure our offscreen Bitmap object is valid
-            if(m_bmpOffscreen==null)
+            if(m_bmpOffscreen==null || m_bmpOffscreen.Size!=this.ClientSize)
             {
+                if (m_bmpOffscreen != null) m_bmpOffscreen.Dispose();
                 m_bmpOffscreen = new Bitmap(this.ClientSize.Width,
                 this.ClientSize.Height);
             }
@@ -169,6 +170,7 @@ namespace Base
                     // the image.
                     imageAttr.SetColorKey(imageColor, imageColor);
                     graphicsOff.DrawImage(image, r, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
+                    imageAttr.Dispose();
 
                     xPos = System.Convert.ToInt32(this.Width / 2 - tf.Width / 2);
                     // Text wider than the button starts at the left margin instead of a negative
@@ -191,13 +193,14 @@ namespace Base
                     int width = (ratio < 1) ? (System.Convert.ToInt32(image.Width * ratio)) : (image.Width);
 
                     xPos = distance;
-                    yPos = (this.Height / 2 - width / 2);
+                    yPos = (this.Height / 2 - height / 2);
                     _CorrectPosition(ref xPos, ref yPos);
                     Rectangle r = new Rectangle(xPos, yPos, width, height);
                     ImageAttributes imageAttr = new ImageAttributes();
                     Color imageColor = this.BackgroundImageColor();
                     imageAttr.SetColorKey(imageColor, imageColor);
                     graphicsOff.DrawImage(image, r, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
+                    imageAttr.Dispose();
 
                     // Space left for the text to the right of the image, less the right margin.
                     int w = this.Width - ((r.Left + r.Width) + distance);
@@ -231,6 +234,7 @@ namespace Base
                 Color imageColor = this.BackgroundImageColor();
                 imageAttr.SetColorKey(imageColor, imageColor);
                 graphicsOff.DrawImage(image, new Rectangle(xPos, yPos, width, height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, imageAttr);
+                imageAttr.Dispose();
             }
             else if(!string.IsNullOrEmpty(this.Text)) // with Text only
             {
@@ -266,7 +270,8 @@ namespace Base
                         graphicsOff.DrawLine(dark, r1.Left + w1, r1.Top, r1.Left + w1, r1.Top + h1);
                     }
                     else
-                        graphicsOff.DrawRectangle(new Pen(Color.Black), new Rectangle(r1.Left, r1.Top, w1, h1));
+                        using (Pen black = new Pen(Color.Black))
+                            graphicsOff.DrawRectangle(black, new Rectangle(r1.Left, r1.Top, w1, h1));
 
                     // The dashed focus frame is inset 5 px and drawn only while not pressed and
                     // with a border style other than None.
@@ -275,6 +280,7 @@ namespace Base
                         Pen focusPen = new Pen(Color.Black);
                         focusPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         graphicsOff.DrawRectangle(focusPen, r1.Left + 5, r1.Top + 5, w1 - 10, h1 - 10);
+                        focusPen.Dispose();
                     }
                 }
                 else
@@ -286,16 +292,24 @@ namespace Base
                         graphicsOff.DrawLine(dark, r1.Left, r1.Top, r1.Left, r1.Top + h1);
                         graphicsOff.DrawLine(white, r1.Left, r1.Top + h1, r1.Left + w1, r1.Top + h1);
                         graphicsOff.DrawLine(white, r1.Left + w1, r1.Top, r1.Left + w1, r1.Top + h1);
+                        white.Dispose();
                     }
                     else
-                        graphicsOff.DrawRectangle(new Pen(Color.Black, 5), new Rectangle(r1.Left, r1.Top, w1, h1 ));
+                        using (Pen thick = new Pen(Color.Black, 5))
+                            graphicsOff.DrawRectangle(thick, new Rectangle(r1.Left, r1.Top, w1, h1 ));
                 }
             }
             else if (bPushed)
             {
                 // With no border, a pressed button still shows a thick black frame as feedback.
-                graphicsOff.DrawRectangle(new Pen(Color.Black, 5), new Rectangle(r1.Left, r1.Top, w1, h1));
+                using (Pen thick = new Pen(Color.Black, 5))
+                    graphicsOff.DrawRectangle(thick, new Rectangle(r1.Left, r1.Top, w1, h1));
             }
+            dark.Dispose();
+            light.Dispose();
+            textBrush.Dispose();
+            backgroundBrush.Dispose();
+            graphicsOff.Dispose();
 
             e.Graphics.DrawImage(m_bmpOffscreen, 0, 0);
             base.OnPaint(e);
