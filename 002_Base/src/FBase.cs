@@ -139,10 +139,11 @@ namespace Base
                 _KeyBoardStatuslabel.Text = MobileDevice.KeyBoard.CurrentKeyState;
                 // Width is the measured text plus 5 pixels of padding; the label starts at width 0
                 // and grows to fit.
-                _KeyBoardStatuslabel.Size =
-                    new Size(
-                             (int)Others.CreateGraphicsFromForm(this).MeasureString(_KeyBoardStatuslabel.Text, _KeyBoardStatuslabel.Font).Width + 5,
-                             _KeyBoardStatuslabel.Height);
+                using (Graphics g = Others.CreateGraphicsFromForm(this))
+                    _KeyBoardStatuslabel.Size =
+                        new Size(
+                                 (int)g.MeasureString(_KeyBoardStatuslabel.Text, _KeyBoardStatuslabel.Font).Width + 5,
+                                 _KeyBoardStatuslabel.Height);
                 _KeyBoardStatuslabel.Refresh();
             }
         }
@@ -235,8 +236,9 @@ namespace Base
                         // inicializace pro info, event IsBatteryLow
                         BarCodeScanner.MobileDevice.Battery.EnableBatteryManager = true;
 
-                        // Each rebuild subscribes again, so repeated calls add more handlers; the
-                        // handler ignores repeats of the same level.
+                        // Each rebuild subscribes once; Dispose unsubscribes again.
+                        BarCodeScanner.MobileDevice.Battery.OnBatteryIndikatorChange -=
+                            _Battery_OnBatteryIndikatorChange;
                         BarCodeScanner.MobileDevice.Battery.OnBatteryIndikatorChange +=
                             _Battery_OnBatteryIndikatorChange;
 
@@ -290,14 +292,16 @@ namespace Base
                     {
                         if (MobileDevice.IsWinMobile)
                         {
-                            // On Windows Mobile a fresh menu is attached each time this runs in
-                            // windowed mode; plain CE maximizes instead.
-                            HlavniMenu = new MainMenu();
+                            // On Windows Mobile the form's menu (a new one when it has none) is
+                            // attached each time this runs in windowed mode; plain CE maximizes
+                            // instead.
+                            if (HlavniMenu == null) HlavniMenu = new MainMenu();
                             Menu = HlavniMenu;
                         }
                         else WindowState = FormWindowState.Maximized;
                     }
                 }
+                g.Dispose();
                 SetWindowPosition();
             }
             finally
@@ -576,6 +580,7 @@ namespace Base
             }
             base.Dispose(disposing);
             MobileDevice.WLAN.OnWLANIndikatorChange -= _WLAN_OnWLANIndikatorChange;
+            MobileDevice.Battery.OnBatteryIndikatorChange -= _Battery_OnBatteryIndikatorChange;
 
             // After the window goes away, the current WLAN state is sent out again so any
             // remaining indicator updates.
