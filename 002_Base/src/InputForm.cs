@@ -166,6 +166,7 @@ namespace Base
                     // for example 16 px of height gives 4 px.
                     margin = textHeightStd / 4;
                 }
+                g.Dispose();
 
                 SuspendLayout();
                 _Label.Location = new Point(margin, margin);

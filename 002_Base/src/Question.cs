@@ -200,7 +200,9 @@ namespace Base
             // With a 200 px wide client area and 2 columns, each button is (200 - 3 × 5) / 2 = 92
             // px wide.
             int wid = (this.ClientSize.Width - (pocSloupcu + 1) * _Distance) / pocSloupcu;
-            int hei = Convert.ToInt32(Math.Ceiling(Others.CreateGraphicsFromForm(this).MeasureString(_Tlacitka[0].Text, _Tlacitka[0].Font).Height * HEIGHT_MULTIPLIER));
+            int hei;
+            using (Graphics g = Others.CreateGraphicsFromForm(this))
+                hei = Convert.ToInt32(Math.Ceiling(g.MeasureString(_Tlacitka[0].Text, _Tlacitka[0].Font).Height * HEIGHT_MULTIPLIER));
             // The form height is recomputed to fit all rows, three gaps and the label.
             this.ClientSize = new Size(this.ClientSize.Width, (poc_radku) * (hei + marginHei) + (_Distance *3) + (_LblMsg == null ? 0 : _LblMsg.Size.Height));
             int index = 0;
