@@ -36,10 +36,8 @@ namespace Base
             // After any removal, new buttons go to the last row and not to the row that was
             // removed.
             actualIndex = _Panels.Count - 1;
-            // The remaining rows are stacked again from the top, LocationForNext points below the
-            // last one, and the container height is recomputed from them.
-            LocationForNext = new Point();
-            foreach (ControlPanel p in _Panels) { p.Location = LocationForNext; LocationForNext = new Point(0, p.Bottom); }
+            // The remaining rows are stacked again from the top and the container height is
+            // recomputed from them.
             OnResize(new EventArgs());
         }
 
@@ -61,7 +59,8 @@ namespace Base
             }
 
             _Panels[actualIndex].AddControl(btn);
-
+            // The row took the height of its buttons, so the rows are stacked again.
+            OnResize(new EventArgs());
         }
 
         int AddPanel()
@@ -93,15 +92,20 @@ namespace Base
 
         protected override void OnResize(EventArgs e)
         {
+            // The next row goes below the last one, or to the top when there is none.
+            LocationForNext = new Point();
             if (_Panels.Count > 0)
             {
                 int newHeight = 0;
 
                 foreach (ControlPanel parent in _Panels)
                 {
-                    // Each row is stretched to the container width and keeps its own height.
+                    // Each row is stretched to the container width, keeps its own height and is
+                    // placed right below the previous one.
                     parent.Size = new Size(Width, parent.Height);
+                    parent.Location = LocationForNext;
                     newHeight += parent.Height;
+                    LocationForNext = new Point(0, newHeight);
                 }
 
                 // The container height becomes the sum of the row heights; with no rows it is left
