@@ -44,6 +44,16 @@ namespace Tests
             Cekej(() => !Krizek.Visible);
         }
 
+        [Fact]
+        public void ZavreniBezSpojeniZastaviCasovacTlacitka()
+        {
+            _Server.Stop();
+            Cekej(() => Krizek.Visible);
+            _Form.Close();
+            object casovac = typeof(Form1).GetField("closeButtonTimer", Vse).GetValue(_Form);
+            Assert.False((bool)typeof(Base.Timer).GetField("_isRunning", Vse).GetValue(casovac));
+        }
+
         [Theory]
         [InlineData("spatne", false)]
         [InlineData("KONEC", true)]

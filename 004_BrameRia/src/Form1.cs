@@ -682,6 +682,8 @@ namespace BrameRia
                     //stop timers and dispose scanner
                     showFormTimer.Stop();
                     BatteryTimer.Stop();
+                    closeButtonTimer.Stop();
+                    keyBoardlabelTimer.Stop();
                     MobileDevice.Dispose();
 
                     //disconnect trace
