@@ -120,6 +120,18 @@ namespace Tests
             Assert.Equal("kod\tnazev\tmnozstvi\tbarva", ini["Objekt2"]["SloupcePoradi"]);
         }
 
+        [Theory]
+        [InlineData("SloupceSirka=45\t\t65\t0")]
+        [InlineData("")]
+        public void PrazdnaSirkaSloupceJeNula(string sirky)
+        {
+            string ini = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(TerminalServer.Server).Assembly.Location), "forms", "02_browser.ini"));
+            TBrowser b = (TBrowser)Kresli(ini.Replace("SloupceSirka=45\t105\t65\t0", sirky)).getControlByID(2);
+            Assert.Equal(4, b.Columns.Count);
+            Assert.Equal(0, b.Columns[1].Sirka);
+            Assert.Equal(5, b.Items.Count);
+        }
+
         [Fact]
         public void EscNaBrowseruPosleStorno()
         {

@@ -118,8 +118,10 @@ namespace BrameRia
                 columnWidth = 0;
                 findPos = ColumnWidthsStr.IndexOf(COLUMN_DELIMITER_CHAR);
                 if (findPos >= 0) {
-                    // A non-numeric width throws here and stops the parse of the whole section.
-                    columnWidth = Convert.ToInt32(ColumnWidthsStr.Substring(0, findPos));
+                    // An empty width stays zero; a non-numeric width throws here and stops the
+                    // parse of the whole section.
+                    if (findPos > 0)
+                        columnWidth = Convert.ToInt32(ColumnWidthsStr.Substring(0, findPos));
                     ColumnWidthsStr = ColumnWidthsStr.Substring(findPos + 1);
                 }
 
