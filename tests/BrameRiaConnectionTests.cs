@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Base;
@@ -52,6 +53,19 @@ namespace Tests
             _Form.Close();
             object casovac = typeof(Form1).GetField("closeButtonTimer", Vse).GetValue(_Form);
             Assert.False((bool)typeof(Base.Timer).GetField("_isRunning", Vse).GetValue(casovac));
+        }
+
+        [Fact]
+        public void NeznamaKlavesaServisuNezastaviNacteniNastaveni()
+        {
+            string slozka = Form1.AppPath, jina = Path.Combine(Path.GetTempPath(), "BrameRiaTests");
+            Directory.CreateDirectory(jina);
+            File.WriteAllText(Path.Combine(jina, "client.txt"), "Service=Ctrl+F12\r\nHesloUkonceni=jine\r\n");
+            typeof(Form1).GetField("_AppPath", Vse).SetValue(null, jina);
+            try { cIni.LoadConfigFile(); }
+            finally { typeof(Form1).GetField("_AppPath", Vse).SetValue(null, slozka); }
+            Assert.Equal(Keys.None, cIni.Service.KeyData);
+            Assert.Equal("jine", cIni.HesloUkonceni);
         }
 
         [Theory]

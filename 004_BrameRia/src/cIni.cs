@@ -145,10 +145,9 @@ namespace BrameRia
                         shortCut |= (Keys)Enum.Parse(typeof(System.Windows.Forms.Keys), k, true);
                 }
             }
-            catch (Exception e) 
+            catch (Exception) 
             {
                 shortCut = Keys.None;
-                throw e;
             }
             return new KeyEventArgs(shortCut);
         }
