@@ -218,14 +218,14 @@ namespace BrameRia
 
         /// <summary>
         /// Lines starting with ; are comments and are skipped. The file must exist, because
-        /// StreamReader throws otherwise, and the reader is never closed.
+        /// StreamReader throws otherwise.
         /// </summary>
         private static string ReadINIFile()
         {
             string sPath = string.Empty;
             StringBuilder sB = new StringBuilder();
             sPath = Path.Combine(Form1.AppPath, "client.txt");
-            StreamReader sr = new StreamReader(sPath);
+            using (StreamReader sr = new StreamReader(sPath))
 			while (!sr.EndOfStream)
             {
                 string line = sr.ReadLine().Trim();
