@@ -62,7 +62,7 @@ namespace BrameRia
 
         private void em_Closed(object sender, EventArgs e)
         {            
-            em.Dispose();
+            ((Form)sender).Dispose();
             em = null;
             base.TopMost = true;
             base.BringToFront();
