@@ -404,8 +404,8 @@ namespace BrameRia
                     Rectangle sipPoss = MobileDevice.SIP.Bounds;
 
                     //inputCotrol in SIP
-                    if (sipPoss.IntersectsWith(control.Bounds))
-                        Y = control.Location.Y - sipPoss.Height;
+                    if (sipPoss.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
+                        Y = control.Parent.PointToScreen(control.Location).Y - sipPoss.Height;
                     else
                         Y = control.PointToScreen(new Point(0, control.Height)).Y;
 
