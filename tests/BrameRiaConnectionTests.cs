@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Base;
@@ -42,6 +43,29 @@ namespace Tests
             Assert.Equal(_Form.ClientSize.Width, Krizek.Right);
             _Server.Start(_Port);
             Cekej(() => !Krizek.Visible);
+        }
+
+        [Fact]
+        public void ZavreniBezSpojeniZastaviCasovacTlacitka()
+        {
+            _Server.Stop();
+            Cekej(() => Krizek.Visible);
+            _Form.Close();
+            object casovac = typeof(Form1).GetField("closeButtonTimer", Vse).GetValue(_Form);
+            Assert.False((bool)typeof(Base.Timer).GetField("_isRunning", Vse).GetValue(casovac));
+        }
+
+        [Fact]
+        public void NeznamaKlavesaServisuNezastaviNacteniNastaveni()
+        {
+            string slozka = Form1.AppPath, jina = Path.Combine(Path.GetTempPath(), "BrameRiaTests");
+            Directory.CreateDirectory(jina);
+            File.WriteAllText(Path.Combine(jina, "client.txt"), "Service=Ctrl+F12\r\nHesloUkonceni=jine\r\n");
+            typeof(Form1).GetField("_AppPath", Vse).SetValue(null, jina);
+            try { cIni.LoadConfigFile(); }
+            finally { typeof(Form1).GetField("_AppPath", Vse).SetValue(null, slozka); }
+            Assert.Equal(Keys.None, cIni.Service.KeyData);
+            Assert.Equal("jine", cIni.HesloUkonceni);
         }
 
         [Theory]

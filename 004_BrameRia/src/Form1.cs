@@ -273,8 +273,7 @@ namespace BrameRia
             if (enable)
             {
                 KeyStatusLabel.Text = MobileDevice.KeyBoard.CurrentKeyState;
-                Font f = new Font("Arial", 18, FontStyle.Bold);
-                KeyStatusLabel.Font = f;
+                Font f = KeyStatusLabel.Font;
                 SizeF size = Base.Others.Grafika.MeasureString(KeyStatusLabel.Text, f);
                 KeyStatusLabel.Size = new Size(Convert.ToInt32(size.Width) + 5, Convert.ToInt32(size.Height) + 5);
                 int x = (Screen.PrimaryScreen.Bounds.Width / 2) - (KeyStatusLabel.Width / 2);
@@ -405,8 +404,8 @@ namespace BrameRia
                     Rectangle sipPoss = MobileDevice.SIP.Bounds;
 
                     //inputCotrol in SIP
-                    if (sipPoss.IntersectsWith(control.Bounds))
-                        Y = control.Location.Y - sipPoss.Height;
+                    if (sipPoss.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
+                        Y = control.Parent.PointToScreen(control.Location).Y - sipPoss.Height;
                     else
                         Y = control.PointToScreen(new Point(0, control.Height)).Y;
 
@@ -682,6 +681,8 @@ namespace BrameRia
                     //stop timers and dispose scanner
                     showFormTimer.Stop();
                     BatteryTimer.Stop();
+                    closeButtonTimer.Stop();
+                    keyBoardlabelTimer.Stop();
                     MobileDevice.Dispose();
 
                     //disconnect trace
