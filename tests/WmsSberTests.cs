@@ -140,6 +140,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void VydejZboziRadekMezitimVydanyNechaSberPrazdny()
+		{
+			// the open line is listed, but issued elsewhere before it is loaded: Sběr is built empty
+			WmsServer.Obsluha rozdil = Server.Dotazy["wms_rozdil"];
+			Server.Dotazy["wms_rozdil"] = beh =>
+			{
+				WmsServer.Tabulka t = rozdil(beh);
+				if (beh["polozka"] != null) t.Radky.Clear();
+				return t;
+			};
+			string zbozi = null;
+			using (Dialogy d = new Dialogy().Odpovez<FFunction>(f =>
+			{
+				zbozi = Pole(f, FFunction.WMSTextBoxesEnum.zbozi).TextValue;
+				f.Close();
+			}))
+			{
+				FModul.MenuAction(Funkce(1, WMSFunkce.VydejZbozi, "Výdej zboží"), null);
+				Assert.Null(d.Chyba);
+			}
+			Assert.Equal("", zbozi);
+		}
+
+		[Fact]
 		public void ZrusenyVyberRozpracovanychSeNeopakuje()
 		{
 			// two in-progress issues: their list is offered once; cancelled, a new document is begun

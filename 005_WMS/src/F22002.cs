@@ -408,11 +408,10 @@ namespace WMS
                     try
                     {
                         _DefaultMode = true;
-                        TabSber.NactiPolozkuWMSkUlozeni(value, DokladWMSArgs.DokladWMS,
+                        // Set only when the load finds the line; otherwise the caller prepares
+                        // the tab itself.
+                        setEntryDone = TabSber.NactiPolozkuWMSkUlozeni(value, DokladWMSArgs.DokladWMS,
                             GetParamMJ(DokladSPodkladem?Globals.TypMerneJednotky.Camo:Globals.TypMerneJednotky.Zbozi), Finfo.Funkce);
-                        // Set once the load call returns without throwing, for any positive row
-                        // value.
-                        setEntryDone = true;
                     }
                     finally
                     {
