@@ -13,8 +13,8 @@ namespace Tests
 {
 	/// <summary>
 	/// 005: the WMS document store (Globals.DokladWMSArgs, InsertUpdateDokladWMS, the Rozpr. and
-	/// Úkoly tabs of FModul, PrevzetiUkolu), Globals.CatchEx and the FMultiSelect veto, against the
-	/// server stand-in.
+	/// Úkoly tabs of FModul, PrevzetiUkolu), Globals.CatchEx, the FMultiSelect veto and the edit
+	/// keys of GridPanel, against the server stand-in.
 	/// </summary>
 	public class WmsGlobalsTests : WmsKlient
 	{
@@ -160,6 +160,38 @@ namespace Tests
 			using (FMultiSelect ms = new FMultiSelect(cfg))
 			using (new Dialogy().Stiskni(Message.GetMessage("Zrušit")))
 				Assert.Throws<FSilentException>(() => ms.GetDocuments());
+		}
+
+		[Fact]
+		public void GridPanelEditWrapsAroundRows()
+		{
+			// editable columns b, c of three rows: Down past the last row goes to the first, Up
+			// past the first to the last
+			System.Data.DataTable t = new System.Data.DataTable();
+			foreach (string s in new[] { "id", "a", "b", "c" })
+				t.Columns.Add(s);
+			for (int i = 1; i <= 3; i++)
+				t.Rows.Add(i, "a", "b", "c");
+			using (Form f = new Form())
+			{
+				GridPanel p = new GridPanel(t);
+				p.Dock = DockStyle.Fill;
+				f.Controls.Add(p);
+				p.EditedColumns(new[] { 1, 2 });
+				p.AddEdit();
+				f.Show();
+				Application.DoEvents();
+				TextBox edit = Pole<TextBox>(p, "_TbEdit");
+				Action<int, int, Keys> stiskni = (radek, sloupec, klavesa) =>
+				{
+					p.Grid.CurrentCell = new DataGridCell(radek, sloupec);
+					typeof(Control).GetMethod("OnKeyDown", Vse).Invoke(edit, new object[] { new KeyEventArgs(klavesa) });
+				};
+				stiskni(2, 1, Keys.Down);
+				Assert.Equal(new DataGridCell(0, 1), p.Grid.CurrentCell);
+				stiskni(0, 2, Keys.Up);
+				Assert.Equal(new DataGridCell(2, 2), p.Grid.CurrentCell);
+			}
 		}
 	}
 }

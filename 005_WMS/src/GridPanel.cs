@@ -526,12 +526,11 @@ namespace WMS
 			DataView dw = (DataView)_Grid.DataSource;
 			int item = currCell.RowNumber;
 			int sub_item = currCell.ColumnNumber - 1;
-			// From the first row the search wraps to the last. Starting at Rows.Count points one
-			// row past the end; the first cell tried there has column ColumnNumber - 1, for
-			// example 2 when the current column is 3.
+			// From the first row the search wraps to the last row, from its last column.
 			if (item <= 0)
 			{// na první položku razi poslední
-				item = dw.Table.Rows.Count;
+				item = dw.Table.Rows.Count - 1;
+				sub_item = dw.Table.Columns.Count - 1;
 			}
 			//***************** nasledující editovatelný řádek
 			for (int i = item; i >= 0; i--)
@@ -563,12 +562,11 @@ namespace WMS
 			//***************** nasledující editovatelný řádek
 			int item = currCell.RowNumber;
 			int sub_item = currCell.ColumnNumber + 1;
-			// On the last row, item becomes -1 so the scan starts one row before the first. With 5
-			// rows and current row 4, the first cell tried is (-1, ColumnNumber+1), then row 0
-			// from column 0.
+			// From the last row the search wraps to the first row, from its first column.
 			if (item >=dw.Table.Rows.Count-1)
 			{// na poslední položce razi první
-				item = -1;
+				item = 0;
+				sub_item = 0;
 			}
 
 			for (int i = item; i < dw.Table.Rows.Count; i++)
