@@ -372,9 +372,12 @@ namespace WMS
                 int sablona = 0;
                 GetZasilkaInfo(zasilka, out sablona, out atributy);
 
-                // A zero template is only reported; printing still goes ahead with sablona 0.
+                // A zero template is reported and nothing is printed.
                 if (sablona == 0)
+                {
                     Message.Error("K zásilce se nedohledala šablona štítků.");
+                    return;
+                }
                 string printer = Params.GetStringValue("tiskarna", "");
 
                 XMLRunArgs rArgs = new XMLRunArgs(22933, 22351);
