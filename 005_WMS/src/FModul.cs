@@ -938,6 +938,7 @@ namespace WMS
 			{
 				sb.Append("DpiX:" + '\t' + gr.DpiX.ToString() + "\r\n");
 				sb.Append("DpiY:" + '\t' + gr.DpiY.ToString() + "\r\n\r\n");
+				gr.Dispose();
 			}
 
 			string[] soubory;

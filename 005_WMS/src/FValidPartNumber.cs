@@ -117,6 +117,7 @@ namespace WMS
             _LabelText.TextAlignment = LabelTextAlignment.TopLeft;
             _LabelText.Text = Base.Message.GetMessage("Part Number");
             SizeF s = grf.MeasureString(_LabelText.Text, _LabelText.Font);
+            grf.Dispose();
             _LabelText.Width = Convert.ToInt32(s.Width) + 10;
             //
             _EditPrNm = new TextBox();
@@ -152,6 +153,7 @@ namespace WMS
                 // The info label starts one text line (the height of "W") plus 10 px below the
                 // top.
                 _LabelInfo.Location = new Point(5, Convert.ToInt32(grf.MeasureString("W", _LabelInfo.Font).Height + 10));
+                grf.Dispose();
                 _LabelInfo.Width = this.ClientRectangle.Width - 10;
                 _LabelText.Location = new Point(5, _LabelInfo.Bounds.Bottom);
                 _EditPrNm.Location = new Point(_LabelText.Bounds.Right, _LabelText.Bounds.Top);
