@@ -61,11 +61,13 @@ namespace Tests
         public void ConnectorLogsOnProcessesXmlAndLogsOff()
         {
             string active = XmlConnector.GetActiveServer(_Url);
-            Assert.Equal(_Url + "data.asmx", active);
+            // GETREDIRECTINFO answers empty: the server asked is the active one, its gateway beside data.asmx.
+            Assert.Equal(_Url.TrimEnd('/'), active);
             Assert.Equal(new[] { "test", "vyvoj" }, XmlConnector.GetProfiles(active));
 
             XmlConnector c = new XmlConnector(_Url, "test", "Skladnik", "heslo");
             c.Connect();
+            Assert.Equal(_Url + "servicegate.asmx", c.ActiveServer);
             string token = c.SessionToken;
             Assert.False(string.IsNullOrEmpty(token));
             XmlResult r = new XmlResult(c.ProcessXml("<RUN CLASSID=\"22264\" FUNCTIONID=\"22680\" code=\"prihlaseni\" uzivatel=\"skladnik\"/>"));

@@ -680,10 +680,10 @@ namespace XmlCommunicator
             if (server == null || server.StartsWith("ERROR:"))
                throw (new XmlConnectorException("Chyba GETREDIRECTINFO na adrese " + url + ": " + server, null));
 
-            // An empty redirect answer means the queried URL itself is the active server,
-            // including its data.asmx suffix, to which _Reconnect still adds "/servicegate.asmx".
+            // An empty redirect answer means the queried server itself is the active one: its
+            // address without data.asmx, to which _Reconnect adds "/servicegate.asmx".
             if (server == "")
-               server = url;
+               server = url.Substring(0, url.LastIndexOf('/'));
 
             return server;
          }
