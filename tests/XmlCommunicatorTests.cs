@@ -143,6 +143,21 @@ namespace Tests
         }
 
         [Fact]
+        public void DataSetAnswerReadsColumnsOfRestrictedTypes()
+        {
+            // A restriction without maxLength (decimal) ends with its type; the next column keeps its own length.
+            var dt = MyXmlReader.ReadToDataTable("<NewDataSet><xs:schema id=\"NewDataSet\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">" +
+                "<xs:element name=\"Table1\"><xs:complexType><xs:sequence>" +
+                "<xs:element name=\"cena\"><xs:simpleType><xs:restriction base=\"xs:decimal\"><xs:totalDigits value=\"18\"/></xs:restriction></xs:simpleType></xs:element>" +
+                "<xs:element name=\"nazev\"><xs:simpleType><xs:restriction base=\"xs:string\"><xs:maxLength value=\"20\"/></xs:restriction></xs:simpleType></xs:element>" +
+                "</xs:sequence></xs:complexType></xs:element></xs:schema>" +
+                "<Table1><cena>12.5</cena><nazev>Krabice</nazev></Table1></NewDataSet>", "Table1");
+            Assert.Equal(12.5m, dt.Rows[0]["cena"]);
+            Assert.Equal("Krabice", dt.Rows[0]["nazev"]);
+            Assert.Equal(20, dt.Columns["nazev"].MaxLength);
+        }
+
+        [Fact]
         public void BrowseResponseReadsTableAndCaptions()
         {
             BrowseResponse response = new BrowseResponse();

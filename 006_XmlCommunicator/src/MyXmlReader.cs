@@ -119,8 +119,10 @@ namespace XmlCommunicator
 											TypeProperty = _Xtr.Value;
 											
 											while (_Xtr.Read())
-												// read for max length of column
-												if (_Xtr.NodeType == XmlNodeType.Element && _Xtr.Name =="xs:maxLength") 
+												// read for max length of column, up to the end of its type
+												if (_Xtr.NodeType == XmlNodeType.EndElement && _Xtr.Name == "xs:simpleType")
+													break;
+												else if (_Xtr.NodeType == XmlNodeType.Element && _Xtr.Name =="xs:maxLength") 
 												{
 													_Xtr.MoveToAttribute("value");
 													Length = _Xtr.Value;
