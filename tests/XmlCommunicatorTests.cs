@@ -70,6 +70,7 @@ namespace Tests
         {
             Record record = new Record(22264, 5);
             record.Attributes.Add(new Attribute("poznamka", "text", false));
+            record.Attributes.Add(new Attribute("nazev", "\U00020B9F\u0001", false));
             record.Relations.Add(new Relation(12, RelationSide.Right, false, 100, 0, new SqlInt32[] { 7, SqlInt32.Null }));
             XmlInsertUpdate request = new XmlInsertUpdate();
             request.Records.Add(record);
@@ -79,6 +80,8 @@ namespace Tests
             XmlElement attribute = (XmlElement)root.GetElementsByTagName("ATTRIBUTE")[0];
             Assert.Equal("poznamka", attribute.GetAttribute("name"));
             Assert.Equal("text", attribute.InnerText);
+            // A character above the basic plane stays, a control character goes.
+            Assert.Equal("\U00020B9F", root.GetElementsByTagName("ATTRIBUTE")[1].InnerText);
             XmlElement relation = (XmlElement)root.GetElementsByTagName("RELATION")[0];
             Assert.Equal("R", relation.GetAttribute("ORIENTATION"));
             Assert.Equal("replace", relation.GetAttribute("action"));
