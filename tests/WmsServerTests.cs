@@ -97,6 +97,19 @@ namespace Tests
         }
 
         [Fact]
+        public void IdleLogoffWithServerDownKeepsSession()
+        {
+            XmlConnector c = Pripoj();
+            string token = c.SessionToken;
+            c.CasOdpojeni = 1;
+            _Servery[0].Stop();
+            // After a minute without calls the timer logs off; the server is gone, the program goes on.
+            System.Threading.Thread.Sleep(62000);
+            c.CasOdpojeni = 0;
+            Assert.Equal(token, c.SessionToken);
+        }
+
+        [Fact]
         public void RunFiltersNamedQueryByParametersAndUserData()
         {
             XMLRunArgs args = new XMLRunArgs(22680, 22264);

@@ -564,15 +564,20 @@ namespace XmlCommunicator
          // At 12 ticks of 5 seconds per minute, 10 minutes means logoff at tick 120. The equality
          // test fires only once per count, and the counter keeps rising after that until the next
          // call resets it.
+         // A failed logoff (server not reachable) keeps the session; thrown here, on the timer
+         // thread, it would end the program.
          if ((long)_TimerTicks == _CasOdpojeniMin * 12)
-            Disconnect();
+         {
+            try { Disconnect(); }
+            catch (XmlConnectorException) { }
+         }
 
          _TimerTicks++;
       }
 
       public void Disconnect()
       {
-         // Runs on the timer thread too; if LogOff throws there, nothing catches the exception.
+         // Runs on the timer thread too, where _Timer_Tick catches a failed LogOff.
          if (!string.IsNullOrEmpty(_ServiceGate.Url))
          {
             if (!string.IsNullOrEmpty(_SessionToken))
