@@ -641,9 +641,9 @@ namespace XmlCommunicator
                _Reconnect();
 
             result = _ServiceGate.ProcessXml(_SessionToken, inputXml);
-            // The check needs a position above 0, so a reply that starts with this text is not
-            // retried. The retry happens only once.
-            if (0 < result.IndexOf("ERROR: ServerToClientData is null. Session is not defined on server."))
+            // The text may stand anywhere in the reply, also at its start. The retry happens only
+            // once.
+            if (0 <= result.IndexOf("ERROR: ServerToClientData is null. Session is not defined on server."))
             {
                _Reconnect();
                result = _ServiceGate.ProcessXml(_SessionToken, inputXml);
