@@ -48,8 +48,16 @@ namespace XmlCommunicator
         public MyXmlReader(string url) 
         {
             _Url = url;
-            // This reader owns the file at url: Close deletes it.
-            _MyXmlReader(new XmlTextReader(url));
+            // This reader owns the file at url: Close deletes it, also when its schema cannot be read.
+            try
+            {
+                _MyXmlReader(new XmlTextReader(url));
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
         }
 
 		public MyXmlReader(XmlTextReader xtr)  
