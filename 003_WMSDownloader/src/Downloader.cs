@@ -488,13 +488,6 @@ namespace WMSDownloader
                 dir = Path.Combine(dir, file.PluginName);
             }
 
-            // Informace o tom, že jsem zaèal stahovat další soubor
-            {
-                LoadFileBeforeEventArgs args = new LoadFileBeforeEventArgs(file);
-                if (_OnLoadFileBefore != null)
-                    _OnLoadFileBefore(this, ref args);
-            }
-
             if ((file.DirectUpdate) && (File.Exists(file.FullFileName)))
                 File.Delete(file.FullFileName);
             
