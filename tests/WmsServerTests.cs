@@ -61,11 +61,13 @@ namespace Tests
         public void ConnectorLogsOnProcessesXmlAndLogsOff()
         {
             string active = XmlConnector.GetActiveServer(_Url);
-            Assert.Equal(_Url + "data.asmx", active);
+            // GETREDIRECTINFO answers empty: the server asked is the active one, its gateway beside data.asmx.
+            Assert.Equal(_Url.TrimEnd('/'), active);
             Assert.Equal(new[] { "test", "vyvoj" }, XmlConnector.GetProfiles(active));
 
             XmlConnector c = new XmlConnector(_Url, "test", "Skladnik", "heslo");
             c.Connect();
+            Assert.Equal(_Url + "servicegate.asmx", c.ActiveServer);
             string token = c.SessionToken;
             Assert.False(string.IsNullOrEmpty(token));
             XmlResult r = new XmlResult(c.ProcessXml("<RUN CLASSID=\"22264\" FUNCTIONID=\"22680\" code=\"prihlaseni\" uzivatel=\"skladnik\"/>"));
@@ -92,6 +94,19 @@ namespace Tests
             XmlConnector.XmlConnectorException ex = Assert.Throws<XmlConnector.XmlConnectorException>(() => c.Connect());
             Assert.Contains("ERROR:", ex.Message);
             Assert.Null(c.SessionToken);
+        }
+
+        [Fact]
+        public void IdleLogoffWithServerDownKeepsSession()
+        {
+            XmlConnector c = Pripoj();
+            string token = c.SessionToken;
+            c.CasOdpojeni = 1;
+            _Servery[0].Stop();
+            // After a minute without calls the timer logs off; the server is gone, the program goes on.
+            System.Threading.Thread.Sleep(62000);
+            c.CasOdpojeni = 0;
+            Assert.Equal(token, c.SessionToken);
         }
 
         [Fact]

@@ -70,6 +70,7 @@ namespace Tests
         {
             Record record = new Record(22264, 5);
             record.Attributes.Add(new Attribute("poznamka", "text", false));
+            record.Attributes.Add(new Attribute("nazev", "\U00020B9F\u0001", false));
             record.Relations.Add(new Relation(12, RelationSide.Right, false, 100, 0, new SqlInt32[] { 7, SqlInt32.Null }));
             XmlInsertUpdate request = new XmlInsertUpdate();
             request.Records.Add(record);
@@ -79,6 +80,8 @@ namespace Tests
             XmlElement attribute = (XmlElement)root.GetElementsByTagName("ATTRIBUTE")[0];
             Assert.Equal("poznamka", attribute.GetAttribute("name"));
             Assert.Equal("text", attribute.InnerText);
+            // A character above the basic plane stays, a control character goes.
+            Assert.Equal("\U00020B9F", root.GetElementsByTagName("ATTRIBUTE")[1].InnerText);
             XmlElement relation = (XmlElement)root.GetElementsByTagName("RELATION")[0];
             Assert.Equal("R", relation.GetAttribute("ORIENTATION"));
             Assert.Equal("replace", relation.GetAttribute("action"));
@@ -140,6 +143,21 @@ namespace Tests
             Assert.Equal(XmlResult.AuditlogState.SuccessWithWarning, audit.State);
             Assert.Equal(8, audit.AuditlogID);
             Assert.Equal(" chyba\r\n pozor\r\n", audit.Messages.message);
+        }
+
+        [Fact]
+        public void DataSetAnswerReadsColumnsOfRestrictedTypes()
+        {
+            // A restriction without maxLength (decimal) ends with its type; the next column keeps its own length.
+            var dt = MyXmlReader.ReadToDataTable("<NewDataSet><xs:schema id=\"NewDataSet\" xmlns=\"\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">" +
+                "<xs:element name=\"Table1\"><xs:complexType><xs:sequence>" +
+                "<xs:element name=\"cena\"><xs:simpleType><xs:restriction base=\"xs:decimal\"><xs:totalDigits value=\"18\"/></xs:restriction></xs:simpleType></xs:element>" +
+                "<xs:element name=\"nazev\"><xs:simpleType><xs:restriction base=\"xs:string\"><xs:maxLength value=\"20\"/></xs:restriction></xs:simpleType></xs:element>" +
+                "</xs:sequence></xs:complexType></xs:element></xs:schema>" +
+                "<Table1><cena>12.5</cena><nazev>Krabice</nazev></Table1></NewDataSet>", "Table1");
+            Assert.Equal(12.5m, dt.Rows[0]["cena"]);
+            Assert.Equal("Krabice", dt.Rows[0]["nazev"]);
+            Assert.Equal(20, dt.Columns["nazev"].MaxLength);
         }
 
         [Fact]

@@ -48,8 +48,16 @@ namespace XmlCommunicator
         public MyXmlReader(string url) 
         {
             _Url = url;
-            // This reader owns the file at url: Close deletes it.
-            _MyXmlReader(new XmlTextReader(url));
+            // This reader owns the file at url: Close deletes it, also when its schema cannot be read.
+            try
+            {
+                _MyXmlReader(new XmlTextReader(url));
+            }
+            catch
+            {
+                Close();
+                throw;
+            }
         }
 
 		public MyXmlReader(XmlTextReader xtr)  
@@ -119,8 +127,10 @@ namespace XmlCommunicator
 											TypeProperty = _Xtr.Value;
 											
 											while (_Xtr.Read())
-												// read for max length of column
-												if (_Xtr.NodeType == XmlNodeType.Element && _Xtr.Name =="xs:maxLength") 
+												// read for max length of column, up to the end of its type
+												if (_Xtr.NodeType == XmlNodeType.EndElement && _Xtr.Name == "xs:simpleType")
+													break;
+												else if (_Xtr.NodeType == XmlNodeType.Element && _Xtr.Name =="xs:maxLength") 
 												{
 													_Xtr.MoveToAttribute("value");
 													Length = _Xtr.Value;

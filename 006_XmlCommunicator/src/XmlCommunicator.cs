@@ -564,15 +564,20 @@ namespace XmlCommunicator
          // At 12 ticks of 5 seconds per minute, 10 minutes means logoff at tick 120. The equality
          // test fires only once per count, and the counter keeps rising after that until the next
          // call resets it.
+         // A failed logoff (server not reachable) keeps the session; thrown here, on the timer
+         // thread, it would end the program.
          if ((long)_TimerTicks == _CasOdpojeniMin * 12)
-            Disconnect();
+         {
+            try { Disconnect(); }
+            catch (XmlConnectorException) { }
+         }
 
          _TimerTicks++;
       }
 
       public void Disconnect()
       {
-         // Runs on the timer thread too; if LogOff throws there, nothing catches the exception.
+         // Runs on the timer thread too, where _Timer_Tick catches a failed LogOff.
          if (!string.IsNullOrEmpty(_ServiceGate.Url))
          {
             if (!string.IsNullOrEmpty(_SessionToken))
@@ -636,9 +641,9 @@ namespace XmlCommunicator
                _Reconnect();
 
             result = _ServiceGate.ProcessXml(_SessionToken, inputXml);
-            // The check needs a position above 0, so a reply that starts with this text is not
-            // retried. The retry happens only once.
-            if (0 < result.IndexOf("ERROR: ServerToClientData is null. Session is not defined on server."))
+            // The text may stand anywhere in the reply, also at its start. The retry happens only
+            // once.
+            if (0 <= result.IndexOf("ERROR: ServerToClientData is null. Session is not defined on server."))
             {
                _Reconnect();
                result = _ServiceGate.ProcessXml(_SessionToken, inputXml);
@@ -680,10 +685,10 @@ namespace XmlCommunicator
             if (server == null || server.StartsWith("ERROR:"))
                throw (new XmlConnectorException("Chyba GETREDIRECTINFO na adrese " + url + ": " + server, null));
 
-            // An empty redirect answer means the queried URL itself is the active server,
-            // including its data.asmx suffix, to which _Reconnect still adds "/servicegate.asmx".
+            // An empty redirect answer means the queried server itself is the active one: its
+            // address without data.asmx, to which _Reconnect adds "/servicegate.asmx".
             if (server == "")
-               server = url;
+               server = url.Substring(0, url.LastIndexOf('/'));
 
             return server;
          }
