@@ -1177,10 +1177,11 @@ namespace Base
 
                 if (e.KeyCode == Keys.Enter)
                     activeControl.Parent.SelectNextControl(activeControl, true, true, false, false);
-                else
+
                 {
-                    // Any key other than Enter writes the box's current operator and value back to
-                    // the column, so edits take effect live on the column filter.
+                    // Every key, Enter too, writes the box's current operator and value back to the
+                    // column, so edits take effect live on the column filter and a value typed just
+                    // before Enter counts.
                     DataGridCustomColumnBase column = pairs[activeControl];
                     column.FilterInfo._Operator = activeControl.Operator;
                     column.FilterInfo._FilterValue = activeControl.FilterValue;
