@@ -170,8 +170,8 @@ namespace BrameRia
                     this.Controls.Add(_Screen2);
                     _Screen1.Visible = true;
                     _Screen2.Visible = false;
-                    _Screen1.CheckCloseAplication += CheckCloseAplication;
-                    _Screen2.CheckCloseAplication += CheckCloseAplication;
+                    _Screen1.CheckCloseApplication += CheckCloseApplication;
+                    _Screen2.CheckCloseApplication += CheckCloseApplication;
 
                     //timer state batery
                     BatteryTimer = new Base.Timer(new TimerCallback(this.BatteryCallback));
@@ -255,12 +255,12 @@ namespace BrameRia
         /// </summary>
         private void KeyBoard_OnKeyStateChanged(object sender, string keyStatus)
         {
-            this.Invoke(new keybordhander(DisplayKeyBoardStatus), true);
+            this.Invoke(new KeyboardHandler(DisplayKeyBoardStatus), true);
         }
 
         private void labelTimerCallback(object state)
         {
-            this.Invoke(new keybordhander(DisplayKeyBoardStatus), false);
+            this.Invoke(new KeyboardHandler(DisplayKeyBoardStatus), false);
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace BrameRia
         }
 
         /// <summary>
-        /// GanerujFormular
+        /// GenerujFormular
         /// </summary>
         private void GenerujFormular(TermForm defForm)
         {
@@ -361,7 +361,7 @@ namespace BrameRia
         #endregion
 
         #region Close
-        private void CheckCloseAplication(ref CancelEventArgs e)
+        private void CheckCloseApplication(ref CancelEventArgs e)
         {
             e.Cancel = !this.CloseApplication();
         }
@@ -420,7 +420,7 @@ namespace BrameRia
         /// connected. It creates the label once, with a beep, when the charge is at or below the
         /// threshold on battery, and after that only updates its text.
         /// </summary>
-        private void SetBaterrylabel(int procenta, MobileDevice.ACLineStatus ACStatus)
+        private void SetBatteryLabel(int procenta, MobileDevice.ACLineStatus ACStatus)
         {
             using (TraceScope t = Program.Trace.CreateScope("SetBaterrylabel", "Form1"))
             {
@@ -478,7 +478,7 @@ namespace BrameRia
                 {
                     if ((powerStatus.ACLineStatus == 1 && !IsACOnlineBefore) || powerStatus.ACLineStatus == 0)
                     {
-                        Invoke(new DelegateNumber(this.SetBaterrylabel), new object[] { powerStatus.BatteryLifePercent, (MobileDevice.ACLineStatus)powerStatus.ACLineStatus });
+                        Invoke(new DelegateNumber(this.SetBatteryLabel), new object[] { powerStatus.BatteryLifePercent, (MobileDevice.ACLineStatus)powerStatus.ACLineStatus });
                         IsACOnlineBefore = (powerStatus.ACLineStatus == 1);
                     }
                 }
@@ -773,7 +773,7 @@ namespace BrameRia
                 }
             }
         }
-        private delegate void keybordhander(bool enabled);
+        private delegate void KeyboardHandler(bool enabled);
         private delegate void runfunction();
         private delegate void FormCreateHandler(TermForm defForm);
 

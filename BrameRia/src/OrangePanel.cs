@@ -21,7 +21,7 @@ namespace BrameRia
         /// <summary>
         /// Asked before Esc closes the client from a form with XTlacitko; setting Cancel keeps it open.
         /// </summary>
-        public event CheckCloseHandler CheckCloseAplication;
+        public event CheckCloseHandler CheckCloseApplication;
 
         private TermForm _TermForm;
         /// <summary>
@@ -204,7 +204,7 @@ namespace BrameRia
                     HotKeyPressed = true;
                 if (focused is OrangeMemoBox || focused is OrangeGrid || (focused is OrangeComboBox && ((TComboBox)focused.Tag).EnterAsTab))
                     return;
-                cil = focused is Button ? (TFControl)focused.Tag : _TermForm.getDeafultButton();
+                cil = focused is Button ? (TFControl)focused.Tag : _TermForm.getDefaultButton();
             }
             else if (e.KeyCode == Keys.Escape)
             {
@@ -213,8 +213,8 @@ namespace BrameRia
                 {
                     e.Handled = true;
                     CancelEventArgs ce = new CancelEventArgs();
-                    if (CheckCloseAplication != null)
-                        CheckCloseAplication(ref ce);
+                    if (CheckCloseApplication != null)
+                        CheckCloseApplication(ref ce);
                     if (!ce.Cancel)
                         this.FindForm().Close();
                     return;

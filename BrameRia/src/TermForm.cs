@@ -86,7 +86,7 @@ namespace BrameRia
             }
         }
 
-        public TFControl getDeafultButton()
+        public TFControl getDefaultButton()
         {
             foreach (TFControl f in this)
             {
