@@ -316,7 +316,7 @@ namespace BrameRia
         private void port_OnDefFormReceived(TermForm defForm)
         {
             _TermFormPrepare = defForm;
-            if (defForm.ID == 1000001)
+            if (defForm.ID == TermForm.FormID_MessageForm)
                 showFormTimer.Start();
             else
                 ShowForm(null);
