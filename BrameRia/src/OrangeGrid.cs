@@ -55,22 +55,22 @@ namespace BrameRia
         }
 
         protected override void OnPaint(PaintEventArgs pea) {
-            bool b = false;
+            bool rowFocused = false;
             base.OnPaint(pea);
             // Focus is moved to the server-chosen row only on the first paint, once rows exist.
             if (!this.painted) {
 				try {
-					TBrowserItem tempItem = this._BrowserDefinition.getFocusedItem();
-                    if (tempItem != null) {
-                        int row = tempItem.getRowIndex();
+					TBrowserItem focusedItem = this._BrowserDefinition.getFocusedItem();
+                    if (focusedItem != null) {
+                        int row = focusedItem.getRowIndex();
 						this.CurrentCell = new DataGridCell(row, 0);
                         // Setting the cell to row 0 does not raise a change, because the current
                         // cell is already there, so the change is raised by hand.
                         if (row == 0)
                             this.OnCurrentCellChanged(new EventArgs());
-                        b = true;
+                        rowFocused = true;
                     }
-                    if (!b && this.DView.Table.Rows.Count > 0)
+                    if (!rowFocused && this.DView.Table.Rows.Count > 0)
                         this.OnCurrentCellChanged(new EventArgs());
                 } catch (Exception) { }
                 this.painted = true;

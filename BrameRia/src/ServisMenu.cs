@@ -16,21 +16,21 @@ namespace BrameRia
     public class ServisMenu : Form
     {
         private bool _OwnerTopMost = false;
-        private Form1 _Sender;
+        private Form1 _Owner;
 
         public ServisMenu(Form1 owner) : base()
         {
-            _Sender = owner;
+            _Owner = owner;
             // The owner's TopMost is saved here so OnClosed can put it back. Clearing it lets this
             // menu come above the owner.
-            _OwnerTopMost = _Sender.TopMost;
+            _OwnerTopMost = _Owner.TopMost;
             if (_OwnerTopMost)
                 owner.TopMost = false;
             InitializeComponent();
             // Off Windows CE the menu is sized from the owner: 70% of its width and half its
             // height. For example, an 800x600 owner gives 560x300.
             if (Form1.platforma != PlatformID.WinCE)
-                base.Size = new Size((int)(_Sender.Size.Width * 0.7), _Sender.Size.Height / 2);
+                base.Size = new Size((int)(_Owner.Size.Width * 0.7), _Owner.Size.Height / 2);
 
             BtnKeyBoardtext();
             base.TopMost = true;
@@ -46,7 +46,7 @@ namespace BrameRia
             base.TopMost = false;
             base.SendToBack();
             List<OrangePanel> p = new List<OrangePanel>();
-            foreach (Control c in _Sender.Controls)
+            foreach (Control c in _Owner.Controls)
             {
                 // This is an exact type match on direct children of the owner. Subclasses of
                 // OrangePanel and nested panels are not collected.
@@ -96,7 +96,7 @@ namespace BrameRia
                     base.TopMost = false;
                     // TopMost is off while the owner closes. Because it was just set to false,
                     // negating it afterwards sets it back to true.
-                    _Sender.CloseFormUSER();
+                    _Owner.CloseFormUSER();
                     base.TopMost = !base.TopMost;
                 }
                 catch (System.ObjectDisposedException)
@@ -113,7 +113,7 @@ namespace BrameRia
         private void btnKeyBoard_Click(object sender, EventArgs e)
         {
             // The label is refreshed after InitKeyBoard so it reflects the new SIP state.
-            _Sender.InitKeyBoard();
+            _Owner.InitKeyBoard();
             BtnKeyBoardtext();
             base.Close();
         }
@@ -127,11 +127,11 @@ namespace BrameRia
                     // The owner is made topmost again only if it was topmost when the menu opened.
                     base.TopMost = false;
                     if (_OwnerTopMost)
-                        _Sender.TopMost = true;
+                        _Owner.TopMost = true;
                     // The owner gets the keys back: Activate asks the window manager, Focus gives
                     // them where there is none.
-                    _Sender.Activate();
-                    _Sender.Focus();
+                    _Owner.Activate();
+                    _Owner.Focus();
                 }
                 catch (Exception ex)
                 {
@@ -152,8 +152,8 @@ namespace BrameRia
             {
                 // This centres the menu over the owner. For example, an owner at (0,0) sized
                 // 800x600 and a 560x300 menu give (120,150).
-                int x = _Sender.Location.X + ((_Sender.Width / 2) - (base.Width / 2));
-                int y = _Sender.Location.Y + ((_Sender.Height / 2) - (base.Height / 2));
+                int x = _Owner.Location.X + ((_Owner.Width / 2) - (base.Width / 2));
+                int y = _Owner.Location.Y + ((_Owner.Height / 2) - (base.Height / 2));
                 base.Location = new Point(x, y);
 
                 // The client height is trimmed to end 2 px below the last control in the panel.

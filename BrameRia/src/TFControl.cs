@@ -24,7 +24,7 @@ namespace BrameRia
         public int ID;
         public string SysName = String.Empty;
         public TypFormControl Typ;
-        public TermForm F;
+        public TermForm Formular;
         public string Text = String.Empty;
         public TTxtParam TextX = new TTxtParam("Text");
         public Control Prvek;
@@ -35,7 +35,7 @@ namespace BrameRia
         // Objekt se sam zaradi do formulare
         public TFControl(TermForm f, TypFormControl t)
         {
-            this.F = f;
+            this.Formular = f;
             this.Typ = t;
             f.Add(this);
         }

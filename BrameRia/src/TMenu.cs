@@ -18,16 +18,16 @@ namespace BrameRia
       if (!string.IsNullOrEmpty(input))
       {
         // Settings store literal backslash-n pairs; these become real line breaks.
-        string str = input.Replace("\\n", "\n");
-        string[] strArray1;
+        string text = input.Replace("\\n", "\n");
+        string[] lines;
 
-        strArray1 = str.Trim('\n').Split('\n');
-        foreach (string str2 in strArray1)
+        lines = text.Trim('\n').Split('\n');
+        foreach (string line in lines)
         {
-          string[] strArray2 = str2.Replace("\\n", "").Split('\t');
+          string[] fields = line.Replace("\\n", "").Split('\t');
           // Lines need seven tab fields and an integer first field, else this throws; a flag is
           // set only by exactly "1".
-          TMenuItem tmenuItem = new TMenuItem(this, Convert.ToInt32(strArray2[0]), strArray2[6], strArray2[3], strArray2[1].Equals("1"), strArray2[2].Equals("1"), strArray2[5].Equals("1"));
+          TMenuItem tmenuItem = new TMenuItem(this, Convert.ToInt32(fields[0]), fields[6], fields[3], fields[1].Equals("1"), fields[2].Equals("1"), fields[5].Equals("1"));
           tmenuItem.ownerID = owner;
           this.Items.Add(tmenuItem);
         }
