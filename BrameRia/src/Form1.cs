@@ -27,7 +27,7 @@ namespace BrameRia
         private MainMenu mainMenu1;
         private TCPPort.OnDefFormReceiveHandler portOnDefFormReceived;
         private EventHandler portOnExitClient;
-        private TCPPort.DisconnectHandler portConnectionStateChanged;
+        private TCPPort.ConnectionStateHandler portConnectionStateChanged;
         private Base.Trace.TraceScope _FormScope;
         private OrangePanel _ActiveScreen;
         private OrangePanel _Screen1;
@@ -156,7 +156,7 @@ namespace BrameRia
                     //conneciton evants
                     portOnDefFormReceived = new TCPPort.OnDefFormReceiveHandler(port_OnDefFormReceived);
                     portOnExitClient = new EventHandler(port_ExitClient);
-                    portConnectionStateChanged = new TCPPort.DisconnectHandler(port_ConnectionStateChanged);
+                    portConnectionStateChanged = new TCPPort.ConnectionStateHandler(port_ConnectionStateChanged);
                     port.OnDefFormReceived += portOnDefFormReceived;
                     port.OnExitClient += portOnExitClient;
                     port.ConnectionStateChanged += portConnectionStateChanged;
@@ -478,18 +478,18 @@ namespace BrameRia
                 {
                     if ((powerStatus.ACLineStatus == 1 && !IsACOnlineBefore) || powerStatus.ACLineStatus == 0)
                     {
-                        Invoke(new DelegateNumber(this.SetBatteryLabel), new object[] { powerStatus.BatteryLifePercent, (MobileDevice.ACLineStatus)powerStatus.ACLineStatus });
+                        Invoke(new BatteryStatusHandler(this.SetBatteryLabel), new object[] { powerStatus.BatteryLifePercent, (MobileDevice.ACLineStatus)powerStatus.ACLineStatus });
                         IsACOnlineBefore = (powerStatus.ACLineStatus == 1);
                     }
                 }
             }
             catch (System.ObjectDisposedException) { }
         }
-        private delegate void DelegateNumber(int number, MobileDevice.ACLineStatus ACStatus);
+        private delegate void BatteryStatusHandler(int procenta, MobileDevice.ACLineStatus ACStatus);
 
         private void port_ConnectionStateChanged(bool connected)
         {
-            this.Invoke(new TCPPort.DisconnectHandler(this.ConnectState), connected);
+            this.Invoke(new TCPPort.ConnectionStateHandler(this.ConnectState), connected);
         }
 
         protected override void OnKeyUp(KeyEventArgs e)

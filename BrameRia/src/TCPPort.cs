@@ -18,14 +18,14 @@ namespace BrameRia
     public class TCPPort
     {
         public delegate void OnDefFormReceiveHandler(TermForm defForm);
-        public delegate void DisconnectHandler(bool connected);
+        public delegate void ConnectionStateHandler(bool connected);
 
         /// <summary>Server poslal definici formuláře.</summary>
         public event OnDefFormReceiveHandler OnDefFormReceived;
         /// <summary>Server poslal zprávu se sekcí [Konec].</summary>
         public event EventHandler OnExitClient;
         /// <summary>Spojení se navázalo (true) nebo přerušilo (false).</summary>
-        public event DisconnectHandler ConnectionStateChanged;
+        public event ConnectionStateHandler ConnectionStateChanged;
 
         private volatile bool _Running;
         private TcpClient _Client;

@@ -23,8 +23,8 @@ namespace BrameRia
         }
         public void CreateFromINI(IniSection sekce) {
             // The colour defaults to 0, which is black in the RGB order used by getColorFromRGB.
-            int argb = sekce.getIntValue(PrefixKey + "Barva", 0);
-            this._TextColor = TermForm.getColorFromRGB(argb);
+            int rgb = sekce.getIntValue(PrefixKey + "Barva", 0);
+            this._TextColor = TermForm.getColorFromRGB(rgb);
             this.DecodeStyle(sekce.getStringValue(PrefixKey + "Styl", ""));
             float velikost = sekce.getFloatValue(PrefixKey + "Velikost", TextSize);
             // Converts the size from pixels to points at the device's vertical DPI: 12 at 96 DPI
