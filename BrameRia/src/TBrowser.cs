@@ -69,7 +69,7 @@ namespace BrameRia
             base.CreateFromINI(sekce);
             TextX.CreateFromINI(sekce);
 			Doubleclick = sekce.getBooleanFromInteger("DoubleClick", Doubleclick);
-			string KeyColumnStr = sekce.getStringValue("KeyColumn", "").Trim(); ;
+			string KeyColumnStr = sekce.getStringValue("KeyColumn", "").Trim();
 			// A trailing tab is appended so the last tab-separated value is also cut off by
 			// IndexOf; "a\tb" becomes "a\tb\t" and yields "a" then "b".
 			string SloupceSysName_Str = sekce.getStringValue("SloupceSysName", "").Trim() + COLUMN_DELIMITER_CHAR;
@@ -159,17 +159,15 @@ namespace BrameRia
                 stritems = stritems.Replace(" \\n", "\n");
 
                 string[] itemsField;
-                string itemStr;
                 TBrowserItem item;
 
                 itemsField = stritems.Trim('\n').Split('\n');
                 foreach (String s in itemsField) {
-                    itemStr = s;
                     // A row that fails to parse is skipped silently, but it has already been added
                     // to Items, so it still takes a row index.
                     try {
                         item = this.AddNewItem();
-                        item.setData(itemStr);
+                        item.setData(s);
                         // The row whose key value equals the ItemID value sent by the server
                         // becomes the focused row; if several match, the last one wins.
                         if (item.getColumnData(this.getKeyColumnIndex()).Equals(itemIdStr)) {

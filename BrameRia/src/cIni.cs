@@ -222,10 +222,8 @@ namespace BrameRia
         /// </summary>
         private static string ReadINIFile()
         {
-            string sPath = string.Empty;
             StringBuilder sB = new StringBuilder();
-            sPath = Path.Combine(Form1.AppPath, "client.txt");
-            using (StreamReader sr = new StreamReader(sPath))
+            using (StreamReader sr = new StreamReader(Path.Combine(Form1.AppPath, "client.txt")))
 			while (!sr.EndOfStream)
             {
                 string line = sr.ReadLine().Trim();
