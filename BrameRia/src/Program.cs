@@ -168,9 +168,9 @@ namespace BrameRia
                        trcScope.WriteCoughtException(se);
 
                     }
-                    catch (Exception run)
+                    catch (Exception ex)
                     {
-                       trcScope.WriteCoughtException(run);
+                       trcScope.WriteCoughtException(ex);
                     }
                     finally
                     {
