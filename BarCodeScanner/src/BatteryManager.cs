@@ -42,7 +42,7 @@ namespace BarCodeScanner
         /// Battery level 0 to 4.
         /// </summary>
         public abstract int BatteryLevel { get; }
-        public abstract bool IsBatteryDisposabled { get; }
+        public abstract bool IsBatteryDisposed { get; }
         public abstract bool EnableBatteryManager { get; set; }
         public abstract bool IsEnableBatteryManager { get; }
     }
@@ -54,12 +54,12 @@ namespace BarCodeScanner
     class CoreBatteryManager : BatteryManager
     {
         Timer _Obnova = null;
-        bool _Disposabled = false;
+        bool _Disposed = false;
         int _LastLevel = -1;
 
         internal override void _Dispose()
         {
-            _Disposabled = true;
+            _Disposed = true;
             if (_Obnova != null)
             {
                 _Obnova.Enabled = false;
@@ -100,9 +100,9 @@ namespace BarCodeScanner
             }
         }
 
-        public override bool IsBatteryDisposabled
+        public override bool IsBatteryDisposed
         {
-            get { return _Disposabled; }
+            get { return _Disposed; }
         }
 
         public override bool EnableBatteryManager
@@ -120,7 +120,7 @@ namespace BarCodeScanner
 
         public override bool IsEnableBatteryManager
         {
-            get { return !_Disposabled; }
+            get { return !_Disposed; }
         }
     }
 }

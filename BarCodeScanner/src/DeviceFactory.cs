@@ -224,7 +224,7 @@ namespace BarCodeScanner
             get { return 0; }
         }
 
-        public override bool IsWLANDisposabled
+        public override bool IsWLANDisposed
         {
             get { return false; }
         }
@@ -280,7 +280,7 @@ namespace BarCodeScanner
             get { return 0; }
         }
 
-        public override bool IsBatteryDisposabled
+        public override bool IsBatteryDisposed
         {
             get { return false; }
         }

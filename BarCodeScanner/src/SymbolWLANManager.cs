@@ -17,7 +17,7 @@ namespace BarCodeScanner
         /// </summary>
         internal override void _Dispose()
         {
-            _WLANDisposabled = true;
+            _WLANDisposed = true;
             if (_ObnovaSignalu != null)
             {
                 _ObnovaSignalu.Enabled = false;
@@ -28,7 +28,7 @@ namespace BarCodeScanner
 
         internal override void _Init()
         {
-            _WLANDisposabled = false;
+            _WLANDisposed = false;
             // The WLAN object is created and disposed at once; nothing from it is kept, so any
             // failure to open Fusion surfaces here during init.
             using (WLAN newW = new WLAN())
@@ -142,11 +142,11 @@ namespace BarCodeScanner
             catch { }
         }
 
-        public override bool IsWLANDisposabled
+        public override bool IsWLANDisposed
         {
             get 
             {
-                return _WLANDisposabled;
+                return _WLANDisposed;
             }
         }
 
@@ -226,7 +226,7 @@ namespace BarCodeScanner
         }
 
         Timer _ObnovaSignalu = null;
-        bool _WLANDisposabled = false;
+        bool _WLANDisposed = false;
     }
 
 }

@@ -60,7 +60,7 @@ namespace BarCodeScanner
         /// Signal level 0 to 5.
         /// </summary>
         public abstract int SignalLevel { get; }
-        public abstract bool IsWLANDisposabled { get; }
+        public abstract bool IsWLANDisposed { get; }
         public abstract void PowerOnAdapter();
         public abstract bool GetPowerOnAdapter();
         public abstract bool TestWLANAdapter();
