@@ -59,10 +59,10 @@ namespace BarCodeScanner
                 int result = 0;
                 if (_EnableWLANManager)
                 {
-                    int level = _SignalStrenght();
+                    int level = _SignalStrength();
                    
                     // Zero is treated as "no reading" and gives level 0; the failure value from
-                    // _SignalStrenght is -100, which falls below every threshold and also gives 0.
+                    // _SignalStrength is -100, which falls below every threshold and also gives 0.
                     // Example: -55 gives 3, -90 gives 1, -97 gives 0.
                     if (level == 0)
                         result = 0;
@@ -199,13 +199,13 @@ namespace BarCodeScanner
             return true;
         }
 
-        public override int SignalStrength { get { return _SignalStrenght(); } }
+        public override int SignalStrength { get { return _SignalStrength(); } }
 
         /// <summary>
         /// Reads the first adapter's signal strength in statistics mode; returns -100 on any error
         /// so SignalLevel maps it to 0.
         /// </summary>
-        int _SignalStrenght()
+        int _SignalStrength()
         {
             int result = -100;
             try
