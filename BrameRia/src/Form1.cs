@@ -755,7 +755,7 @@ namespace BrameRia
                     try
                     {
                         string spath;
-                        spath = BarCodeScanner.MobileDevice.GetSpecilaFolderPath(BarCodeScanner.MobileDevice.SpecialFolder.Startup);
+                        spath = BarCodeScanner.MobileDevice.GetSpecialFolderPath(BarCodeScanner.MobileDevice.SpecialFolder.Startup);
                         if (!String.IsNullOrEmpty(spath))
                         {
                             Assembly a = Assembly.GetExecutingAssembly();
