@@ -55,7 +55,7 @@ namespace BarCodeScanner
         {
             try
             {
-                return new DoplphinKeyBoardmanager();
+                return new DolphinKeyBoardManager();
             }
             catch
             {

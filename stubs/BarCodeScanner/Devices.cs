@@ -11,7 +11,7 @@ namespace BarCodeScanner
     class DataLogicReader : EmptyBarCodeReader { }
     class NautizReader : EmptyBarCodeReader { }
     class CasioDTX8Reader : EmptyBarCodeReader { }
-    class DoplphinKeyBoardmanager : EmptyKeyBoardManager { }
+    class DolphinKeyBoardManager : EmptyKeyBoardManager { }
     class SymbolAudio : Notification { }
     class DensoAudio : Notification { }
     class PsionAudio : Notification { }
