@@ -167,9 +167,8 @@ namespace BarCodeScanner
             // name is matched to BarCodeTypes by name, ignoring case. A message without the
             // separator throws IndexOutOfRangeException, and an unknown name throws
             // ArgumentException.
-            string[] sep = message.Split(new char[] {'\x0b'});
-            BarCodeReaderEventArgs result = new BarCodeReaderEventArgs(sep[0].Trim(), (BarCodeTypes) Enum.Parse(typeof(BarCodeTypes),sep[1],true));
-            return result;
+            string[] parts = message.Split(new char[] {'\x0b'});
+            return new BarCodeReaderEventArgs(parts[0].Trim(), (BarCodeTypes) Enum.Parse(typeof(BarCodeTypes),parts[1],true));
         }
     }
 
