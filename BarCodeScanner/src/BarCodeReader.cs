@@ -141,11 +141,11 @@ namespace BarCodeScanner
             // nowhere to go.
             if (OnImageCaptured != null)
             {
-                System.Threading.Thread v = new System.Threading.Thread(new System.Threading.ThreadStart(_getImageThread));
+                System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(_getImageThread));
                 // A background thread does not keep the process alive if the application exits
                 // while the dialog is open.
-                v.IsBackground = true;
-                v.Start();
+                thread.IsBackground = true;
+                thread.Start();
             }
             else throw new System.NotImplementedException("Událost OnImageCaptured musi byt implementována!");
         }

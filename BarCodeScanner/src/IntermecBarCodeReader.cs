@@ -78,8 +78,8 @@ namespace BarCodeScanner
         {
             // SymbologyDetail is cast straight to SymbologyType; any value not in the table is
             // reported as NONAME. BarcodeInitialize must run first or the lookup throws.
-            SymbologyOptions.SymbologyType skener = (SymbologyOptions.SymbologyType)bre.SymbologyDetail;
-            BarCodeTypes nasKod = _BarCodeTypes.ContainsKey(skener) ? _BarCodeTypes[skener] : BarCodeTypes.NONAME;
+            SymbologyOptions.SymbologyType symbologie = (SymbologyOptions.SymbologyType)bre.SymbologyDetail;
+            BarCodeTypes nasKod = _BarCodeTypes.ContainsKey(symbologie) ? _BarCodeTypes[symbologie] : BarCodeTypes.NONAME;
             BarCodeReaderEventArgs eva = new BarCodeReaderEventArgs(bre.strDataBuffer, nasKod);
             OnBarcodeScan(eva);
            

@@ -167,7 +167,7 @@ namespace BarCodeScanner
         {            
             
             BarCodeReaderEventArgs re;
-            bool cnt = true;
+            bool allowNextScan = true;
             
             // Each notification takes one result; E_NO_DATA means no read completed and the
             // pending read stays armed.
@@ -189,12 +189,12 @@ namespace BarCodeScanner
                         OnBarcodeScan(re);
                         // When the handler refuses further scans, the reader is not re-armed; the
                         // finally block still re-arms after errors or exceptions.
-                        cnt = re.AllowNextScan;
+                        allowNextScan = re.AllowNextScan;
                     }
                 }
                 finally
                 {
-                    if (cnt)
+                    if (allowNextScan)
                         _InitNextRead();
                 }
             }
