@@ -80,8 +80,7 @@ namespace BarCodeScanner
             // reported as NONAME. BarcodeInitialize must run first or the lookup throws.
             SymbologyOptions.SymbologyType symbologie = (SymbologyOptions.SymbologyType)bre.SymbologyDetail;
             BarCodeTypes nasKod = _BarCodeTypes.ContainsKey(symbologie) ? _BarCodeTypes[symbologie] : BarCodeTypes.NONAME;
-            BarCodeReaderEventArgs eva = new BarCodeReaderEventArgs(bre.strDataBuffer, nasKod);
-            OnBarcodeScan(eva);
+            OnBarcodeScan(new BarCodeReaderEventArgs(bre.strDataBuffer, nasKod));
            
         }
     }
