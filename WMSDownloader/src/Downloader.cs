@@ -391,7 +391,7 @@ namespace WMSDownloader
         /// </summary>
         /// <param name="manifestFileName">file name for locad file OR for loaded content</param>
         /// <returns></returns>
-        private string _LoadManifest(Dictionary<FileDescriptor, string> currentFiles, string manifestFileName, bool download)
+        private string _LoadManifest(Dictionary<FileDescriptor, string> files, string manifestFileName, bool download)
         {
             string manifestContent = string.Empty;
             string manifestFilePath = Path.Combine(AppPath, manifestFileName);
@@ -435,7 +435,7 @@ namespace WMSDownloader
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, true);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
 
                     root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:ShadowUpdate/mu:File", namespaceManager);
@@ -446,7 +446,7 @@ namespace WMSDownloader
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, false);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
 
                     root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:NotUpdate/mu:File", namespaceManager);
@@ -457,7 +457,7 @@ namespace WMSDownloader
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, false);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
                 }
             }
