@@ -427,9 +427,9 @@ namespace WMSDownloader
 
                     XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
                     namespaceManager.AddNamespace("mu", _ManifestXsdSchemaUrl);
-                    XmlNodeList root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:DirectUpdate/mu:File", namespaceManager);
+                    XmlNodeList fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:DirectUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
@@ -438,9 +438,9 @@ namespace WMSDownloader
                         files.Add(fd, crc);
                     }
 
-                    root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:ShadowUpdate/mu:File", namespaceManager);
+                    fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:ShadowUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
@@ -449,9 +449,9 @@ namespace WMSDownloader
                         files.Add(fd, crc);
                     }
 
-                    root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:NotUpdate/mu:File", namespaceManager);
+                    fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:NotUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
