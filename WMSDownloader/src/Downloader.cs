@@ -508,20 +508,20 @@ namespace WMSDownloader
                 System.Threading.Thread.Sleep(50);
             }
 
-            LoadClientFileDescriptor fd;
+            LoadClientFileDescriptor lcfd;
 
             if (file.IsClientFile)
             {
-                fd = CUpdate.EndLoadClientFile(result);
+                lcfd = CUpdate.EndLoadClientFile(result);
             }
             else
             {
-                fd = CUpdate.EndLoadPluginFile(result);
+                lcfd = CUpdate.EndLoadPluginFile(result);
             }
 
             // Informace o tom, že jsem stáhl další soubor
             {
-                LoadFileAfterEventArgs args = new LoadFileAfterEventArgs(file, fd);
+                LoadFileAfterEventArgs args = new LoadFileAfterEventArgs(file, lcfd);
                 if (_OnLoadFileAfter != null)
                     _OnLoadFileAfter(this, ref args);
             }
