@@ -17,7 +17,7 @@ namespace BarCodeScanner
         /// </summary>
         internal override void _Dispose()
         {
-            _WLANDisposabled = true;
+            _WLANDisposed = true;
             if (_ObnovaSignalu != null)
             {
                 _ObnovaSignalu.Enabled = false;
@@ -28,7 +28,7 @@ namespace BarCodeScanner
 
         internal override void _Init()
         {
-            _WLANDisposabled = false;
+            _WLANDisposed = false;
             // The WLAN object is created and disposed at once; nothing from it is kept, so any
             // failure to open Fusion surfaces here during init.
             using (WLAN newW = new WLAN())
@@ -59,10 +59,10 @@ namespace BarCodeScanner
                 int result = 0;
                 if (_EnableWLANManager)
                 {
-                    int level = _SignalStrenght();
+                    int level = _SignalStrength();
                    
                     // Zero is treated as "no reading" and gives level 0; the failure value from
-                    // _SignalStrenght is -100, which falls below every threshold and also gives 0.
+                    // _SignalStrength is -100, which falls below every threshold and also gives 0.
                     // Example: -55 gives 3, -90 gives 1, -97 gives 0.
                     if (level == 0)
                         result = 0;
@@ -142,11 +142,11 @@ namespace BarCodeScanner
             catch { }
         }
 
-        public override bool IsWLANDisposabled
+        public override bool IsWLANDisposed
         {
             get 
             {
-                return _WLANDisposabled;
+                return _WLANDisposed;
             }
         }
 
@@ -199,13 +199,13 @@ namespace BarCodeScanner
             return true;
         }
 
-        public override int SignalStrength { get { return _SignalStrenght(); } }
+        public override int SignalStrength { get { return _SignalStrength(); } }
 
         /// <summary>
         /// Reads the first adapter's signal strength in statistics mode; returns -100 on any error
         /// so SignalLevel maps it to 0.
         /// </summary>
-        int _SignalStrenght()
+        int _SignalStrength()
         {
             int result = -100;
             try
@@ -226,7 +226,7 @@ namespace BarCodeScanner
         }
 
         Timer _ObnovaSignalu = null;
-        bool _WLANDisposabled = false;
+        bool _WLANDisposed = false;
     }
 
 }

@@ -391,7 +391,7 @@ namespace WMSDownloader
         /// </summary>
         /// <param name="manifestFileName">file name for locad file OR for loaded content</param>
         /// <returns></returns>
-        private string _LoadManifest(Dictionary<FileDescriptor, string> currentFiles, string manifestFileName, bool download)
+        private string _LoadManifest(Dictionary<FileDescriptor, string> files, string manifestFileName, bool download)
         {
             string manifestContent = string.Empty;
             string manifestFilePath = Path.Combine(AppPath, manifestFileName);
@@ -427,37 +427,37 @@ namespace WMSDownloader
 
                     XmlNamespaceManager namespaceManager = new XmlNamespaceManager(doc.NameTable);
                     namespaceManager.AddNamespace("mu", _ManifestXsdSchemaUrl);
-                    XmlNodeList root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:DirectUpdate/mu:File", namespaceManager);
+                    XmlNodeList fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:DirectUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, true);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
 
-                    root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:ShadowUpdate/mu:File", namespaceManager);
+                    fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:ShadowUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, false);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
 
-                    root = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:NotUpdate/mu:File", namespaceManager);
+                    fileNodes = doc.SelectNodes("/mu:UpdateManifest/mu:Files/mu:NotUpdate/mu:File", namespaceManager);
 
-                    foreach (XmlElement el in root)
+                    foreach (XmlElement el in fileNodes)
                     {
                         string name = el.GetAttribute("name");
                         string crc = el.GetAttribute("crc");
                         FileDescriptor fd = new FileDescriptor(null, null, name, crc, false);
                         _CheckFilePath(fd);
-                        currentFiles.Add(fd, crc);
+                        files.Add(fd, crc);
                     }
                 }
             }
@@ -508,20 +508,20 @@ namespace WMSDownloader
                 System.Threading.Thread.Sleep(50);
             }
 
-            LoadClientFileDescriptor fd;
+            LoadClientFileDescriptor lcfd;
 
             if (file.IsClientFile)
             {
-                fd = CUpdate.EndLoadClientFile(result);
+                lcfd = CUpdate.EndLoadClientFile(result);
             }
             else
             {
-                fd = CUpdate.EndLoadPluginFile(result);
+                lcfd = CUpdate.EndLoadPluginFile(result);
             }
 
             // Informace o tom, že jsem stáhl další soubor
             {
-                LoadFileAfterEventArgs args = new LoadFileAfterEventArgs(file, fd);
+                LoadFileAfterEventArgs args = new LoadFileAfterEventArgs(file, lcfd);
                 if (_OnLoadFileAfter != null)
                     _OnLoadFileAfter(this, ref args);
             }
