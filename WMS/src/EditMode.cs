@@ -12,6 +12,6 @@ namespace WMS
 		public bool Protekovany;
 		public string DefaultText;
 		public string EditText;
-		public int DefaulSubject;
+		public int DefaultSubject;
 	}
 }

@@ -105,7 +105,7 @@ namespace WMS
                             // id and cannot be edited.
                             e.EditMode.ReadOnly = true;
                             e.EditMode.DefaultText = DokladWMSArgs.Umisteni1Refer;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Umisteni1.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Umisteni1.Value;
                         }
                         else if (sender.ZIA.UmisteniDef > 0)
                         {
@@ -124,7 +124,7 @@ namespace WMS
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
                             e.EditMode.DefaultText = DokladWMSArgs.Umisteni2Refer;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Umisteni2.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Umisteni2.Value;
                         }
                         break;
                     case FFunction.WMSTextBoxesEnum.sarze:
@@ -145,7 +145,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Utvar.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Utvar.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.UtvarRefer;
                         }
                         else if (EvidovatUtvar == "P")
@@ -156,7 +156,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.NakladovyOkruh.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.NakladovyOkruh.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.NakladovyOkruhRefer;
                         }
                         else if (EvidovatNakladovyOkruh == "P")
@@ -167,7 +167,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Zakazka.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Zakazka.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.ZakazkaRefer;
                         }
                         else if (EvidovatZakazku == "P")
@@ -186,8 +186,8 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.VyrobniPrikazy[0].Value;
-                            e.EditMode.DefaultText = DokladWMSArgs.VyrobniPrikazy.Reference(e.EditMode.DefaulSubject);
+                            e.EditMode.DefaultSubject = DokladWMSArgs.VyrobniPrikazy[0].Value;
+                            e.EditMode.DefaultText = DokladWMSArgs.VyrobniPrikazy.Reference(e.EditMode.DefaultSubject);
                         } else if (param == "C")
                         {
                             e.ShowBox = true;
@@ -201,7 +201,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Operace_VP[0].Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Operace_VP[0].Value;
                             e.EditMode.DefaultText = DokladWMSArgs.Operace_VP.Reference(DokladWMSArgs.Operace_VP[0]);
                         }
                         else if (param == "F")

@@ -221,14 +221,14 @@ namespace WMS
 			{
 				mode.ReadOnly = true;
 				mode.DefaultText = DokladWMSArgs.Umisteni1Refer;
-				mode.DefaulSubject = DokladWMSArgs.Umisteni1.Value;
+				mode.DefaultSubject = DokladWMSArgs.Umisteni1.Value;
 			}
 			// zdroj nastavujeme jen pokud existuje
 			if (key == WMSTextBoxesEnum.zbozi && !DokladWMSArgs.Zdroj.IsNull && DokladWMSArgs.Zdroj > 0)
 			{
 				mode.ReadOnly = true;
 				mode.DefaultText = DokladWMSArgs.ZdrojRefer;
-				mode.DefaulSubject = DokladWMSArgs.Zdroj.Value;
+				mode.DefaultSubject = DokladWMSArgs.Zdroj.Value;
 			}
 		}
 

@@ -258,7 +258,7 @@ namespace WMS
 			{
 				mode.ReadOnly = true;
 				mode.DefaultText = DokladWMSArgs.PodkladRefer;
-				mode.DefaulSubject = DokladWMSArgs.Podklad.Value;
+				mode.DefaultSubject = DokladWMSArgs.Podklad.Value;
 			}
 		}
 

@@ -144,23 +144,23 @@ namespace WMS
 			{
 				// výchozí pozice zboží
 				int pozice = ZIA.Umisteni1 > 0 ? ZIA.Umisteni1 : ZIA.UmisteniDef;
-				e.EditMode.DefaulSubject = pozice;
+				e.EditMode.DefaultSubject = pozice;
 				e.EditMode.DefaultText = pozice == ZIA.Umisteni1 ? Datastore.GetItemString(_Zbozi, "umisteni1_refer", String.Empty) : String.Empty;
 			}
 			if (nactena)
 			{
 				e.EditMode.DefaultText = hodnota.TextValue;
-				e.EditMode.DefaulSubject = hodnota.Subject;
+				e.EditMode.DefaultSubject = hodnota.Subject;
 			}
 			if (ShowTextBox != null)
 				ShowTextBox(this, ref e);
 			if (!e.ShowBox)
 				return null;
 			// načtená hodnota platí, nenastavila-li funkce jinou
-			if (nactena && String.IsNullOrEmpty(e.EditMode.DefaultText) && e.EditMode.DefaulSubject == 0)
+			if (nactena && String.IsNullOrEmpty(e.EditMode.DefaultText) && e.EditMode.DefaultSubject == 0)
 			{
 				e.EditMode.DefaultText = hodnota.TextValue;
-				e.EditMode.DefaulSubject = hodnota.Subject;
+				e.EditMode.DefaultSubject = hodnota.Subject;
 			}
 			if (nactena && !e.EditMode.Potvrzovany && !String.IsNullOrEmpty(e.EditMode.DefaultText))
 				e.EditMode.Protekovany = true;
@@ -313,7 +313,7 @@ namespace WMS
 				if (ValidatingRichBoxBefore != null)
 					ValidatingRichBoxBefore(this, ref v);
 				_OverHodnotu(rb, v.Proceed);
-				if (rb.EditMode.Potvrzovany && rb.EditMode.DefaulSubject > 0 && rb.Subject != rb.EditMode.DefaulSubject)
+				if (rb.EditMode.Potvrzovany && rb.EditMode.DefaultSubject > 0 && rb.Subject != rb.EditMode.DefaultSubject)
 					throw new FFunction.FFunctionException("Načtená hodnota {0} neodpovídá hodnotě {1}.", rb.TextValue, rb.EditMode.DefaultText);
 				rb.Validated = ok = true;
 				_Prevezmi(rb);

@@ -75,7 +75,7 @@ namespace WMS
 				_Label.Text = _Popis + " (" + mode.DefaultText + ")";
 			}
 			else
-				SetValue(mode.DefaulSubject, mode.DefaultText, mode.ReadOnly || (mode.Protekovany && !String.IsNullOrEmpty(mode.DefaultText)));
+				SetValue(mode.DefaultSubject, mode.DefaultText, mode.ReadOnly || (mode.Protekovany && !String.IsNullOrEmpty(mode.DefaultText)));
 		}
 
 		/// <summary>
