@@ -283,7 +283,7 @@ namespace Tests
 				Assert.Contains("vc-0001 již v seznamu existuje", chyby[1]);
 			}))
 			{
-				FModul.MenuAction(Funkce(14, WMSFunkce.VytvoreníPoptavky, "Vytvoření poptávky"), null);
+				FModul.MenuAction(Funkce(14, WMSFunkce.VytvoreniPoptavky, "Vytvoření poptávky"), null);
 				Assert.Null(d.Chyba);
 				Assert.Empty(d.Neocekavane);
 			}

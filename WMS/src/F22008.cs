@@ -53,7 +53,7 @@ namespace WMS
 			_TabNasnimane.SuspendLayout();
 			// událost pro editaci záznamu
 			_TabNasnimane.DoubleClickEnterKeyDownEvent += new GridTabPage.DoubleClickEnterKeyDownEventHandler(_TabNasnimane_DoubleClickEnterKeyDownEvent);
-			AddButonToNasnimane();
+			AddButtonToNasnimane();
 			_TabNasnimane.ResumeLayout(false);
 			// přidám další stránky kvůli dědičnosti
 			CreatePagePoziceRozdil();
@@ -79,7 +79,7 @@ namespace WMS
 		/// <summary>
 		/// Přidá tlačítko na záložku nasnímané
 		/// </summary>
-		protected virtual void AddButonToNasnimane()
+		protected virtual void AddButtonToNasnimane()
 		{
 			AddEntryButtons(_TabNasnimane, true);
 		}

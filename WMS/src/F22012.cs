@@ -230,7 +230,7 @@ namespace WMS
 				FunctionParams fp = new FunctionParams(this._FunkceProPresun);
 				
 				int skupinaZbozi = fp.GetInt32Value(Param.SkVyrazZbozi, 0);
-				int skupinaUmisteni = fp.GetInt32Value(Param.SkVyrazUmistneni, 0);
+				int skupinaUmisteni = fp.GetInt32Value(Param.SkVyrazUmisteni, 0);
 
 				this.VyrazSkupinaZbozi = (skupinaZbozi > 0) ?
 					this.VyberSkupinuZboziMisto(skupinaZbozi, this.Subject, Message.GetMessage("Výběr skupiny zboží")) :
@@ -314,7 +314,7 @@ namespace WMS
 		class Param
 		{
 			public const string SkVyrazZbozi = "skupina_zbozi_vyraz";
-			public const string SkVyrazUmistneni = "skupina_umisteni_vyraz";
+			public const string SkVyrazUmisteni = "skupina_umisteni_vyraz";
 		}
 		#endregion Constants
 	}

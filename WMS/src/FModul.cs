@@ -691,7 +691,7 @@ namespace WMS
 						fwu = new F22023(fi, param);
 						break;
 
-					case WMSFunkce.VytvoreníPoptavky:
+					case WMSFunkce.VytvoreniPoptavky:
 						fwu = new F22027(fi, param);
 						break;
 					

@@ -32,7 +32,7 @@ namespace WMS
 		MeziskladovyPrevod = 22023,
 		InfoSubjekt = 22025,
 		ObecnaFunkce = 22026,
-		VytvoreníPoptavky = 22027,
+		VytvoreniPoptavky = 22027,
 		BaleniVydejky = 22028,
 		BaleniVyssiUrovne = 22029,
 		VraceniZapujcky = 22030,
