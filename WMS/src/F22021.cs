@@ -50,13 +50,13 @@ namespace WMS
             confSel.Reference = barcode;
             confSel.Nadpis = Finfo.Nazev;
             
-            using (FSelect fVyrCislo = new FSelect(confSel))
+            using (FSelect fSel = new FSelect(confSel))
             {
-                id = fVyrCislo.GetIntValue;
+                id = fSel.GetIntValue;
                 // The second column, upper-cased, is shown in the input box when the selection
                 // returns more than one column.
-                if (id > 0 && fVyrCislo.SelectedRow.Table.Columns.Count > 1)
-                    this.TextBoxValue = fVyrCislo.SelectedRow[1].ToString().ToUpper();
+                if (id > 0 && fSel.SelectedRow.Table.Columns.Count > 1)
+                    this.TextBoxValue = fSel.SelectedRow[1].ToString().ToUpper();
             }
 
             return id;

@@ -36,9 +36,9 @@ namespace WMS
             _InfoPage.SuspendLayout();
             TabControl.TabPages.Add(_InfoPage);
             _InfoPage.ResumeLayout(false);
-            WmsButton width = new WmsButton(Message.GetMessage("Nová zásilka"));
-            width.Click += new EventHandler(_Btn_Nova_Zasilka);
-            _InfoPage.AddButtons(new WmsButton[] { width });
+            WmsButton btnNovaZasilka = new WmsButton(Message.GetMessage("Nová zásilka"));
+            btnNovaZasilka.Click += new EventHandler(_Btn_Nova_Zasilka);
+            _InfoPage.AddButtons(new WmsButton[] { btnNovaZasilka });
 
             #endregion záložka standardních informací
 
@@ -54,9 +54,9 @@ namespace WMS
 
             TabControl.TabPages.Add(_ZasilkyPage = new GridTabPage(Message.GetMessage("Zásilky"), 2));
             _ZasilkyPage.SuspendLayout();
-            WmsButton width3 = new WmsButton(Message.GetMessage("Tisk štítku"));
-            width3.Click += new EventHandler(_Btn_Tisk_Stitku);
-            _ZasilkyPage.AddButtons(new WmsButton[] { width3 });
+            WmsButton btnTiskStitku = new WmsButton(Message.GetMessage("Tisk štítku"));
+            btnTiskStitku.Click += new EventHandler(_Btn_Tisk_Stitku);
+            _ZasilkyPage.AddButtons(new WmsButton[] { btnTiskStitku });
             _ZasilkyPage.ResumeLayout(false);
 
             #endregion záložka zásilek

@@ -320,11 +320,11 @@ namespace WMS
 				dokladArgs.FunkceWMS = this.DokladWMSArgs.FunkceWMS;
 				dokladArgs.PodrizenaBaleni = this.DokladWMSArgs.PodrizenaBaleni;
 
-				int sklad = this._VyberDruhuPrepravy();
+				int druh = this._VyberDruhuPrepravy();
 				// A cancelled picker returns 0, and then nothing is saved and false is returned.
-				if (sklad > 0)
+				if (druh > 0)
 				{
-					dokladArgs.DruhPrepravy = sklad;
+					dokladArgs.DruhPrepravy = druh;
 
 					int newVal;
 					bReturn = Globals.InsertUpdateDokladWMS(dokladArgs, out newVal);

@@ -401,24 +401,24 @@ namespace WMS
 		{
 			// The mail body is the Info tab text, then two separator lines, then the audit log.
 			// The Info text is empty until the Info tab has been shown once.
-			XMLRunArgs user = new XMLRunArgs(23094, 22264);
+			XMLRunArgs args = new XMLRunArgs(23094, 22264);
 						
 			//funkce running sends the email
-			user.Parametry.Add("email_to", "auditlog@support.example");
-			user.Parametry.Add("from", "auditlog@support.example");
-			user.Parametry.Add("subject", "WMS klient auditlog");
+			args.Parametry.Add("email_to", "auditlog@support.example");
+			args.Parametry.Add("from", "auditlog@support.example");
+			args.Parametry.Add("subject", "WMS klient auditlog");
 			string textBody = this._TextBox.Text;
 			textBody += "********************************************************************************************\r\n";
 
 			textBody += "********************************************************************************************\r\n";
 			textBody += Base.Auditlog.GetAuditlog();
-			user.Parametry.Add("body", textBody);
+			args.Parametry.Add("body", textBody);
 			try
 			{
 				XmlResult xmlRes;
 				// The success message appears only when RunFunction returns true. A false result
 				// shows nothing here.
-				if(XML.RunFunction(user, out xmlRes))
+				if(XML.RunFunction(args, out xmlRes))
 					Message.Info("Auditlog byl úspěšně odeslán.");
 			}
 			catch(Exception ex)

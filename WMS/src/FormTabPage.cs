@@ -576,12 +576,12 @@ namespace WMS
 		{
 			DataTable dt = null;
 			if (zbozi > 0)
-				dt = _Zbozi2(new Retrieve("zbozi"), "id", zbozi);
+				dt = _NajdiZbozi(new Retrieve("zbozi"), "id", zbozi);
 			if ((dt == null || dt.Rows.Count == 0) && !String.IsNullOrEmpty(zdroj))
 			{
-				dt = _Zbozi2(new Retrieve("zbozi"), "ean", zdroj);
+				dt = _NajdiZbozi(new Retrieve("zbozi"), "ean", zdroj);
 				if (dt.Rows.Count == 0)
-					dt = _Zbozi2(new Retrieve("zbozi"), "reference", zdroj);
+					dt = _NajdiZbozi(new Retrieve("zbozi"), "reference", zdroj);
 			}
 			if (dt == null || dt.Rows.Count == 0)
 				throw new FFunction.FFunctionException("Zboží {0} nebylo nalezeno.", zdroj);
@@ -608,7 +608,7 @@ namespace WMS
 				rb.SetValue(id, Datastore.GetItemString(r, "reference", zdroj), true);
 		}
 
-		private static DataTable _Zbozi2(Retrieve ret, string sloupec, object hodnota)
+		private static DataTable _NajdiZbozi(Retrieve ret, string sloupec, object hodnota)
 		{
 			ret.AddParameter(sloupec, hodnota);
 			ret.AddParameter("sklad", Cache.Sklad);

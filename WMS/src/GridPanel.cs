@@ -166,7 +166,7 @@ namespace WMS
 			_Grid.DView = table.DefaultView;
 		}
 
-		public bool EdMod
+		public bool InEditMode
 		{
 			get { return _InEditMode; }
 		}		

@@ -179,11 +179,11 @@ namespace WMS
         public void AddButtons(params WmsButton[] tlacitka)
         {
             // Every call adds a new button panel to the page.
-            ControlPanel ovl1 = new ControlPanel();
-            ovl1.SuspendLayout();
-            Controls.Add(ovl1);
-            ovl1.AddControls(tlacitka);
-            ovl1.ResumeLayout(false);
+            ControlPanel panelButtons = new ControlPanel();
+            panelButtons.SuspendLayout();
+            Controls.Add(panelButtons);
+            panelButtons.AddControls(tlacitka);
+            panelButtons.ResumeLayout(false);
         }
     }
 }
