@@ -380,7 +380,7 @@ namespace WMS
                 }
                 string printer = Params.GetStringValue("tiskarna", "");
 
-                XMLRunArgs rArgs = new XMLRunArgs(22933, 22351);
+                XMLRunArgs rArgs = new XMLRunArgs(22933, Globals.TRIDA_ZASILKA);
                 rArgs.Parametry.Add("sablona", sablona);
                 rArgs.Parametry.Add("tiskarna", printer);
                 rArgs.Parametry.Add("pocet_kopie", 1);

@@ -423,9 +423,9 @@ namespace WMS
 					{
 						// The box is cleared only after a successful save; on failure the text
 						// stays selected so the next scan replaces it.
-						if (bReturn == true) ((TextBox)this._InputBox).Text = "";
-						((TextBox)this._InputBox).SelectAll();
-						((TextBox)this._InputBox).Focus();
+						if (bReturn == true) this._InputBox.Text = "";
+						this._InputBox.SelectAll();
+						this._InputBox.Focus();
 					}
 				}
 			}

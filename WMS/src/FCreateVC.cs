@@ -284,7 +284,7 @@ namespace WMS
             // The view index is mapped back to the table row index, because later edits address
             // the table, not the view.
             this._EditedRow = this._VyrobniCislaDT.Rows.IndexOf(dr);
-            this._TxtVyrCislo.Text = (string)Datastore.GetItemString(dr, "serial_number", string.Empty);
+            this._TxtVyrCislo.Text = Datastore.GetItemString(dr, "serial_number", string.Empty);
             this._TxtVyrCislo.Focus();
         }
 
