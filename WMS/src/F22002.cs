@@ -32,10 +32,9 @@ namespace WMS
         }
         protected override void TabControl_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int index = TabControl.SelectedIndex;
             // The base handler runs only when no line was loaded. Otherwise it would replace the
             // fields just filled from TabRozdil.
-            if (TabControl.TabPages[index] == TabSber)
+            if (TabControl.TabPages[TabControl.SelectedIndex] == TabSber)
             {
                 if (!_NactiDalsiPolozku())
                     base.TabControl_SelectedIndexChanged(sender, e);

@@ -90,9 +90,7 @@ namespace WMS
 		/// <param name="par">Parametry předané do funkce</param>
 		protected override void SetShortCutParams(FFunction.FunctionInfo fi, ref Hashtable par)
 		{
-			WMSFunkce func = fi.StdFunkce;
-
-			switch (func)
+			switch (fi.StdFunkce)
 			{
 				case WMSFunkce.StavVychystani:
 					par.Add(HT_KEY_PODKLAD, this.Subject);
@@ -143,8 +141,7 @@ namespace WMS
 				if (this._Pozice > 0)
 					this.SetSqlParam(":misto", this._Pozice);
 
-				string paramName = this.GetParameterName();
-				this.SetSqlParam(paramName, this.Subject);
+				this.SetSqlParam(this.GetParameterName(), this.Subject);
 
 				this.RefreshVisibleTabPage();
 			}

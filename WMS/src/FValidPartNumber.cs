@@ -220,8 +220,7 @@ namespace WMS
             {
                 using (FValidPartNumber f = new FValidPartNumber(zbozi, info))
                 {
-                    DialogResult dr = f.ShowDialog();
-                    if (dr == DialogResult.Yes)
+                    if (f.ShowDialog() == DialogResult.Yes)
                         bOk = true;
                 }
             }

@@ -487,8 +487,7 @@ namespace WMS
 		/// <returns></returns>
 		private bool _IsEditCurrColumn()
 		{
-			DataGridCell currCell = _Grid.CurrentCell;
-			return this._IsEditCurrColumn(currCell);
+			return this._IsEditCurrColumn(_Grid.CurrentCell);
 		}
 		//*************************************************************
 		/// <summary>
