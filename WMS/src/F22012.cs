@@ -132,7 +132,7 @@ namespace WMS
 			return false;
 		}
 
-		protected override void ProcessParametres(Hashtable ht)
+		protected override void ProcessParameters(Hashtable ht)
 		{
 			this._DotazeniHodnot();
 

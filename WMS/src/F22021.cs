@@ -62,7 +62,7 @@ namespace WMS
             return id;
         }
 
-        protected override void ProcessParametres(System.Collections.Hashtable ht)
+        protected override void ProcessParameters(System.Collections.Hashtable ht)
         {
             // Without a record key the screen starts empty with Subject 0.
             if (ht == null || !ht.Contains(HT_KEY_PODKLAD))

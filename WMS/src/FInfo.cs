@@ -74,7 +74,7 @@ namespace WMS
 		/// </summary>
 		protected override void BeforeLoadFunction()
 		{
-			ProcessParametres(Parametry);
+			ProcessParameters(Parametry);
 		}
 
 		protected override bool HledatDalsiRozpracovane()
@@ -241,7 +241,7 @@ namespace WMS
 		/// <summary>
 		/// Subjekt předaný volajícím (podklad) se hned zobrazí.
 		/// </summary>
-		protected virtual void ProcessParametres(Hashtable ht)
+		protected virtual void ProcessParameters(Hashtable ht)
 		{
 			if (ht != null && ht.Contains(HT_KEY_PODKLAD))
 				Subject = Others.ConvertToInt(ht[HT_KEY_PODKLAD], 0);
