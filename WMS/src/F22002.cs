@@ -32,10 +32,9 @@ namespace WMS
         }
         protected override void TabControl_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int index = TabControl.SelectedIndex;
             // The base handler runs only when no line was loaded. Otherwise it would replace the
             // fields just filled from TabRozdil.
-            if (TabControl.TabPages[index] == TabSber)
+            if (TabControl.TabPages[TabControl.SelectedIndex] == TabSber)
             {
                 if (!_NactiDalsiPolozku())
                     base.TabControl_SelectedIndexChanged(sender, e);
@@ -105,7 +104,7 @@ namespace WMS
                             // id and cannot be edited.
                             e.EditMode.ReadOnly = true;
                             e.EditMode.DefaultText = DokladWMSArgs.Umisteni1Refer;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Umisteni1.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Umisteni1.Value;
                         }
                         else if (sender.ZIA.UmisteniDef > 0)
                         {
@@ -124,7 +123,7 @@ namespace WMS
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
                             e.EditMode.DefaultText = DokladWMSArgs.Umisteni2Refer;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Umisteni2.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Umisteni2.Value;
                         }
                         break;
                     case FFunction.WMSTextBoxesEnum.sarze:
@@ -145,7 +144,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Utvar.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Utvar.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.UtvarRefer;
                         }
                         else if (EvidovatUtvar == "P")
@@ -156,7 +155,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.NakladovyOkruh.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.NakladovyOkruh.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.NakladovyOkruhRefer;
                         }
                         else if (EvidovatNakladovyOkruh == "P")
@@ -167,7 +166,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Zakazka.Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Zakazka.Value;
                             e.EditMode.DefaultText = DokladWMSArgs.ZakazkaRefer;
                         }
                         else if (EvidovatZakazku == "P")
@@ -186,8 +185,8 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.VyrobniPrikazy[0].Value;
-                            e.EditMode.DefaultText = DokladWMSArgs.VyrobniPrikazy.Reference(e.EditMode.DefaulSubject);
+                            e.EditMode.DefaultSubject = DokladWMSArgs.VyrobniPrikazy[0].Value;
+                            e.EditMode.DefaultText = DokladWMSArgs.VyrobniPrikazy.Reference(e.EditMode.DefaultSubject);
                         } else if (param == "C")
                         {
                             e.ShowBox = true;
@@ -201,7 +200,7 @@ namespace WMS
                         {
                             e.ShowBox = true;
                             e.EditMode.ReadOnly = true;
-                            e.EditMode.DefaulSubject = DokladWMSArgs.Operace_VP[0].Value;
+                            e.EditMode.DefaultSubject = DokladWMSArgs.Operace_VP[0].Value;
                             e.EditMode.DefaultText = DokladWMSArgs.Operace_VP.Reference(DokladWMSArgs.Operace_VP[0]);
                         }
                         else if (param == "F")

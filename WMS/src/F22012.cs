@@ -90,9 +90,7 @@ namespace WMS
 		/// <param name="par">Parametry předané do funkce</param>
 		protected override void SetShortCutParams(FFunction.FunctionInfo fi, ref Hashtable par)
 		{
-			WMSFunkce func = fi.StdFunkce;
-
-			switch (func)
+			switch (fi.StdFunkce)
 			{
 				case WMSFunkce.StavVychystani:
 					par.Add(HT_KEY_PODKLAD, this.Subject);
@@ -134,7 +132,7 @@ namespace WMS
 			return false;
 		}
 
-		protected override void ProcessParametres(Hashtable ht)
+		protected override void ProcessParameters(Hashtable ht)
 		{
 			this._DotazeniHodnot();
 
@@ -143,8 +141,7 @@ namespace WMS
 				if (this._Pozice > 0)
 					this.SetSqlParam(":misto", this._Pozice);
 
-				string paramName = this.GetParameterName();
-				this.SetSqlParam(paramName, this.Subject);
+				this.SetSqlParam(this.GetParameterName(), this.Subject);
 
 				this.RefreshVisibleTabPage();
 			}
@@ -230,7 +227,7 @@ namespace WMS
 				FunctionParams fp = new FunctionParams(this._FunkceProPresun);
 				
 				int skupinaZbozi = fp.GetInt32Value(Param.SkVyrazZbozi, 0);
-				int skupinaUmisteni = fp.GetInt32Value(Param.SkVyrazUmistneni, 0);
+				int skupinaUmisteni = fp.GetInt32Value(Param.SkVyrazUmisteni, 0);
 
 				this.VyrazSkupinaZbozi = (skupinaZbozi > 0) ?
 					this.VyberSkupinuZboziMisto(skupinaZbozi, this.Subject, Message.GetMessage("Výběr skupiny zboží")) :
@@ -314,7 +311,7 @@ namespace WMS
 		class Param
 		{
 			public const string SkVyrazZbozi = "skupina_zbozi_vyraz";
-			public const string SkVyrazUmistneni = "skupina_umisteni_vyraz";
+			public const string SkVyrazUmisteni = "skupina_umisteni_vyraz";
 		}
 		#endregion Constants
 	}

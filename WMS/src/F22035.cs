@@ -320,11 +320,11 @@ namespace WMS
 				dokladArgs.FunkceWMS = this.DokladWMSArgs.FunkceWMS;
 				dokladArgs.PodrizenaBaleni = this.DokladWMSArgs.PodrizenaBaleni;
 
-				int sklad = this._VyberDruhuPrepravy();
+				int druh = this._VyberDruhuPrepravy();
 				// A cancelled picker returns 0, and then nothing is saved and false is returned.
-				if (sklad > 0)
+				if (druh > 0)
 				{
-					dokladArgs.DruhPrepravy = sklad;
+					dokladArgs.DruhPrepravy = druh;
 
 					int newVal;
 					bReturn = Globals.InsertUpdateDokladWMS(dokladArgs, out newVal);
@@ -423,9 +423,9 @@ namespace WMS
 					{
 						// The box is cleared only after a successful save; on failure the text
 						// stays selected so the next scan replaces it.
-						if (bReturn == true) ((TextBox)this._InputBox).Text = "";
-						((TextBox)this._InputBox).SelectAll();
-						((TextBox)this._InputBox).Focus();
+						if (bReturn == true) this._InputBox.Text = "";
+						this._InputBox.SelectAll();
+						this._InputBox.Focus();
 					}
 				}
 			}

@@ -144,23 +144,23 @@ namespace WMS
 			{
 				// výchozí pozice zboží
 				int pozice = ZIA.Umisteni1 > 0 ? ZIA.Umisteni1 : ZIA.UmisteniDef;
-				e.EditMode.DefaulSubject = pozice;
+				e.EditMode.DefaultSubject = pozice;
 				e.EditMode.DefaultText = pozice == ZIA.Umisteni1 ? Datastore.GetItemString(_Zbozi, "umisteni1_refer", String.Empty) : String.Empty;
 			}
 			if (nactena)
 			{
 				e.EditMode.DefaultText = hodnota.TextValue;
-				e.EditMode.DefaulSubject = hodnota.Subject;
+				e.EditMode.DefaultSubject = hodnota.Subject;
 			}
 			if (ShowTextBox != null)
 				ShowTextBox(this, ref e);
 			if (!e.ShowBox)
 				return null;
 			// načtená hodnota platí, nenastavila-li funkce jinou
-			if (nactena && String.IsNullOrEmpty(e.EditMode.DefaultText) && e.EditMode.DefaulSubject == 0)
+			if (nactena && String.IsNullOrEmpty(e.EditMode.DefaultText) && e.EditMode.DefaultSubject == 0)
 			{
 				e.EditMode.DefaultText = hodnota.TextValue;
-				e.EditMode.DefaulSubject = hodnota.Subject;
+				e.EditMode.DefaultSubject = hodnota.Subject;
 			}
 			if (nactena && !e.EditMode.Potvrzovany && !String.IsNullOrEmpty(e.EditMode.DefaultText))
 				e.EditMode.Protekovany = true;
@@ -313,7 +313,7 @@ namespace WMS
 				if (ValidatingRichBoxBefore != null)
 					ValidatingRichBoxBefore(this, ref v);
 				_OverHodnotu(rb, v.Proceed);
-				if (rb.EditMode.Potvrzovany && rb.EditMode.DefaulSubject > 0 && rb.Subject != rb.EditMode.DefaulSubject)
+				if (rb.EditMode.Potvrzovany && rb.EditMode.DefaultSubject > 0 && rb.Subject != rb.EditMode.DefaultSubject)
 					throw new FFunction.FFunctionException("Načtená hodnota {0} neodpovídá hodnotě {1}.", rb.TextValue, rb.EditMode.DefaultText);
 				rb.Validated = ok = true;
 				_Prevezmi(rb);
@@ -576,12 +576,12 @@ namespace WMS
 		{
 			DataTable dt = null;
 			if (zbozi > 0)
-				dt = _Zbozi2(new Retrieve("zbozi"), "id", zbozi);
+				dt = _NajdiZbozi(new Retrieve("zbozi"), "id", zbozi);
 			if ((dt == null || dt.Rows.Count == 0) && !String.IsNullOrEmpty(zdroj))
 			{
-				dt = _Zbozi2(new Retrieve("zbozi"), "ean", zdroj);
+				dt = _NajdiZbozi(new Retrieve("zbozi"), "ean", zdroj);
 				if (dt.Rows.Count == 0)
-					dt = _Zbozi2(new Retrieve("zbozi"), "reference", zdroj);
+					dt = _NajdiZbozi(new Retrieve("zbozi"), "reference", zdroj);
 			}
 			if (dt == null || dt.Rows.Count == 0)
 				throw new FFunction.FFunctionException("Zboží {0} nebylo nalezeno.", zdroj);
@@ -608,7 +608,7 @@ namespace WMS
 				rb.SetValue(id, Datastore.GetItemString(r, "reference", zdroj), true);
 		}
 
-		private static DataTable _Zbozi2(Retrieve ret, string sloupec, object hodnota)
+		private static DataTable _NajdiZbozi(Retrieve ret, string sloupec, object hodnota)
 		{
 			ret.AddParameter(sloupec, hodnota);
 			ret.AddParameter("sklad", Cache.Sklad);

@@ -166,7 +166,7 @@ namespace WMS
 			_Grid.DView = table.DefaultView;
 		}
 
-		public bool EdMod
+		public bool InEditMode
 		{
 			get { return _InEditMode; }
 		}		
@@ -487,8 +487,7 @@ namespace WMS
 		/// <returns></returns>
 		private bool _IsEditCurrColumn()
 		{
-			DataGridCell currCell = _Grid.CurrentCell;
-			return this._IsEditCurrColumn(currCell);
+			return this._IsEditCurrColumn(_Grid.CurrentCell);
 		}
 		//*************************************************************
 		/// <summary>

@@ -53,7 +53,7 @@ namespace WMS
 			_TabNasnimane.SuspendLayout();
 			// událost pro editaci záznamu
 			_TabNasnimane.DoubleClickEnterKeyDownEvent += new GridTabPage.DoubleClickEnterKeyDownEventHandler(_TabNasnimane_DoubleClickEnterKeyDownEvent);
-			AddButonToNasnimane();
+			AddButtonToNasnimane();
 			_TabNasnimane.ResumeLayout(false);
 			// přidám další stránky kvůli dědičnosti
 			CreatePagePoziceRozdil();
@@ -79,7 +79,7 @@ namespace WMS
 		/// <summary>
 		/// Přidá tlačítko na záložku nasnímané
 		/// </summary>
-		protected virtual void AddButonToNasnimane()
+		protected virtual void AddButtonToNasnimane()
 		{
 			AddEntryButtons(_TabNasnimane, true);
 		}
@@ -221,14 +221,14 @@ namespace WMS
 			{
 				mode.ReadOnly = true;
 				mode.DefaultText = DokladWMSArgs.Umisteni1Refer;
-				mode.DefaulSubject = DokladWMSArgs.Umisteni1.Value;
+				mode.DefaultSubject = DokladWMSArgs.Umisteni1.Value;
 			}
 			// zdroj nastavujeme jen pokud existuje
 			if (key == WMSTextBoxesEnum.zbozi && !DokladWMSArgs.Zdroj.IsNull && DokladWMSArgs.Zdroj > 0)
 			{
 				mode.ReadOnly = true;
 				mode.DefaultText = DokladWMSArgs.ZdrojRefer;
-				mode.DefaulSubject = DokladWMSArgs.Zdroj.Value;
+				mode.DefaultSubject = DokladWMSArgs.Zdroj.Value;
 			}
 		}
 
