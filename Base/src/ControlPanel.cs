@@ -37,7 +37,7 @@ namespace Base
         /// <summary>
         /// Vejde se do řádku další prvek
         /// </summary>
-        public bool CanAddConrol
+        public bool CanAddControl
         {
             get { return !_VRadku || Controls.Count < MaxPocetVRadku; }
         }

@@ -53,7 +53,7 @@ namespace Base
         {
             // A new row starts when there is none yet or when the current row reports that it is
             // full.
-            if (actualIndex < 0 || !_Panels[actualIndex].CanAddConrol)
+            if (actualIndex < 0 || !_Panels[actualIndex].CanAddControl)
             {
                 actualIndex = AddPanel();
             }
