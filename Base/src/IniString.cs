@@ -135,7 +135,7 @@ namespace Base
         /// The section is created on demand. Writing a name that already exists in the section
         /// throws ArgumentException.
         /// </summary>
-        public void WritetValue(string sectionName, string name, object value)
+        public void WriteValue(string sectionName, string name, object value)
         {
             IniSection section = GetSection(sectionName);
             if (section == null)

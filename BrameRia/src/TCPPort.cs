@@ -132,13 +132,13 @@ namespace BrameRia
         public void SendInitMessage()
         {
             IniString ini = new IniString();
-            ini.WritetValue("Init", "User", cIni.User);
-            ini.WritetValue("Init", "Heslo", cIni.Heslo);
-            ini.WritetValue("Init", "Pracoviste", cIni.Pracoviste);
-            ini.WritetValue("Init", "Typ", cIni.TypZarizeni);
-            ini.WritetValue("Init", "MAC", GetMACAddress());
-            ini.WritetValue("Init", "Sirka", Screen.PrimaryScreen.Bounds.Width);
-            ini.WritetValue("Init", "Vyska", Screen.PrimaryScreen.Bounds.Height);
+            ini.WriteValue("Init", "User", cIni.User);
+            ini.WriteValue("Init", "Heslo", cIni.Heslo);
+            ini.WriteValue("Init", "Pracoviste", cIni.Pracoviste);
+            ini.WriteValue("Init", "Typ", cIni.TypZarizeni);
+            ini.WriteValue("Init", "MAC", GetMACAddress());
+            ini.WriteValue("Init", "Sirka", Screen.PrimaryScreen.Bounds.Width);
+            ini.WriteValue("Init", "Vyska", Screen.PrimaryScreen.Bounds.Height);
             _Send(ini.ToString());
         }
 
