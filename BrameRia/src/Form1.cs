@@ -243,7 +243,7 @@ namespace BrameRia
                 }
                 catch (System.Exception ex)
                 {
-                    t.WriteCoughtException(ex);
+                    t.WriteCaughtException(ex);
                 }
             }
         }
@@ -458,7 +458,7 @@ namespace BrameRia
                 }
                 catch (System.Exception e1)
                 {
-                    t.WriteCoughtException(e1);
+                    t.WriteCaughtException(e1);
                 }
             }
         }
@@ -768,7 +768,7 @@ namespace BrameRia
                     }
                     catch (System.Exception e)
                     {
-                        t.WriteCoughtException(e);
+                        t.WriteCaughtException(e);
                     }
                 }
             }

@@ -82,7 +82,7 @@ namespace BrameRia
                     }
                     catch (Exception ex)
                     {
-                        t.WriteCoughtException(ex);
+                        t.WriteCaughtException(ex);
                     }
                 }
                 foreach (Control ctl in pozadi)
@@ -273,7 +273,7 @@ namespace BrameRia
                 }
                 catch (Exception ex)
                 {
-                    t.WriteCoughtException(ex);
+                    t.WriteCaughtException(ex);
                 }
                 finally
                 {

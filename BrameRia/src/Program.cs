@@ -165,12 +165,12 @@ namespace BrameRia
                     }
                     catch (ShutDownException se)
                     {
-                       trcScope.WriteCoughtException(se);
+                       trcScope.WriteCaughtException(se);
 
                     }
                     catch (Exception run)
                     {
-                       trcScope.WriteCoughtException(run);
+                       trcScope.WriteCaughtException(run);
                     }
                     finally
                     {

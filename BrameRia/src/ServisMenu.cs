@@ -105,7 +105,7 @@ namespace BrameRia
                 }
                 catch (Exception ex)
                 {
-                   trcScope.WriteCoughtException(ex);
+                   trcScope.WriteCaughtException(ex);
                 }
             }
         }
@@ -135,7 +135,7 @@ namespace BrameRia
                 }
                 catch (Exception ex)
                 {
-                    trcScope.WriteCoughtException(ex);
+                    trcScope.WriteCaughtException(ex);
                 }
                 finally
                 {

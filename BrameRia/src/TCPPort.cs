@@ -121,7 +121,7 @@ namespace BrameRia
                 }
                 catch (Exception ex)
                 {
-                    t.WriteCoughtException(ex);
+                    t.WriteCaughtException(ex);
                 }
             }
         }

@@ -199,7 +199,7 @@ namespace BrameRia
 					}
 					catch (Exception ex)
 					{
-						scope.WriteCoughtException(ex);
+						scope.WriteCaughtException(ex);
 					}
 					finally
 					{

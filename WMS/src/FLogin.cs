@@ -237,7 +237,7 @@ namespace WMS
 				}
 				catch (Downloader.DownloaderException ex)
 				{
-					ts.WriteCoughtException(ex);
+					ts.WriteCaughtException(ex);
 					return false;
 				}
 			}

@@ -231,7 +231,7 @@ namespace WMS
 			if (ex is FSilentException)
 				return;
 			if (scope != null)
-				scope.WriteCoughtException(ex);
+				scope.WriteCaughtException(ex);
 			if (ex is FFunction.FFunctionException && string.IsNullOrEmpty(msg))
 			{
 				Message.Error(ex.Message);

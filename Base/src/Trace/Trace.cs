@@ -142,7 +142,7 @@ namespace Base.Trace
         //tabulky, takže ukončení trasování s jinou úrovní zanoření vlákno nezamkne.
 
         #region Metody pro jednotlivé typy vnitřních kódů
-        internal void DecreseDepth(int threadId, int scopeDepth)
+        internal void DecreaseDepth(int threadId, int scopeDepth)
         {
             if (threadId != 0)
             lock (_CurrentDepth)
@@ -168,7 +168,7 @@ namespace Base.Trace
                     throw new InvalidOperationException("Trace: Thread not found!");
             }
         }
-        internal void WriteCoughtException(TraceScope ts, Exception e, string format, params object[] args)
+        internal void WriteCaughtException(TraceScope ts, Exception e, string format, params object[] args)
         {
             _WriteException(ts, TraceRowKind.Caught_Exception, e, format, args);
         }

@@ -36,9 +36,9 @@ namespace Base.Trace
             if (_Trace != null) _Trace.WriteInfo(this, format, args);
         }
 
-        public void WriteCoughtException(Exception e)
+        public void WriteCaughtException(Exception e)
         {
-            if (_Trace != null) _Trace.WriteCoughtException(this, e, null);
+            if (_Trace != null) _Trace.WriteCaughtException(this, e, null);
         }
 
         ///<summary> Text, který se zapíše do řádku konce úseku </summary>
@@ -53,7 +53,7 @@ namespace Base.Trace
             if (_Disposed || _Trace == null) return;
             _Disposed = true;
             _Trace.WriteEnd(this, _EndFormat, _EndArgs);
-            if (Depth >= 0) _Trace.DecreseDepth(ThreadId, Depth);
+            if (Depth >= 0) _Trace.DecreaseDepth(ThreadId, Depth);
         }
     }
 }
