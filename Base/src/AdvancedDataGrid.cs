@@ -78,7 +78,7 @@ namespace Base
         /// Priznaky pro rozpoznavani gest.
         /// </summary>
         [FlagsAttribute()]
-        enum SHRGFLags
+        enum SHRGFlags
         {
             SHRG_RETURNCMD = 0x00000001,
             SHRG_NOTIFYPARENT = 0x00000002,
@@ -92,7 +92,7 @@ namespace Base
             public IntPtr hwndClient;
             public Int32 ptDownX;
             public Int32 ptDownY;
-            public SHRGFLags dwFlags;
+            public SHRGFlags dwFlags;
         }
         /// <summary>
         /// Funkce rozpoznavajici gesta
@@ -317,7 +317,7 @@ namespace Base
             if (keyData != Keys.Return)
             {
                 bool processed = base.ProcessDialogKey(keyData);
-                if (processed && !_MulitSelect)
+                if (processed && !_MultiSelect)
                     _SelectRow();
                 return processed;
             }
@@ -411,11 +411,11 @@ namespace Base
                     rgi.hwndClient = handle;
                     rgi.ptDownX = MouseX;
                     rgi.ptDownY = MouseY;
-                    rgi.dwFlags = SHRGFLags.SHRG_RETURNCMD;
+                    rgi.dwFlags = SHRGFlags.SHRG_RETURNCMD;
 
                     try
                     {
-                        if (SHRecognizeGesture(ref rgi) == (uint)SHRGFLags.GN_CONTEXTMENU)
+                        if (SHRecognizeGesture(ref rgi) == (uint)SHRGFlags.GN_CONTEXTMENU)
                         {
                             // The menu item is added or removed on each gesture because
                             // OnRowFilter handlers can be attached or removed after construction.
@@ -449,7 +449,7 @@ namespace Base
                 return ivalue;
             }
         }
-        public object GetCurrentobjectValue
+        public object GetCurrentObjectValue
         {
             get
             {
@@ -524,15 +524,15 @@ namespace Base
                     // the grid has one column fewer than the table and grid column j maps to table
                     // column j + 1. A table with 5 columns yields 4 grid columns.
                     DGColumns = new DataGridCustomColumnBase[DView.Table.Columns.Count - 1];	//+1 => první sloupec s číslem záznamu v DB
-                    int i;
+                    int width;
                     DataGridTableStyle tableStyle = new DataGridTableStyle();
                     tableStyle.MappingName = this.DView.Table.TableName;
-                    int k = 0, l = 0;
+                    int k = 0, valueWidth = 0;
                     using (Graphics g = this.CreateGraphics())
                         for (int j = 0; j < this.DView.Table.Columns.Count - 1; j++)  //+1 => první sloupec s číslem záznamu v DB
                     {
                         k = j + 1;
-                        i = 0;
+                        width = 0;
                         DGColumns[j] = new AdvancedTextBoxColumn(
                             DView.Table.Columns[k].DataType);		//posun sloupce => první sloupec s číslem záznamu v DB
                         DGColumns[j].ReadOnly = readOnly;
@@ -574,9 +574,9 @@ namespace Base
                                     }
                                     // One extra "0" is measured as padding so the widest value is
                                     // not clipped; the width is rounded up to whole pixels.
-                                    l = (int)Math.Ceiling(g.MeasureString(format + '0', this.Font).Width);
-                                    if (i < l)
-                                        i = l;
+                                    valueWidth = (int)Math.Ceiling(g.MeasureString(format + '0', this.Font).Width);
+                                    if (width < valueWidth)
+                                        width = valueWidth;
                                 }
                             }
 
@@ -585,9 +585,9 @@ namespace Base
                             int hw;
                             using (Font bold = new Font(this.Font.Name, this.Font.Size, this.Font.Style | FontStyle.Bold))
                                 hw = (int)Math.Ceiling(g.MeasureString(DGColumns[j].HeaderText + '0', bold).Width);
-                            if (i < hw)
-                                i = hw;
-                            DGColumns[j].Width = i;
+                            if (width < hw)
+                                width = hw;
+                            DGColumns[j].Width = width;
                         }
                         tableStyle.GridColumnStyles.Add(DGColumns[j]);
                     }
@@ -692,7 +692,7 @@ namespace Base
             else if ((HTI.Type == HitTestType.Cell || this.HTI.Type == HitTestType.RowHeader) && HTI.Row >= 0)
             {
                 int row = this.HTI.Row;
-                if (_MulitSelect)
+                if (_MultiSelect)
                 {
                     // With CTRL the clicked row toggles in the selection and all selected rows are
                     // highlighted again.
@@ -727,11 +727,11 @@ namespace Base
                 base.OnClick(e);
         }
 
-        bool _MulitSelect = false; // umožni vybrat více řádků najednou pro práci        
+        bool _MultiSelect = false; // umožni vybrat více řádků najednou pro práci        
         public bool MultiSelect
         {
-            get { return _MulitSelect; }
-            set { _MulitSelect = value; }
+            get { return _MultiSelect; }
+            set { _MultiSelect = value; }
         }
 
         protected override void OnCurrentCellChanged(EventArgs e)
@@ -749,7 +749,7 @@ namespace Base
         /// <summary>
         /// Nastaveni filtru pro zadany sloupec
         /// </summary>
-        public void SetRowFilterColumn(string colName, FilterOperator relatioOperator, object filterValue, bool executeRowfilter)
+        public void SetRowFilterColumn(string colName, FilterOperator relationOperator, object filterValue, bool executeRowfilter)
         {
             if (DGColumns != null)
                 foreach (DataGridCustomColumnBase c in DGColumns)
@@ -757,7 +757,7 @@ namespace Base
                     if (c.MappingName == colName)
                     {
                         c.FilterInfo._FilterValue = filterValue;
-                        c.FilterInfo._Operator = relatioOperator;
+                        c.FilterInfo._Operator = relationOperator;
                         if (executeRowfilter)
                             ExecuteRowFilter();
                         break;
@@ -950,12 +950,12 @@ namespace Base
         {
             if (DGColumns != null)
             {
-                char[] c1 = new char[] { '>', '<', '*', ' ' };
+                char[] marks = new char[] { '>', '<', '*', ' ' };
                 foreach (DataGridCustomColumnBase c in DGColumns)
                 {
                     // Old sort and filter marks are stripped before new ones are added so prefixes
                     // do not pile up; this also trims leading or trailing spaces of the caption.
-                    c.HeaderText = c.HeaderText.Trim(c1);
+                    c.HeaderText = c.HeaderText.Trim(marks);
                     _ResetHeader(c);
                 }
             }
@@ -984,7 +984,7 @@ namespace Base
         /// Walks up parents to the form and returns its bounds, or an empty rectangle when there is
         /// no form above.
         /// </summary>
-        private void GetParent(Control c, out Rectangle bound)
+        private void GetFormBounds(Control c, out Rectangle bound)
         {
             bound = new Rectangle();
             if (c != null && c is Form)
@@ -993,13 +993,13 @@ namespace Base
             }
             else if (c != null && c.Parent != null)
             {
-                GetParent(c.Parent, out bound);
+                GetFormBounds(c.Parent, out bound);
             }
         }
         private void SetFiltr_Click(object sender, EventArgs e)
         {
             Rectangle bounds;
-            GetParent(this, out bounds);
+            GetFormBounds(this, out bounds);
             DataGridCustomColumnBase[] columns = DGColumns;
             // The dialog edits the installed column styles when there are any, so edits reach the
             // columns the grid shows.
