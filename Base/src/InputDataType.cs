@@ -4,7 +4,7 @@ namespace Base
     public enum InputDataType
     {
         Text,
-        Ineteger,
+        Integer,
         Decimal,
         DateTime,
         String

@@ -246,7 +246,7 @@ namespace Base
             {
                 //FORMATOVANÝ  FORMÁT
 
-                bool isProcedDate = false;
+                bool isParsedDate = false;
 
                 // The input is split on single whitespace characters, so two spaces in a row leave
                 // an empty time part and the suffix moves along.
@@ -272,14 +272,14 @@ namespace Base
                         // three-digit year such as 999 becomes 2999.
                         if (year < 1000) year += 2000;
 
-                        isProcedDate = true;
+                        isParsedDate = true;
                     }
 
                     //RRRR-MM-DD
                     match = System.Text.RegularExpressions.Regex.Match(datePart,
                         @"^(\d){2,4}\-(\d){1,2}\-(\d){1,2}$");
 
-                    if (match.Success && !isProcedDate)
+                    if (match.Success && !isParsedDate)
                     {
                         inputParts = System.Text.RegularExpressions.Regex.Split(match.Value, @"[\.\-\:\s/]");
 
@@ -288,7 +288,7 @@ namespace Base
                         month = Convert.ToInt32(inputParts[1]);
                         day = Convert.ToInt32(inputParts[2]);
 
-                        isProcedDate = true;
+                        isParsedDate = true;
                     }
 
                     //DD/MM/YYYY nebo D/M/YYYY
@@ -296,7 +296,7 @@ namespace Base
                         @"^(\d){1,2}\/(\d){1,2}\/(\d){2,4}$");
 
                     // Slashed dates are read month first, so "03/05/2024" is March 5.
-                    if (match.Success && !isProcedDate)
+                    if (match.Success && !isParsedDate)
                     {
                         inputParts = System.Text.RegularExpressions.Regex.Split(match.Value, @"[\.\-\:\s/]");
 
@@ -305,10 +305,10 @@ namespace Base
                         year = Convert.ToInt32(inputParts[2]);
                         if (year < 1000) year += 2000;
 
-                        isProcedDate = true;
+                        isParsedDate = true;
                     }
 
-                    if (!isProcedDate)
+                    if (!isParsedDate)
                     {
                         throw new FormatException(Message.GetMessage("Chybný formát datumu ({0}).", input));
                     }
@@ -440,11 +440,11 @@ namespace Base
         public static Bitmap ResizeBitmap(Bitmap original, int newX, int newY)
         {
             Rectangle sourceRectangle = new Rectangle(0,0,original.Width, original.Height);
-            Rectangle retangleDestination = new Rectangle(0, 0, newX, newY);
+            Rectangle rectangleDestination = new Rectangle(0, 0, newX, newY);
             // The source bitmap is not disposed here, and the caller owns the returned bitmap.
             Bitmap newBitmap = new Bitmap(newX, newY);
             using (Graphics grTarget = Graphics.FromImage(newBitmap))
-                grTarget.DrawImage(original, retangleDestination, sourceRectangle, GraphicsUnit.Pixel);
+                grTarget.DrawImage(original, rectangleDestination, sourceRectangle, GraphicsUnit.Pixel);
             return newBitmap;
         }
 
@@ -463,7 +463,7 @@ namespace Base
                 switch (type)
                 {
                     case InputDataType.Text: retVal = defaultText.ToLower().Equals(enteredText.ToLower()); break;
-                    case InputDataType.Ineteger: retVal = Convert.ToInt32(defaultText) == Convert.ToInt32(enteredText); break;
+                    case InputDataType.Integer: retVal = Convert.ToInt32(defaultText) == Convert.ToInt32(enteredText); break;
                     case InputDataType.Decimal: retVal = ConvertToDecimal(defaultText) == ConvertToDecimal(enteredText); break;
                     case InputDataType.DateTime: retVal = ConvertToDateTime(defaultText).Equals(ConvertToDateTime(enteredText)); break;
                 }
@@ -492,7 +492,7 @@ namespace Base
                 string _TextLink = destination;     //Pro uložení výsledného řetězce
                 // The length counts the quotes added below and the separator only when there are
                 // parameters, so it matches the written text.
-                int lenghtTextLink = destination.Length + (wantspace ? 2 : 0) + (parameters.Length > 0 ? parameters.Length + 1 : 0);  //Délka celého řetezce s parametry
+                int lengthTextLink = destination.Length + (wantspace ? 2 : 0) + (parameters.Length > 0 ? parameters.Length + 1 : 0);  //Délka celého řetezce s parametry
 
                 //Zabezlečení přenosu paramentrů v případě, že je mezera v názvu
                 if (wantspace) _TextLink = "\"" + _TextLink + "\"";
@@ -506,7 +506,7 @@ namespace Base
                 {
                     // The file is written as "<length>#<command line>". For example, "\Prog.exe" with
                     // "-a" gives "12#\Prog.exe -a".
-                    tsPolozka.Write(lenghtTextLink.ToString() + "#" + _TextLink);
+                    tsPolozka.Write(lengthTextLink.ToString() + "#" + _TextLink);
 
                     tsPolozka.Close();
                     fsPolozka.Close();

@@ -115,8 +115,8 @@ namespace Base.MessagingCE
 
     public static bool FullScreenMode
     {
-      get { return _FulScreen; }
-      set { _FulScreen = value; }
+      get { return _FullScreen; }
+      set { _FullScreen = value; }
     }
 
     public static bool ShowIconKeyboard
@@ -288,7 +288,7 @@ namespace Base.MessagingCE
 
     #region SIP support on PDA
     
-    private static bool _FulScreen = false;
+    private static bool _FullScreen = false;
     private static bool _ShowIconKeyboard = true;
     private static bool _ShowIconWLAN = false;
     private static bool _ShowIconBattery = false;
@@ -312,7 +312,7 @@ namespace Base.MessagingCE
           _SIPinfo.cbSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(ExternalFunctions.SIPINFO));
           ExternalFunctions.Coredll.SipGetInfo(ref _SIPinfo);
           if ((_SIPinfo.fdwFlags & ExternalFunctions.SIPFlags.SIPF_ON) != 0)
-            this._ControlPanel.Height = _FulScreen ? _SIPinfo.rcSipRect.Top : _SIPinfo.rcVisibleDesktop.Bottom - _SIPinfo.rcVisibleDesktop.Top;
+            this._ControlPanel.Height = _FullScreen ? _SIPinfo.rcSipRect.Top : _SIPinfo.rcVisibleDesktop.Bottom - _SIPinfo.rcVisibleDesktop.Top;
           else
             this._ControlPanel.Height = _OriginalPanelHeight;
         }
