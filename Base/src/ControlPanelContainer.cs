@@ -98,13 +98,13 @@ namespace Base
             {
                 int newHeight = 0;
 
-                foreach (ControlPanel parent in _Panels)
+                foreach (ControlPanel panel in _Panels)
                 {
                     // Each row is stretched to the container width, keeps its own height and is
                     // placed right below the previous one.
-                    parent.Size = new Size(Width, parent.Height);
-                    parent.Location = LocationForNext;
-                    newHeight += parent.Height;
+                    panel.Size = new Size(Width, panel.Height);
+                    panel.Location = LocationForNext;
+                    newHeight += panel.Height;
                     LocationForNext = new Point(0, newHeight);
                 }
 

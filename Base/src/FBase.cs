@@ -189,17 +189,17 @@ namespace Base
 
                     List<Control> buttons = new List<Control>();
                     // tlacitko pro zavreni okna
-                    Button Btn_0 = new Button();
-                    Btn_0.Font = new Font(Btn_0.Font.Name, Btn_0.Font.Size, FontStyle.Bold);
-                    Btn_0.Text = "X";
-                    SizeF SzF = g.MeasureString(Btn_0.Text, Btn_0.Font);
+                    Button closeButton = new Button();
+                    closeButton.Font = new Font(closeButton.Font.Name, closeButton.Font.Size, FontStyle.Bold);
+                    closeButton.Text = "X";
+                    SizeF SzF = g.MeasureString(closeButton.Text, closeButton.Font);
                     // H, the rounded-up height of a bold "X", sets the height of every caption
                     // item; for text 15.3 px high, H is 16, the button is 18x18 and the caption 20
                     // high.
                     int H = Convert.ToInt32(Math.Ceiling(SzF.Height));
-                    Btn_0.Size = new Size(H + 2, H + 2);
-                    Btn_0.DialogResult = DialogResult.Cancel;
-                    Btn_0.Click += new EventHandler(CloseButton_Click);
+                    closeButton.Size = new Size(H + 2, H + 2);
+                    closeButton.DialogResult = DialogResult.Cancel;
+                    closeButton.Click += new EventHandler(CloseButton_Click);
 
                     // Indikátor stavu směny
                     _KeyBoardStatuslabel = new AdvancedLabel();
@@ -219,8 +219,8 @@ namespace Base
                         _WiFiIndikator.Click += new EventHandler(_WiFiIndikator_Click);
                         MobileDevice.WLAN.OnWLANIndikatorChange -= _WLAN_OnWLANIndikatorChange;
                         MobileDevice.WLAN.OnWLANIndikatorChange += _WLAN_OnWLANIndikatorChange;
-                        int l = (int) MobileDevice.WLAN.SignalQuality;
-                        Bitmap bitmap = _WifiLevelBitmap(l);
+                        int wifiLevel = (int) MobileDevice.WLAN.SignalQuality;
+                        Bitmap bitmap = _WifiLevelBitmap(wifiLevel);
                         // Icons are scaled to height H keeping aspect ratio; a 32x24 bitmap with H
                         // 16 becomes 21x16 after integer division.
                         _WiFiIndikator.Image = Others.ResizeBitmap(bitmap, bitmap.Width * H / bitmap.Height, H);
@@ -261,9 +261,9 @@ namespace Base
                     }
                     if (CloseBox)
                     {
-                        buttons.Add(Btn_0);
+                        buttons.Add(closeButton);
                     }
-                    else Btn_0.Dispose();
+                    else closeButton.Dispose();
 
                     SetKeyBoardStatus();
 
@@ -462,13 +462,13 @@ namespace Base
         protected virtual void Barvicky(Control control)
         {
             control.BackColor = this.CustomColor;
-            foreach (Control barva in control.Controls)
+            foreach (Control child in control.Controls)
             {
                 // nechceme formatovat URUV!!! kvuli barve pozadi "Materialu"
-                if (barva.GetType() != typeof(TextBox) && barva.GetType() != typeof(ComboBox) &&
-                    barva.GetType() != typeof(AdvancedDataGrid) && barva.GetType() != typeof(MonthCalendar) &&
-                    barva.GetType() != typeof(ActiveCaption))
-                    Barvicky(barva);
+                if (child.GetType() != typeof(TextBox) && child.GetType() != typeof(ComboBox) &&
+                    child.GetType() != typeof(AdvancedDataGrid) && child.GetType() != typeof(MonthCalendar) &&
+                    child.GetType() != typeof(ActiveCaption))
+                    Barvicky(child);
             }
         }
 
