@@ -1213,8 +1213,8 @@ namespace Base
                 if (size > _CallerBounds.Height)
                     size = _CallerBounds.Height - 30;
                 this.ClientSize = new Size((int)(_CallerBounds.Width * 0.9), size);
-                int X1 = Convert.ToInt32(_CallerBounds.Width / 2 - this.Size.Width / 2) + _CallerBounds.Location.X;
-                int Y1 = Convert.ToInt32(_CallerBounds.Height / 2 - this.Size.Height / 2) + _CallerBounds.Location.Y;
+                int X1 = _CallerBounds.Width / 2 - this.Size.Width / 2 + _CallerBounds.Location.X;
+                int Y1 = _CallerBounds.Height / 2 - this.Size.Height / 2 + _CallerBounds.Location.Y;
                 if (Y1 < 0)
                     Y1 = 0;
                 this.Location = new Point(X1, Y1);

@@ -83,8 +83,7 @@ namespace Base
 
         public static void ShowAuditlog()
         {
-            var showData = GetAuditlog();
-            MessageForm.Open(showData, "Auditlog");
+            MessageForm.Open(GetAuditlog(), "Auditlog");
         }
     }
 }

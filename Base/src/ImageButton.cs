@@ -226,8 +226,8 @@ namespace Base
                 int height = (ratio < 1) ? (System.Convert.ToInt32(image.Height * ratio)) : (image.Height);
                 int width = (ratio < 1) ? (System.Convert.ToInt32(image.Width * ratio)) : (image.Width);
 
-                xPos = System.Convert.ToInt32(this.Width / 2 - width / 2);
-                yPos = System.Convert.ToInt32(this.Height / 2 - height/2);
+                xPos = this.Width / 2 - width / 2;
+                yPos = this.Height / 2 - height/2;
 
                 _CorrectPosition(ref xPos, ref yPos);
                 ImageAttributes imageAttr = new ImageAttributes();
@@ -403,8 +403,7 @@ namespace Base
             // every paint that draws an image.
             using (Bitmap bmp = new Bitmap(image))
             {
-                Color imageColor = bmp.GetPixel(0, 0);
-                return imageColor;
+                return bmp.GetPixel(0, 0);
             }
         }
 

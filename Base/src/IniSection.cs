@@ -56,7 +56,7 @@ namespace Base
         {
             int ivalue=getIntValue(key,defValue ?1:0);
             // Only exactly 1 is true; 2 or -1 give false.
-            return Convert.ToInt32(ivalue) == 1;
+            return ivalue == 1;
         }
 
         public bool getBoolean(string key, bool defValue)

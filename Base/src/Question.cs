@@ -196,10 +196,9 @@ namespace Base
             int poc_sloupcu = _PocetSloupcu;
             int poc_radku = Convert.ToInt32(Math.Ceiling(((float)_Tlacitka.Count) / poc_sloupcu));
             int left = _Distance;
-            int pocSloupcu = poc_sloupcu;
             // With a 200 px wide client area and 2 columns, each button is (200 - 3 × 5) / 2 = 92
             // px wide.
-            int wid = (this.ClientSize.Width - (pocSloupcu + 1) * _Distance) / pocSloupcu;
+            int wid = (this.ClientSize.Width - (poc_sloupcu + 1) * _Distance) / poc_sloupcu;
             int hei;
             using (Graphics g = Others.CreateGraphicsFromForm(this))
                 hei = Convert.ToInt32(Math.Ceiling(g.MeasureString(_Tlacitka[0].Text, _Tlacitka[0].Font).Height * HEIGHT_MULTIPLIER));
@@ -259,8 +258,8 @@ namespace Base
 
         protected override void OnLoad(EventArgs e)
         {
-            int Xpos = Convert.ToInt32((_CallerBounds.Width / 2) - (this.Size.Width / 2));
-            int Ypos = Convert.ToInt32((_CallerBounds.Height / 2) - (this.Size.Height / 2));
+            int Xpos = (_CallerBounds.Width / 2) - (this.Size.Width / 2);
+            int Ypos = (_CallerBounds.Height / 2) - (this.Size.Height / 2);
             this.Location = new Point (Xpos + _CallerBounds.Location.X, Ypos + _CallerBounds.Location.Y);
             // A default index past the end falls back to the last button.
             if (Settings.DefaultButIndex >= _Tlacitka.Count) _Tlacitka[_Tlacitka.Count - 1].Focus();
