@@ -53,7 +53,7 @@ namespace Base
         {
             // A new row starts when there is none yet or when the current row reports that it is
             // full.
-            if (actualIndex < 0 || !_Panels[actualIndex].CanAddConrol)
+            if (actualIndex < 0 || !_Panels[actualIndex].CanAddControl)
             {
                 actualIndex = AddPanel();
             }
@@ -98,13 +98,13 @@ namespace Base
             {
                 int newHeight = 0;
 
-                foreach (ControlPanel parent in _Panels)
+                foreach (ControlPanel panel in _Panels)
                 {
                     // Each row is stretched to the container width, keeps its own height and is
                     // placed right below the previous one.
-                    parent.Size = new Size(Width, parent.Height);
-                    parent.Location = LocationForNext;
-                    newHeight += parent.Height;
+                    panel.Size = new Size(Width, panel.Height);
+                    panel.Location = LocationForNext;
+                    newHeight += panel.Height;
                     LocationForNext = new Point(0, newHeight);
                 }
 

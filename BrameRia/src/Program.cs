@@ -165,12 +165,12 @@ namespace BrameRia
                     }
                     catch (ShutDownException se)
                     {
-                       trcScope.WriteCoughtException(se);
+                       trcScope.WriteCaughtException(se);
 
                     }
                     catch (Exception ex)
                     {
-                       trcScope.WriteCoughtException(ex);
+                       trcScope.WriteCaughtException(ex);
                     }
                     finally
                     {
