@@ -155,7 +155,7 @@ namespace Tests
         {
             XmlConnector c = Pripoj();
             NInstance sablona = Xc.XmlRetrieve(c, 22351, 5, 0);
-            Assert.Equal(0, sablona.SubejctID);
+            Assert.Equal(0, sablona.SubjectID);
             Assert.True(sablona.Master.Columns.Contains("stav_zasilky"));
 
             Record zaznam = new Record { ClassID = 22351, REFERENCE = "Z-3003" };

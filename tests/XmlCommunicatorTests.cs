@@ -122,7 +122,7 @@ namespace Tests
 
             Assert.Equal(XmlResult.ResultState.SUCCESS, result.STATE);
             Assert.Equal("123", result.ResultedRecords[0]);
-            Assert.Equal("1", result.OuputParamsRowCount);
+            Assert.Equal("1", result.OutputParamsRowCount);
             Assert.Equal(5, result.OutputParams.Rows[0]["pocet kusu"]);
             Assert.Equal(DBNull.Value, result.OutputParams.Rows[0]["nazev"]);
         }

@@ -33,9 +33,9 @@ namespace WMS
 				return false;
 			}
 
-			if (result.State != XmlResult.AuditlogState.Success && !args.SupressWarningMsg && result.IsNotEmpty(result.Messages.message))
+			if (result.State != XmlResult.AuditlogState.Success && !args.SuppressWarningMsg && result.IsNotEmpty(result.Messages.message))
 				Message.DetailWarning(result.Messages.message, result.Messages.Detail);
-			else if (!args.SupressSuccessMsg && result.IsNotEmpty(result.AuditlogTextApp))
+			else if (!args.SuppressSuccessMsg && result.IsNotEmpty(result.AuditlogTextApp))
 				Message.Info(result.AuditlogTextApp);
 
 			return true;

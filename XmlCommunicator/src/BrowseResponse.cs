@@ -85,7 +85,7 @@ namespace XmlCommunicator
                 if (Browse.HasAttribute("classId"))
                 {
                     if (!string.IsNullOrEmpty(Browse.Attributes["classId"].Value))
-                        _Browse._ClasssNumber = Convert.ToInt32(Browse.Attributes["classId"].Value);
+                        _Browse._ClassNumber = Convert.ToInt32(Browse.Attributes["classId"].Value);
                 }
                 if (Browse.HasAttribute("name"))
                 {
@@ -243,10 +243,10 @@ namespace XmlCommunicator
                 get { return _Folder; }
             }
 
-            internal int _ClasssNumber;
+            internal int _ClassNumber;
             public int ClassNumber
             {
-                get { return _ClasssNumber; }
+                get { return _ClassNumber; }
             }
 
         }

@@ -161,7 +161,7 @@ public class NInstance
     public string ClassName { get { return Master.Rows[0]["CLASSNAME"].ToString(); } }
     public int FolderID { get { return (int)Master.Rows[0]["FOLDERID"]; } }
     public string FolderName { get { return Master.Rows[0]["FOLDERNAME"].ToString(); } }
-    public int SubejctID { get { return (int)Master.Rows[0]["SUBJECTID"]; } }
+    public int SubjectID { get { return (int)Master.Rows[0]["SUBJECTID"]; } }
     public string Reference { get { return Master.Rows[0]["REFERENCE"].ToString(); } }
     public string Name { get { return Master.Rows[0]["NAME"].ToString(); } }
     public string GUNID { get { return Master.Rows[0]["GUNID"].ToString(); } }

@@ -108,11 +108,11 @@ namespace XmlCommunicator
             set { _Attributes = value; }
         }
 
-        private List<Relation> _Realtions = new List<Relation>();
+        private List<Relation> _Relations = new List<Relation>();
         public List<Relation> Relations
         {
-            get { return _Realtions; }
-            set { _Realtions = value; }
+            get { return _Relations; }
+            set { _Relations = value; }
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace XmlCommunicator
             {
                 at.WriteAttribute(wr);
             }
-            foreach (Relation r in _Realtions)
+            foreach (Relation r in _Relations)
             {
                 r.WriteRelation(wr);
             }

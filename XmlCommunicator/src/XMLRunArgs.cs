@@ -12,8 +12,8 @@ namespace XmlCommunicator
         public string FunctionName;
         public int ClassID;
         public int FolderID;
-        public bool SupressSuccessMsg;
-        public bool SupressWarningMsg;
+        public bool SuppressSuccessMsg;
+        public bool SuppressWarningMsg;
         public List<int> SubjectID;
         public Dictionary<string, object> Parametry;
         public List<Record> StoredParams;
@@ -26,8 +26,8 @@ namespace XmlCommunicator
         /// </summary>
         public XMLRunArgs()
         {
-            SupressSuccessMsg = true;
-            SupressWarningMsg = false;
+            SuppressSuccessMsg = true;
+            SuppressWarningMsg = false;
             Parametry = new Dictionary<string, object>();
             SubjectID = new List<int>();
             StoredParams = new List<Record>();

@@ -22,7 +22,7 @@ namespace XmlCommunicator
       public string FailTextAppDetail { get { return _FailTextAppDetail; } }
       public string FailTextSysDetail { get { return _FailTextSysDetail; } }
       public DataTable OutputParams { get { return _OutputParams; } }
-      public string OuputParamsRowCount { get { return _OuputParamsRowCount; } }
+      public string OutputParamsRowCount { get { return _OutputParamsRowCount; } }
       public XmlResult.hlaseni Messages { get { return _Messages; } }
 
       private string _AuditlogTextApp = "";
@@ -34,7 +34,7 @@ namespace XmlCommunicator
       private string _FailTextAppDetail = "";
       private string _FailTextSysDetail = "";
       private DataTable _OutputParams;
-      private string _OuputParamsRowCount = string.Empty;
+      private string _OutputParamsRowCount = string.Empty;
       private XmlResult.hlaseni _Messages;
 
       public struct hlaseni
@@ -231,7 +231,7 @@ namespace XmlCommunicator
                   string[] tableNames = tableName.Split(new char[] { '#' });
                   _OutputParams = new DataTable(tableNames[0]);
 
-                  if (tableNames.Length > 1) _OuputParamsRowCount = tableNames[1].ToString();
+                  if (tableNames.Length > 1) _OutputParamsRowCount = tableNames[1].ToString();
 
                   XmlNodeList xnlDefinition = ((XmlElement)xnlDatastore[0]).GetElementsByTagName("Definition");
                   if (xnlDefinition.Count > 0)
