@@ -95,8 +95,8 @@ namespace XmlCommunicator
 
       private void _XmlResult(XmlElement mainElement)
       {
-         string type = "";
-         string attr = "";
+         string level = "";
+         string severity = "";
          XmlNodeList nl;
          XmlElement element;
          XmlElement auditLogElement;
@@ -149,16 +149,16 @@ namespace XmlCommunicator
          {
             foreach (XmlElement item in nl)
             {
-               type = item.GetAttribute("LEVEL");
+               level = item.GetAttribute("LEVEL");
 
                // Any LEVEL other than APPLICATION, including a missing one, goes to the system
                // fail text, while detail TEXT elements are kept only for APPLICATION or SYSTEM.
-               if (type == "APPLICATION") _FailTextApp += (item.GetAttribute("errorMessage") + "\r\n"); else _FailTextSys += (item.GetAttribute("errorMessage") + "\r\n");
+               if (level == "APPLICATION") _FailTextApp += (item.GetAttribute("errorMessage") + "\r\n"); else _FailTextSys += (item.GetAttribute("errorMessage") + "\r\n");
 
                foreach (XmlElement item2 in item.ChildNodes)
                {
-                  if (item2.Name == "TEXT" && type == "APPLICATION") _FailTextAppDetail += item2.InnerText + "\r\n";
-                  else if (item2.Name == "TEXT" && type == "SYSTEM") _FailTextSysDetail += item2.InnerText + "\r\n";
+                  if (item2.Name == "TEXT" && level == "APPLICATION") _FailTextAppDetail += item2.InnerText + "\r\n";
+                  else if (item2.Name == "TEXT" && level == "SYSTEM") _FailTextSysDetail += item2.InnerText + "\r\n";
                
                   if (item2.Name == "RECORD") _Records.Add(item2.GetAttribute("SUBJECTID"));
                }
@@ -194,13 +194,13 @@ namespace XmlCommunicator
 
             foreach (XmlElement item in auditLogElement.GetElementsByTagName("entry"))
             {
-               type = item.GetAttribute("level");
-               attr = item.GetAttribute("severity");
+               level = item.GetAttribute("level");
+               severity = item.GetAttribute("severity");
 
                foreach (XmlNode item2 in item.ChildNodes)
                {
-                  if (item2.Name == "text" && type == "application") this._AuditlogTextApp += "(" + attr + ") " + item2.InnerText + "\r\n";
-                  else if (item2.Name == "text" && type == "system") this._AuditlogTextSys += "(" + attr + ") " + item2.InnerText + "\r\n";
+                  if (item2.Name == "text" && level == "application") this._AuditlogTextApp += "(" + severity + ") " + item2.InnerText + "\r\n";
+                  else if (item2.Name == "text" && level == "system") this._AuditlogTextSys += "(" + severity + ") " + item2.InnerText + "\r\n";
                }
             }
 
@@ -342,20 +342,20 @@ namespace XmlCommunicator
                {
                   if ((match[i].Value.Equals("(error)") || match[i].Value.Equals("(warning)")))
                   {
-                     int _start = match[i].Index + match[i].Value.Length;
+                     int start = match[i].Index + match[i].Value.Length;
                      // The segment for a tagged entry runs from just after its tag up to the start
                      // of the next matched tag of any kind, so an "(info)" entry cuts off the text
                      // of the error or warning before it. With tags at 0 and 20, the first segment
                      // is the text from 7 up to 20.
-                     int length = ((i + 1) < match.Count) ? match[i + 1].Index : result.AuditlogTextApp.Length;
+                     int end = ((i + 1) < match.Count) ? match[i + 1].Index : result.AuditlogTextApp.Length;
 
                      if (match[i].Value.Equals("(error)"))
                      {
-                        zprava_error += result.AuditlogTextApp.Substring(_start, length - _start);
+                        zprava_error += result.AuditlogTextApp.Substring(start, end - start);
                      }
                      else
                      {
-                        zprava_warning += result.AuditlogTextApp.Substring(_start, length - _start);
+                        zprava_warning += result.AuditlogTextApp.Substring(start, end - start);
                      }
                   }
                }
