@@ -92,16 +92,15 @@ namespace XmlCommunicator
                 writer.WriteAttributeString("FUNCTIONID", _FunctionID.ToString());
             if (!string.IsNullOrEmpty(_FunctionName))
                 writer.WriteAttributeString("FUNCTIONNAME", _FunctionName);
-            string val, key;
+            string val;
 
             if (_Params.Count > 0)
             {
                 // Each key becomes an attribute name, so it must be a valid XML name. It must not
                 // repeat CLASSID, FOLDERID, FUNCTIONID or FUNCTIONNAME, or the writer rejects the
                 // duplicate. Values must be non-null because ToString is called on them.
-                foreach (string klic in this.Params.Keys)
+                foreach (string key in this.Params.Keys)
                 {
-                    key = klic;
                     val = _Params[key].ToString();
                     // Decimal text follows the current culture, so the comma is swapped for a
                     // point; for example 12,5 becomes 12.5. Only values whose runtime type is
@@ -154,31 +153,31 @@ namespace XmlCommunicator
                                 // DateTimeKind are dropped.
                                 if (c.DataType == typeof(DateTime) || (c.DataType == typeof(object) && dr[c.ColumnName].GetType() == typeof(DateTime)))
                                 {
-                                    key = ((DateTime)dr[c.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss");
+                                    val = ((DateTime)dr[c.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss");
                                 }
                                 else if (c.DataType == typeof(decimal) || (c.DataType == typeof(object) && dr[c.ColumnName].GetType() == typeof(decimal)))
                                 {
-                                    key = ((decimal)dr[c.ColumnName]).ToString().Replace(",", ".");
+                                    val = ((decimal)dr[c.ColumnName]).ToString().Replace(",", ".");
                                 }
                                 else if (c.DataType == typeof(System.Data.SqlTypes.SqlDateTime))
                                 {
-                                    key = ((System.Data.SqlTypes.SqlDateTime)dr[c.ColumnName]).Value.ToString("yyyy-MM-dd HH:mm:ss");
+                                    val = ((System.Data.SqlTypes.SqlDateTime)dr[c.ColumnName]).Value.ToString("yyyy-MM-dd HH:mm:ss");
                                 }
                                 else if (c.DataType == typeof(System.Data.SqlTypes.SqlDecimal))
                                 {
-                                    key = ((System.Data.SqlTypes.SqlDecimal)dr[c.ColumnName]).Value.ToString().Replace(",", ".");
+                                    val = ((System.Data.SqlTypes.SqlDecimal)dr[c.ColumnName]).Value.ToString().Replace(",", ".");
                                 }
                                 else if (c.DataType == typeof(byte[]))
                                 {
                                     // Binary columns are sent as Base64 text.
-                                    key = Convert.ToBase64String((byte[])dr[c.ColumnName]);
+                                    val = Convert.ToBase64String((byte[])dr[c.ColumnName]);
                                 }
                                 else
                                 {
-                                    key = dr[c.ColumnName].ToString();
+                                    val = dr[c.ColumnName].ToString();
                                 }
                                 writer.WriteStartElement(c.ColumnName);
-                                writer.WriteString(CleanInvalidXmlChars(key));
+                                writer.WriteString(CleanInvalidXmlChars(val));
                                 writer.WriteFullEndElement();
                             }
                             writer.WriteFullEndElement();
