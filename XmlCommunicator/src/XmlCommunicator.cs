@@ -172,9 +172,8 @@ namespace XmlCommunicator
             us.SetAttribute("RESULTTYPE", type.ToString());
             us.SetAttribute("CLASSID", classId.ToString());
             us.SetAttribute("SELECT", select);
-            string transactionOut = c.ProcessXml(us.OuterXml);
 
-            return transactionOut;
+            return c.ProcessXml(us.OuterXml);
         }
 
         public static DataTable XmlQuerySelectDT(XmlConnector c, int classId, XmlQuerySelectTypes type, string select)
@@ -212,8 +211,7 @@ namespace XmlCommunicator
                 xmlOut.AppendChild(us);
             }
 
-            string transactionOut = c.ProcessXml(xmlOut.OuterXml);
-            return transactionOut;
+            return c.ProcessXml(xmlOut.OuterXml);
         }
 
         public static XmlResult XmlInsertUpdate(XmlConnector c, string xmlIn)

@@ -231,7 +231,7 @@ namespace XmlCommunicator
                   string[] tableNames = tableName.Split(new char[] { '#' });
                   _OutputParams = new DataTable(tableNames[0]);
 
-                  if (tableNames.Length > 1) _OutputParamsRowCount = tableNames[1].ToString();
+                  if (tableNames.Length > 1) _OutputParamsRowCount = tableNames[1];
 
                   XmlNodeList xnlDefinition = ((XmlElement)xnlDatastore[0]).GetElementsByTagName("Definition");
                   if (xnlDefinition.Count > 0)
