@@ -193,16 +193,16 @@ namespace XmlCommunicator
         /// <summary>
         /// Metoda, ktera zapisuje atribut do xml.
         /// </summary>
-        internal void WriteAttribute(XmlWriter r)
+        internal void WriteAttribute(XmlWriter wr)
         {
             // Only Value goes through CleanInvalidXmlChars; Name is written as given.
             // WriteFullEndElement keeps an explicit end tag even when Value is empty.
-            r.WriteStartElement("ATTRIBUTE");
-            r.WriteAttributeString("name", this.Name);
+            wr.WriteStartElement("ATTRIBUTE");
+            wr.WriteAttributeString("name", this.Name);
             if (TriggerItemChangeEvents)
-                r.WriteAttributeString("triggerItemChangeEvents", "true");
-            r.WriteString(XmlRequest.CleanInvalidXmlChars(Value));
-            r.WriteFullEndElement();
+                wr.WriteAttributeString("triggerItemChangeEvents", "true");
+            wr.WriteString(XmlRequest.CleanInvalidXmlChars(Value));
+            wr.WriteFullEndElement();
         }
     }
 
