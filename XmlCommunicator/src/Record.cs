@@ -108,11 +108,11 @@ namespace XmlCommunicator
             set { _Attributes = value; }
         }
 
-        private List<Relation> _Realtions = new List<Relation>();
+        private List<Relation> _Relations = new List<Relation>();
         public List<Relation> Relations
         {
-            get { return _Realtions; }
-            set { _Realtions = value; }
+            get { return _Relations; }
+            set { _Relations = value; }
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace XmlCommunicator
             {
                 at.WriteAttribute(wr);
             }
-            foreach (Relation r in _Realtions)
+            foreach (Relation r in _Relations)
             {
                 r.WriteRelation(wr);
             }
@@ -193,16 +193,16 @@ namespace XmlCommunicator
         /// <summary>
         /// Metoda, ktera zapisuje atribut do xml.
         /// </summary>
-        internal void WriteAttribute(XmlWriter r)
+        internal void WriteAttribute(XmlWriter wr)
         {
             // Only Value goes through CleanInvalidXmlChars; Name is written as given.
             // WriteFullEndElement keeps an explicit end tag even when Value is empty.
-            r.WriteStartElement("ATTRIBUTE");
-            r.WriteAttributeString("name", this.Name);
+            wr.WriteStartElement("ATTRIBUTE");
+            wr.WriteAttributeString("name", this.Name);
             if (TriggerItemChangeEvents)
-                r.WriteAttributeString("triggerItemChangeEvents", "true");
-            r.WriteString(XmlRequest.CleanInvalidXmlChars(Value));
-            r.WriteFullEndElement();
+                wr.WriteAttributeString("triggerItemChangeEvents", "true");
+            wr.WriteString(XmlRequest.CleanInvalidXmlChars(Value));
+            wr.WriteFullEndElement();
         }
     }
 
