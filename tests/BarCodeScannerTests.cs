@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 001: the device layer on this machine, the scanner rules of BarCodeReader and the scanner
+    /// BarCodeScanner: the device layer on this machine, the scanner rules of BarCodeReader and the scanner
     /// message.
     /// </summary>
     public class BarCodeScannerTests

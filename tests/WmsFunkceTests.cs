@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// 005: the function screens on FFunction and FInfo (position check, start of picking, document
+	/// WMS: the function screens on FFunction and FInfo (position check, start of picking, document
 	/// info, task takeover, shipment packing and hand-over), started as the module window starts them
 	/// (FModul.MenuAction or a hotkey) against the server stand-in.
 	/// </summary>

@@ -12,7 +12,7 @@ using Message = Base.Message;
 namespace Tests
 {
 	/// <summary>
-	/// 005: the WMS document store (Globals.DokladWMSArgs, InsertUpdateDokladWMS, the Rozpr. and
+	/// WMS: the WMS document store (Globals.DokladWMSArgs, InsertUpdateDokladWMS, the Rozpr. and
 	/// Úkoly tabs of FModul, PrevzetiUkolu), Globals.CatchEx, the FMultiSelect veto and the edit
 	/// keys of GridPanel, against the server stand-in.
 	/// </summary>

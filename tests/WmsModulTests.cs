@@ -13,7 +13,7 @@ using Message = Base.Message;
 namespace Tests
 {
     /// <summary>
-    /// 005: the start of WMS (logon, update) and the module window FModul with its tabs, against
+    /// WMS: the start of WMS (logon, update) and the module window FModul with its tabs, against
     /// the server stand-in.
     /// </summary>
     public class WmsModulTests : WmsKlient

@@ -11,7 +11,7 @@ using Message = Base.Message;
 namespace Tests
 {
 	/// <summary>
-	/// 005: the collecting functions (FSber: issue, loan, transfer, request, basis for transfer, loan
+	/// WMS: the collecting functions (FSber: issue, loan, transfer, request, basis for transfer, loan
 	/// return) and their dialogs, started through FModul.MenuAction against the server stand-in.
 	/// </summary>
 	public class WmsSberTests : WmsKlient

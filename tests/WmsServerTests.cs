@@ -15,7 +15,7 @@ using Xc = XmlCommunicator.XmlCommunicator;
 namespace Tests
 {
     /// <summary>
-    /// 006 (XmlConnector and its messages) and 003 (Downloader) against the ERP server stand-in,
+    /// XmlCommunicator (XmlConnector and its messages) and WMSDownloader (Downloader) against the ERP server stand-in,
     /// started for each test on a free port of 127.0.0.1 with the data of wmsdata.
     /// </summary>
     public class WmsServerTests : IDisposable

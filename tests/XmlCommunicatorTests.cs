@@ -9,7 +9,7 @@ using Attribute = XmlCommunicator.Attribute;
 namespace Tests
 {
     /// <summary>
-    /// Zprávy, které 006 píše serveru, a čtení jeho odpovědí; bez serveru.
+    /// Zprávy, které XmlCommunicator píše serveru, a čtení jeho odpovědí; bez serveru.
     /// </summary>
     public class XmlCommunicatorTests
     {

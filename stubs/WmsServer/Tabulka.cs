@@ -1,7 +1,7 @@
 // Part of the ERP server stand-in (WmsServer): one table of its data, read from a file <name>.tsv
 // in its data folder. The file is UTF-8 text, one row a line, cells split by a tab; the first line
-// names the columns as "name" or "name:type" (type as 006 reads it: int, long, decimal, double,
-// boolean, dateTime or string, the default). An empty cell is null. Column 0 is the row's id.
+// names the columns as "name" or "name:type" (type as XmlCommunicator reads it: int, long, decimal,
+// double, boolean, dateTime or string, the default). An empty cell is null. Column 0 is the row's id.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
-// Stand-in for the ERP server (the real one is not here) that 006 (XmlCommunicator), 003
-// (WMSDownloader) and the WMS client talk to over SOAP 1.1. It serves on 127.0.0.1/localhost:
+// Stand-in for the ERP server (the real one is not here) that XmlCommunicator, WMSDownloader
+// and the WMS client talk to over SOAP 1.1. It serves on 127.0.0.1/localhost:
 //   data.asmx         GetInfo: GETREDIRECTINFO (empty: this server), GETPROFILES (delimiter=...)
 //   servicegate.asmx  LogOn (users of uzivatele.tsv), KeepAlive, LogOff, ProcessXml (Zpravy.cs)
 //   ClientUpdate.asmx GetMessages, GetClientManifestInfo, LoadClientFile (folder aktualizace/<client>)

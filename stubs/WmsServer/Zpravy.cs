@@ -1,8 +1,8 @@
-// Part of the ERP server stand-in (WmsServer): ServiceGate.ProcessXml, the messages that 006 writes
-// (RUN, BROWSE, QUERYSELECT, RETRIEVE, NEW, INSERTUPDATE, DELETE, PRINT), each answered as 006's
-// XmlResult, BrowseResponse, NInstance and MyXmlReader read it, or with STATE="FAIL" and the text
-// in DETAIL@errorMessage. The records of class c are the rows of table trida_<c> (column 0
-// SUBJECTID), their relations the rows of vztahy; PRINT adds a row to tisky.
+// Part of the ERP server stand-in (WmsServer): ServiceGate.ProcessXml, the messages that
+// XmlCommunicator writes (RUN, BROWSE, QUERYSELECT, RETRIEVE, NEW, INSERTUPDATE, DELETE, PRINT), each
+// answered as XmlCommunicator's XmlResult, BrowseResponse, NInstance and MyXmlReader read it, or
+// with STATE="FAIL" and the text in DETAIL@errorMessage. The records of class c are the rows of
+// table trida_<c> (column 0 SUBJECTID), their relations the rows of vztahy; PRINT adds a row to tisky.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -378,7 +378,7 @@ namespace WmsServer
         }
 
         /// <summary>
-        /// A Datastore as 006 reads it: values as child elements (OUTPUTPARAMS) or as attributes
+        /// A Datastore as XmlCommunicator reads it: values as child elements (OUTPUTPARAMS) or as attributes
         /// (browse data); a null cell is left out.
         /// </summary>
         private static void Datastore(XmlElement rodic, Tabulka t, bool atributy)
