@@ -232,18 +232,18 @@ namespace WMSDownloader
             }
         }
 
-        public static string ReadAllText(string currentFileName, System.Text.Encoding encoding)
+        public static string ReadAllText(string path, System.Text.Encoding encoding)
         {
-            TextReader tr = File.OpenText(currentFileName);
+            TextReader tr = File.OpenText(path);
             string result = tr.ReadToEnd();
             tr.Close();
             return result;
         }
 
-        public static void WriteAllText(string currentFileName, string updateManifestContent, System.Text.Encoding encoding)
+        public static void WriteAllText(string path, string contents, System.Text.Encoding encoding)
         {
-            StreamWriter sw = File.CreateText(currentFileName);
-            sw.Write(updateManifestContent);
+            StreamWriter sw = File.CreateText(path);
+            sw.Write(contents);
             sw.Close();
         }
 
