@@ -407,10 +407,10 @@ namespace WMSDownloader
             // Nacist obsah manifestu ze serveru
             if (string.IsNullOrEmpty(manifestContent) && manifestFileName == _UpdateManifestFileName)
             {
-                ClientManifestDescriptor currentCMD = CUpdate.GetClientManifestInfo(_Author, _Client);
+                ClientManifestDescriptor updateCMD = CUpdate.GetClientManifestInfo(_Author, _Client);
 
-                string info = System.Text.Encoding.UTF8.GetString(currentCMD.Data, 0, currentCMD.Data.Length);
-                if (currentCMD.WasError)
+                string info = System.Text.Encoding.UTF8.GetString(updateCMD.Data, 0, updateCMD.Data.Length);
+                if (updateCMD.WasError)
                     throw new DownloaderException(info);
 
                 manifestContent = info;
