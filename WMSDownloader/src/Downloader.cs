@@ -88,19 +88,19 @@ namespace WMSDownloader
             {
                 get
                 {
-                    string DirectoryName;
+                    string directoryName;
                     if (IsClientFile)
                     {
-                        DirectoryName = AppPath;
+                        directoryName = AppPath;
                     }
                     else
                     {
-                        DirectoryName = AppPath;
-                        DirectoryName = Path.Combine(DirectoryName, "Plugins");
-                        DirectoryName = Path.Combine(DirectoryName, PluginAuthor);
-                        DirectoryName = Path.Combine(DirectoryName, PluginName);
+                        directoryName = AppPath;
+                        directoryName = Path.Combine(directoryName, "Plugins");
+                        directoryName = Path.Combine(directoryName, PluginAuthor);
+                        directoryName = Path.Combine(directoryName, PluginName);
                     }
-                    return DirectoryName;
+                    return directoryName;
                 }
             }
 
