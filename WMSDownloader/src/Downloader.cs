@@ -88,19 +88,19 @@ namespace WMSDownloader
             {
                 get
                 {
-                    string DirectoryName;
+                    string directoryName;
                     if (IsClientFile)
                     {
-                        DirectoryName = AppPath;
+                        directoryName = AppPath;
                     }
                     else
                     {
-                        DirectoryName = AppPath;
-                        DirectoryName = Path.Combine(DirectoryName, "Plugins");
-                        DirectoryName = Path.Combine(DirectoryName, PluginAuthor);
-                        DirectoryName = Path.Combine(DirectoryName, PluginName);
+                        directoryName = AppPath;
+                        directoryName = Path.Combine(directoryName, "Plugins");
+                        directoryName = Path.Combine(directoryName, PluginAuthor);
+                        directoryName = Path.Combine(directoryName, PluginName);
                     }
-                    return DirectoryName;
+                    return directoryName;
                 }
             }
 
@@ -232,18 +232,18 @@ namespace WMSDownloader
             }
         }
 
-        public static string ReadAllText(string currentFileName, System.Text.Encoding encoding)
+        public static string ReadAllText(string path, System.Text.Encoding encoding)
         {
-            TextReader tr = File.OpenText(currentFileName);
+            TextReader tr = File.OpenText(path);
             string result = tr.ReadToEnd();
             tr.Close();
             return result;
         }
 
-        public static void WriteAllText(string currentFileName, string updateManifestContent, System.Text.Encoding encoding)
+        public static void WriteAllText(string path, string contents, System.Text.Encoding encoding)
         {
-            StreamWriter sw = File.CreateText(currentFileName);
-            sw.Write(updateManifestContent);
+            StreamWriter sw = File.CreateText(path);
+            sw.Write(contents);
             sw.Close();
         }
 
@@ -407,10 +407,10 @@ namespace WMSDownloader
             // Nacist obsah manifestu ze serveru
             if (string.IsNullOrEmpty(manifestContent) && manifestFileName == _UpdateManifestFileName)
             {
-                ClientManifestDescriptor currentCMD = CUpdate.GetClientManifestInfo(_Author, _Client);
+                ClientManifestDescriptor updateCMD = CUpdate.GetClientManifestInfo(_Author, _Client);
 
-                string info = System.Text.Encoding.UTF8.GetString(currentCMD.Data, 0, currentCMD.Data.Length);
-                if (currentCMD.WasError)
+                string info = System.Text.Encoding.UTF8.GetString(updateCMD.Data, 0, updateCMD.Data.Length);
+                if (updateCMD.WasError)
                     throw new DownloaderException(info);
 
                 manifestContent = info;
