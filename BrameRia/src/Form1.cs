@@ -422,7 +422,7 @@ namespace BrameRia
         /// </summary>
         private void SetBatteryLabel(int procenta, MobileDevice.ACLineStatus ACStatus)
         {
-            using (TraceScope t = Program.Trace.CreateScope("SetBaterrylabel", "Form1"))
+            using (TraceScope t = Program.Trace.CreateScope("SetBatteryLabel", "Form1"))
             {
                 try
                 {
