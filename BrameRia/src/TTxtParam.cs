@@ -17,7 +17,7 @@ namespace BrameRia
 
         public TTxtParam(string prefix) {
             this.PrefixKey = prefix;
-            this._Fstyle = 0;
+            this._Fstyle = FontStyle.Regular;
             this.TextSize = 10f;
             this._TextColor = Color.Black;
         }
