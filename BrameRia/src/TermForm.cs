@@ -16,7 +16,7 @@ namespace BrameRia
         public const int FormID_AnoNeMessageForm = 1000003;
         public const int FormID_AnoNeStornoMessageForm = 1000004;
         public const int FormID_LoginForm = 1000010;
-        public const int FormID_KonfiguraseBrowseru = 1000011;
+        public const int FormID_KonfiguraceBrowseru = 1000011;
         public const int FormID_VyberLoginForm = 1000012;
         public bool isSentToServer = false;
         public Color Barva;
