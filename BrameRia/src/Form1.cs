@@ -273,8 +273,7 @@ namespace BrameRia
             if (enable)
             {
                 KeyStatusLabel.Text = MobileDevice.KeyBoard.CurrentKeyState;
-                Font f = KeyStatusLabel.Font;
-                SizeF size = Base.Others.Grafika.MeasureString(KeyStatusLabel.Text, f);
+                SizeF size = Base.Others.Grafika.MeasureString(KeyStatusLabel.Text, KeyStatusLabel.Font);
                 KeyStatusLabel.Size = new Size(Convert.ToInt32(size.Width) + 5, Convert.ToInt32(size.Height) + 5);
                 int x = (Screen.PrimaryScreen.Bounds.Width / 2) - (KeyStatusLabel.Width / 2);
                 int y = (Screen.PrimaryScreen.Bounds.Height / 2) - (KeyStatusLabel.Height / 2);
