@@ -400,11 +400,11 @@ namespace BrameRia
                     MobileDevice.SIP.UnlockSIP();
                     int X = 0;
                     int Y = 0;
-                    Rectangle sipPoss = MobileDevice.SIP.Bounds;
+                    Rectangle sipBounds = MobileDevice.SIP.Bounds;
 
                     //inputCotrol in SIP
-                    if (sipPoss.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
-                        Y = control.Parent.PointToScreen(control.Location).Y - sipPoss.Height;
+                    if (sipBounds.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
+                        Y = control.Parent.PointToScreen(control.Location).Y - sipBounds.Height;
                     else
                         Y = control.PointToScreen(new Point(0, control.Height)).Y;
 
