@@ -273,8 +273,7 @@ namespace BrameRia
             if (enable)
             {
                 KeyStatusLabel.Text = MobileDevice.KeyBoard.CurrentKeyState;
-                Font f = KeyStatusLabel.Font;
-                SizeF size = Base.Others.Grafika.MeasureString(KeyStatusLabel.Text, f);
+                SizeF size = Base.Others.Grafika.MeasureString(KeyStatusLabel.Text, KeyStatusLabel.Font);
                 KeyStatusLabel.Size = new Size(Convert.ToInt32(size.Width) + 5, Convert.ToInt32(size.Height) + 5);
                 int x = (Screen.PrimaryScreen.Bounds.Width / 2) - (KeyStatusLabel.Width / 2);
                 int y = (Screen.PrimaryScreen.Bounds.Height / 2) - (KeyStatusLabel.Height / 2);
@@ -401,11 +400,11 @@ namespace BrameRia
                     MobileDevice.SIP.UnlockSIP();
                     int X = 0;
                     int Y = 0;
-                    Rectangle sipPoss = MobileDevice.SIP.Bounds;
+                    Rectangle sipBounds = MobileDevice.SIP.Bounds;
 
                     //inputCotrol in SIP
-                    if (sipPoss.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
-                        Y = control.Parent.PointToScreen(control.Location).Y - sipPoss.Height;
+                    if (sipBounds.IntersectsWith(control.Parent.RectangleToScreen(control.Bounds)))
+                        Y = control.Parent.PointToScreen(control.Location).Y - sipBounds.Height;
                     else
                         Y = control.PointToScreen(new Point(0, control.Height)).Y;
 
@@ -422,7 +421,7 @@ namespace BrameRia
         /// </summary>
         private void SetBatteryLabel(int procenta, MobileDevice.ACLineStatus ACStatus)
         {
-            using (TraceScope t = Program.Trace.CreateScope("SetBaterrylabel", "Form1"))
+            using (TraceScope t = Program.Trace.CreateScope("SetBatteryLabel", "Form1"))
             {
                 try
                 {
