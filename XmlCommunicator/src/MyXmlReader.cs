@@ -109,7 +109,7 @@ namespace XmlCommunicator
 								// element, whose Value is empty, so the column becomes
 								// non-nullable.
 								_Xtr.MoveToAttribute("msprop:AllowDBNullFromDB");
-								AllowDBNull = (_Xtr.Value == "True") ? true : false;
+								AllowDBNull = _Xtr.Value == "True";
 																					
 								if (_Xtr.MoveToAttribute("type")) 
 								{
