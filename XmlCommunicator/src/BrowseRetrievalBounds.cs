@@ -315,7 +315,7 @@ namespace XmlCommunicator
             w.WriteStartElement("sortColumn");
             w.WriteAttributeString("columnName", this._ColName);
             // Every direction other than Ascending is written as desc.
-            w.WriteAttributeString("direction", _sort == SortDirection.Ascending ? "asc" : "desc"); ;
+            w.WriteAttributeString("direction", _sort == SortDirection.Ascending ? "asc" : "desc");
             w.WriteEndElement();//</sortColumn>
         }
     }
