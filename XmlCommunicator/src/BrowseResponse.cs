@@ -56,16 +56,16 @@ namespace XmlCommunicator
 
         public void ReadXml(string xmlIn)
         {
-            XmlDocument xmlOut = new XmlDocument();
+            XmlDocument doc = new XmlDocument();
             // A null resolver stops DTDs and external entities from being fetched while loading.
-            xmlOut.XmlResolver = null;
-            xmlOut.LoadXml(xmlIn);
+            doc.XmlResolver = null;
+            doc.LoadXml(xmlIn);
 
             // The audit result is read from the root before any browse data, so it is set even
             // when the reply has no browse element.
-            _AUDITLOG = new XmlResult(xmlOut.DocumentElement);
+            _AUDITLOG = new XmlResult(doc.DocumentElement);
 
-            XmlNodeList BrowseNodeList = xmlOut.DocumentElement.GetElementsByTagName("browse");
+            XmlNodeList BrowseNodeList = doc.DocumentElement.GetElementsByTagName("browse");
             if (BrowseNodeList.Count > 0)
             {
                 // Only the first browse element is read.
