@@ -168,12 +168,12 @@ namespace XmlCommunicator
         public static string XmlQuerySelect(XmlConnector c, int classId, XmlQuerySelectTypes type, string select)
         {
             XmlDocument xmlOut = new XmlDocument();
-            XmlElement us = xmlOut.CreateElement("QUERYSELECT");
-            us.SetAttribute("RESULTTYPE", type.ToString());
-            us.SetAttribute("CLASSID", classId.ToString());
-            us.SetAttribute("SELECT", select);
+            XmlElement message = xmlOut.CreateElement("QUERYSELECT");
+            message.SetAttribute("RESULTTYPE", type.ToString());
+            message.SetAttribute("CLASSID", classId.ToString());
+            message.SetAttribute("SELECT", select);
 
-            return c.ProcessXml(us.OuterXml);
+            return c.ProcessXml(message.OuterXml);
         }
 
         public static DataTable XmlQuerySelectDT(XmlConnector c, int classId, XmlQuerySelectTypes type, string select)
@@ -195,8 +195,8 @@ namespace XmlCommunicator
             // that existing record, and folderId is not sent.
             if (subjectId != 0)
             {
-                XmlElement us = xmlOut.CreateElement("RETRIEVE");
-                xmlOut.AppendChild(us);
+                XmlElement message = xmlOut.CreateElement("RETRIEVE");
+                xmlOut.AppendChild(message);
 
                 XmlElement record = xmlOut.CreateElement("RECORD");
                 record.SetAttribute("CLASSID", classId.ToString());
@@ -205,10 +205,10 @@ namespace XmlCommunicator
             }
             else
             {
-                XmlElement us = xmlOut.CreateElement("NEW");
-                us.SetAttribute("CLASSID", classId.ToString());
-                us.SetAttribute("FOLDERID", folderId.ToString());
-                xmlOut.AppendChild(us);
+                XmlElement message = xmlOut.CreateElement("NEW");
+                message.SetAttribute("CLASSID", classId.ToString());
+                message.SetAttribute("FOLDERID", folderId.ToString());
+                xmlOut.AppendChild(message);
             }
 
             return c.ProcessXml(xmlOut.OuterXml);
@@ -217,11 +217,11 @@ namespace XmlCommunicator
         public static XmlResult XmlInsertUpdate(XmlConnector c, string xmlIn)
         {
             XmlDocument xmlOut = new XmlDocument();
-            XmlElement us = xmlOut.CreateElement("INSERTUPDATE");
+            XmlElement message = xmlOut.CreateElement("INSERTUPDATE");
             // xmlIn must be a well-formed fragment, such as the output of NInstance.CreateXml, or
             // setting InnerXml throws XmlException.
-            us.InnerXml = xmlIn;
-            xmlOut.AppendChild(us);
+            message.InnerXml = xmlIn;
+            xmlOut.AppendChild(message);
             string transactionOut = c.ProcessXml(xmlOut.OuterXml);
             // Application errors are checked before system errors, so when both are present only
             // the application text is thrown. A response with neither is returned as is.
