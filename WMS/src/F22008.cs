@@ -9,7 +9,7 @@ using Message = Base.Message;
 namespace WMS
 {
 	/// <summary>
-	/// Výdej zboží - Realizace směnového požadavku
+	/// Kontrola pozice
 	/// </summary>
 	internal class F22008 : FFunction
 	{

@@ -12,7 +12,7 @@ namespace WMS
 
 
         /// <summary>
-        /// The info class is derived from the production change record currently held in Subject.
+        /// The info class is derived from the source document currently held in Subject.
         /// </summary>
         protected override int InfoClassNumber()
         {
