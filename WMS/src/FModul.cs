@@ -249,7 +249,7 @@ namespace WMS
 							Hashtable ht = new Hashtable();
 							// The selected document goes to the function under the key
 							// "dokladWms".
-							ht.Add("dokladWms", dokladWms);
+							ht.Add(FFunction.HT_KEY_DOKLAD_WMS, dokladWms);
 
 							MenuAction(fi, ht);
 
@@ -637,7 +637,7 @@ namespace WMS
                 if(param==null)
 					param = new Hashtable();
                 // nutny findInProcessDocuments, jinak by se zobrazovaly akce na aktualnim skladu (asi by to ani nejelo)
-                if (!(param.Contains("findInProcessDocuments")))
+                if (!(param.Contains(FFunction.HT_KEY_FIND_IN_PROCESS_DOCUMENTS)))
                 {
                     switch (fi.StdFunkce)
                     {
@@ -652,7 +652,7 @@ namespace WMS
                         case WMSFunkce.IntelekUzavreniZasilky:
                             // These standard functions get findInProcessDocuments = false unless
                             // the caller says otherwise. All other functions leave the key absent.
-                            param.Add("findInProcessDocuments", false);
+                            param.Add(FFunction.HT_KEY_FIND_IN_PROCESS_DOCUMENTS, false);
                             break;
                     }
                 }
