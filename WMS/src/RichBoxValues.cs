@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace WMS
 {
-	#region Log Support Structure
+	#region RichBox Values Structure
 	/// <summary>
 	/// Row value of a subject number, its display text and a checkbox state.
 	/// </summary>
@@ -33,7 +33,7 @@ namespace WMS
 			this.CheckBoxState = checkboxstate;
 		}
 	}
-	#endregion Log Support Structure
+	#endregion RichBox Values Structure
 
 	/// <summary>
 	/// Rozdilne prostredi pro jednotlive nastaveni RichBoxu
