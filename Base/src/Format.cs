@@ -114,9 +114,9 @@ namespace Base
         /// Format DateTime object to string where is in SQL Query (With)
         /// </summary>
         /// <param name="source">DateTime source</param>
-        /// <param name="withMiliseconds">If is true print also miliseconds</param>
+        /// <param name="withMilliseconds">If is true print also miliseconds</param>
         /// <returns>String class</returns>
-        public static string ToSql(DateTime source, bool withMiliseconds)
+        public static string ToSql(DateTime source, bool withMilliseconds)
         {
             return
                 "'"
@@ -131,7 +131,7 @@ namespace Base
                 + source.Minute
                 + ':'
                 + source.Second
-                + (withMiliseconds ? "." + source.Millisecond.ToString("000") : "")
+                + (withMilliseconds ? "." + source.Millisecond.ToString("000") : "")
                 + "'";
         }
 

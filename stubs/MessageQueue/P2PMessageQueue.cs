@@ -47,7 +47,7 @@ namespace Base.MessagingCE
             }
         }
 
-        public ReadWriteResult Send(Message message, int timeoutMilis)
+        public ReadWriteResult Send(Message message, int timeoutMillis)
         {
             if (_Closed) return ReadWriteResult.InvalidHandle;
             lock (_Queue)

@@ -227,10 +227,10 @@ namespace Base.MessagingCE
     /// An empty id keeps sending to the current send queue; when none is open the message is
     /// dropped silently.
     /// </summary>
-    public static void SendMessage(Message msg, int timeoutMilis, string id)
+    public static void SendMessage(Message msg, int timeoutMillis, string id)
     {
       if (!String.IsNullOrEmpty(id)) _CreateSendQueue(id);
-      if (_SendQueue != null) _SendQueue.Send(msg, timeoutMilis);
+      if (_SendQueue != null) _SendQueue.Send(msg, timeoutMillis);
     }
 
     /// <summary>
