@@ -542,10 +542,10 @@ namespace Base
 			{
 				// Words are split on single spaces only, so runs of spaces give empty parts, and
 				// tabs or existing line breaks do not count as break points.
-				string[] cssMassive = text.Split(' ');
+				string[] words = text.Split(' ');
 				string TextString = "";
 				StringBuilder sb = new StringBuilder();
-				foreach (string PartText in cssMassive)
+				foreach (string PartText in words)
 				{
 					#region Pokud prizdny retez pretece
 					// A single word wider than the line cannot be wrapped at a space, so it is cut

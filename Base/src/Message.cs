@@ -67,16 +67,16 @@ namespace Base
         /// </summary>
         public static string GetMessage(string code)
         {
-            string Message = code;
+            string message = code;
             switch (Language)
             {
                 case "EN":
-                    if (EN.ContainsKey(code)) Message = EN[code];
+                    if (EN.ContainsKey(code)) message = EN[code];
                     break;
                 default: break;
             }
 
-            return Message;
+            return message;
         }
 
         /// <summary>
