@@ -23,7 +23,6 @@ namespace Base
         {
             char[] separators = new char[] { '[', ']' };
 
-            char[] valueSeparator = new char[] { '=' };
             // This stays null until the first header; key lines before it are ignored.
             IniSection section = null;
             // Runs of CR and LF split as one, so blank lines never reach the loop.
