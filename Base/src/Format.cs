@@ -114,9 +114,9 @@ namespace Base
         /// Format DateTime object to string where is in SQL Query (With)
         /// </summary>
         /// <param name="source">DateTime source</param>
-        /// <param name="withMiliseconds">If is true print also miliseconds</param>
+        /// <param name="withMilliseconds">If is true print also miliseconds</param>
         /// <returns>String class</returns>
-        public static string ToSql(DateTime source, bool withMiliseconds)
+        public static string ToSql(DateTime source, bool withMilliseconds)
         {
             return
                 "'"
@@ -131,7 +131,7 @@ namespace Base
                 + source.Minute
                 + ':'
                 + source.Second
-                + (withMiliseconds ? "." + source.Millisecond.ToString("000") : "")
+                + (withMilliseconds ? "." + source.Millisecond.ToString("000") : "")
                 + "'";
         }
 
@@ -542,10 +542,10 @@ namespace Base
 			{
 				// Words are split on single spaces only, so runs of spaces give empty parts, and
 				// tabs or existing line breaks do not count as break points.
-				string[] cssMassive = text.Split(' ');
+				string[] words = text.Split(' ');
 				string TextString = "";
 				StringBuilder sb = new StringBuilder();
-				foreach (string PartText in cssMassive)
+				foreach (string PartText in words)
 				{
 					#region Pokud prizdny retez pretece
 					// A single word wider than the line cannot be wrapped at a space, so it is cut
